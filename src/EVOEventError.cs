@@ -1,0 +1,12 @@
+public enum EVOEventError
+{
+    /// <summary>
+    /// Distinct from OK so callers can tell a success that did nothing because the event was off.
+    /// </summary>
+    OK_DISABLED,
+    OK,
+    BLOCKED,
+    FAILED_TO_FIND,
+    DATA_IS_NULL,
+    UNKNOWN,
+}

@@ -1,0 +1,64 @@
+using UnityEngine;
+
+
+[ExecuteInEditMode]
+public class WaterTile : MonoBehaviour
+{
+	public PlanarReflection reflection;
+	public WaterBase waterBase;
+
+
+	public void Start()
+	{
+		AcquireComponents();
+	}
+	
+	
+	/// <summary>
+	/// References set in the inspector are kept. Otherwise they come from the parent, or from this
+	/// object when it has no parent.
+	/// </summary>
+	void AcquireComponents()
+	{
+		if (!reflection)
+		{
+			if (transform.parent)
+			{
+				reflection = transform.parent.GetComponent<PlanarReflection>();
+			}
+			else 
+			{
+				reflection = transform.GetComponent<PlanarReflection>();
+			}
+		}
+		
+		if (!waterBase)
+		{
+			if (transform.parent)
+			{
+				waterBase = transform.parent.GetComponent<WaterBase>();
+			}
+			else
+			{
+				waterBase = transform.GetComponent<WaterBase>();
+			}
+		}
+	}
+
+	
+	/// <summary>
+	/// This runs per rendering camera, so setup follows Camera.current.
+	/// </summary>
+	public void OnWillRenderObject()
+	{
+		if (reflection)
+		{
+			reflection.WaterTileBeingRendered(transform, Camera.current);
+		}
+		
+		if (waterBase)
+		{
+			waterBase.WaterTileBeingRendered(transform, Camera.current);
+		}
+	}
+}
