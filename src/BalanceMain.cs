@@ -271,7 +271,7 @@ public class BalanceMain : MiniGameMain {
     }
 
     override public void ShowHighScore() {
-        EnableHighScoreMarker();
+        EnableHighScoreMarker(true);
     }
 
     public override void OnReset() {
@@ -531,7 +531,7 @@ public class BalanceMain : MiniGameMain {
         m_VOGetUp.PlayRandom();
 
         m_rBalanceSlider.Value = 0.5f;
-        m_rBestRound.Value = MiniGameMain.GameInfo.BestRound;
+        m_rBestRound.Value = GameInfo.BestRound;
 
         return true;
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using UserInterface;
 public class BrushingChoreMain : ChoreObjectMain
 {
     public Object					m_ToolPrefab;

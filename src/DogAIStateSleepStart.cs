@@ -32,7 +32,7 @@ public class DogAIStateSleepStart : DogAIState
 		{	//If the previous state was not into the SleepStart animation e.g. blended from one state into another, force it here
         	m_DC.BodyAnimSM.SwitchToState("SleepStart", false);
 		}
-        m_DC.BodyAnimSM.CurrentState.SetActiveAnimData();	//We only need to set the state data here, SwitchToState will start the anim playing with the crossFade blend
+        m_DC.BodyAnimSM.CurrentState.SetActiveAnimData(0);	//We only need to set the state data here, SwitchToState will start the anim playing with the crossFade blend
         return true;
     }
 

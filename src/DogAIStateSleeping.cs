@@ -31,7 +31,7 @@ public class DogAIStateSleeping : DogAIState
         {	//If the previous state was not into the Sleeping animation e.g. blended from one state into another, force it here
             m_DC.BodyAnimSM.SwitchToState("Sleeping", false);
         }
-        m_DC.BodyAnimSM.CurrentState.SetActiveAnimData();	//We only need to set the state data here, SwitchToState will start the anim playing with the crossFade blend
+        m_DC.BodyAnimSM.CurrentState.SetActiveAnimData(0);	//We only need to set the state data here, SwitchToState will start the anim playing with the crossFade blend
         // A new duration between 2 and 20 s is drawn on each entry.
         m_RandomizedSleepTime = Random.Range(m_SleepTimeMin, m_SleepTimeMax);
         return true;

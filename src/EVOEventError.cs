@@ -5,6 +5,7 @@ public enum EVOEventError
     /// </summary>
     OK_DISABLED,
     OK,
+    QUEUED,
     BLOCKED,
     FAILED_TO_FIND,
     DATA_IS_NULL,

@@ -16,6 +16,8 @@ public class ShopMain : UsableObjectMain
 		Collars,
 		Jackets,
 		Costumes,
+		Skin,
+		Any,
 		None
 	}
 
@@ -25,6 +27,7 @@ public class ShopMain : UsableObjectMain
 		Shopping,
 		Gifting,
 		Equiping,
+		Any,
 		None
 	}
 

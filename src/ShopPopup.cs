@@ -14,10 +14,13 @@ public abstract class ShopPopup : MonoBehaviour
         Shopping_PurchaseFail,
         Shopping_PurchaseSuccess,
         Gifting_EnsureSignIn,
+        Gifting_Connect = Gifting_EnsureSignIn,
         Gifting_ChooseFriend,
+        Gifting_List = Gifting_ChooseFriend,
         Gifting_SignInFail,
         Gifting_EnsureGift,
         Gifting_GiftFail,
+        Gifting_Error = Gifting_GiftFail,
         Gifting_GiftSuccess,
         Shared
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utilities;
 
 public class SingletonClass<T> : MonoBehaviour where T : MonoBehaviour
 {

@@ -1,0 +1,22 @@
+namespace UnityEngine {
+
+
+
+
+
+
+
+     
+
+   
+    
+     
+   
+    
+     
+      
+     
+   
+ 
+ 
+}
