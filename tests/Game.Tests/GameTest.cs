@@ -19,6 +19,13 @@ public abstract class GameTest : IDisposable
         GameHost.Start();
     }
 
+    /// <summary>Closes the game and starts it again on the same saved data, as a second start does.</summary>
+    protected void Restart()
+    {
+        Engine.Reset();
+        GameHost.Start();
+    }
+
     public void Dispose()
     {
         Engine.Reset();
