@@ -261,14 +261,15 @@ public class ClientGenerator : MonoBehaviour
             {
                 return null;
             }
-            return m_MaleClientNames[(int)(Random.value * (m_MaleClientNames.Count - 1))];
+            // Mended: (int)(Random.value * (Count - 1)) never gave the last name; Range excludes Count.
+            return m_MaleClientNames[Random.Range(0, m_MaleClientNames.Count)];
 
             case Client.EGenderType.Female: // female
             if (m_FemaleClientNames.Count == 0)
             {
                 return null;
             }
-            return m_FemaleClientNames[(int)(Random.value * (m_FemaleClientNames.Count - 1))];
+            return m_FemaleClientNames[Random.Range(0, m_FemaleClientNames.Count)];
 
             default:
             {
@@ -311,10 +312,9 @@ public class ClientGenerator : MonoBehaviour
                 return null;
             }
 
-            // The int overload of Random.Range excludes its maximum, so the top eligible
-            // definition is only chosen when min and max are equal. With eligible range 0 to 3,
-            // the result is 0, 1 or 2.
-            definitionIndex = Random.Range(eligibleMinIndex, eligibleMaxIndex);
+            // Mended: the int overload of Random.Range excludes its maximum, so the top eligible
+            // definition was never chosen (range 0 to 3 gave 0, 1 or 2); + 1 takes it in.
+            definitionIndex = Random.Range(eligibleMinIndex, eligibleMaxIndex + 1);
         }
         else
         {

@@ -1,0 +1,177 @@
+// The dog clients ClientGenerator spawns: one placeholder prefab per breed (DogDefinition, DogAIController and its
+// states), the animation group they share (the Animation with the clips DogAIController's states and VOAnimation
+// play, the body and face AnimStateMachines, the skeleton), and the model prefabs DogDefinition loads from
+// Resources (the meshes it moves into the animation group, with the Head and Outfits nodes it looks up).
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class DogClients
+{
+    /// <summary>Resources path of a breed's model prefab (DogDefinition.m_ModelPrefabName); "_LOD" ends the low-res one's.</summary>
+    public static string ModelPath(ClientGenerator.EClientType type) { return "Dogs/" + type; }
+
+    /// <summary>Bones below the animation group's first child; minigames and VO search them by name.</summary>
+    static readonly string[] s_Bones =
+    {
+        "CAT_Root/CAT_Pelvis/CAT_Spine/CAT_Neck/CAT_Head/CAT_HEAD_PROP",
+        "CAT_Root/CAT_Pelvis/CAT_Spine/CAT_Neck/CAT_Head/CAT_Nose",
+        "CAT_Root/CAT_Pelvis/CAT_Tail1",
+        "CAT_Root/CAT_Pelvis/CAT_LHip/CAT_LKnee/CAT_LAnkle",
+        "CAT_Root/CAT_Pelvis/CAT_RHip/CAT_RKnee/CAT_RAnkle",
+    };
+
+    /// <summary>The clips VOAnimation picks for a "GENERIC" line.</summary>
+    static readonly string[] s_GenericSpeech = { "sp_lab_gen_speech_01", "sp_lab_gen_speech_03", "sp_lab_gen_speech_04", "sp_lab_gen_speech_05" };
+
+    /// <summary>
+    /// Fills the generator's definitions (every breed from level 0, either gender) and registers the model
+    /// prefabs in Resources.
+    /// </summary>
+    public static void Build(ClientGenerator generator)
+    {
+        GameObject animationGroup = AnimationGroupPrefab();
+        foreach (ClientGenerator.EClientType type in System.Enum.GetValues(typeof(ClientGenerator.EClientType)))
+        {
+            Resources.Register(ModelPath(type), ModelPrefab(type.ToString()));
+            Resources.Register(ModelPath(type) + "_LOD", ModelPrefab(type + "_LOD"));
+            GameObject prefab = ClientPrefab(type, animationGroup);
+            generator.m_ClientDefinitions.Add(new ClientGenerator.C_ClientDef(0, prefab, type, Client.EGenderType.Any));
+        }
+    }
+
+    static GameObject ClientPrefab(ClientGenerator.EClientType type, GameObject animationGroup)
+    {
+        GameObject dog = SceneBuilder.Prefab("Client_" + type);
+        // What a touch on the dog hits (DogAIController takes a touch on any collider of its object).
+        Collider touch = dog.AddComponent<Collider>();
+        touch.center = new Vector3(0f, 4f, 0f);
+        touch.size = new Vector3(6f, 8f, 12f);
+        DogDefinition definition = dog.AddComponent<DogDefinition>();
+        definition.m_ModelPrefabName = ModelPath(type);
+        definition.m_LowResModelPrefabName = ModelPath(type) + "_LOD";
+        definition.m_AnimationGroupPrefab = animationGroup;
+
+        DogAIController ai = dog.AddComponent<DogAIController>();
+        ai.m_DogStateIdle = dog.AddComponent<DogAIStateIdle>();
+        ai.m_DogStateDisabled = dog.AddComponent<DogAIStateDisabled>();
+        ai.m_DogStateSleepStart = dog.AddComponent<DogAIStateSleepStart>();
+        ai.m_DogStateSleeping = dog.AddComponent<DogAIStateSleeping>();
+        ai.m_DogStateSleepEnd = dog.AddComponent<DogAIStateSleepEnd>();
+        ai.m_DogStateWalkStart = dog.AddComponent<DogAIStateWalkStart>();
+        ai.m_DogStateWalking = dog.AddComponent<DogAIStateWalking>();
+        ai.m_DogStateWalkEnd = dog.AddComponent<DogAIStateWalkEnd>();
+        ai.m_DogStateWalkUpdateTarget = dog.AddComponent<DogAIStateWalkUpdateTarget>();
+        ai.m_DogStateTurnOnSpot = dog.AddComponent<DogAIStateTurnOnSpot>();
+        return dog;
+    }
+
+    /// <summary>
+    /// The animation group: the Animation and both state machines on its root, the skeleton as its first child
+    /// (root motion mixes from the first grandchild).
+    /// </summary>
+    static GameObject AnimationGroupPrefab()
+    {
+        GameObject group = SceneBuilder.Prefab("DogAnimationGroup");
+        foreach (string bone in s_Bones)
+        {
+            SceneBuilder.Chain(group.transform, bone);
+        }
+
+        Animation animation = group.AddComponent<Animation>();
+        // One-shot body clips hold their last frame (ClampForever) so the states see them reach their end.
+        foreach (string pose in new[] { "DOG_STAND_STATIC", "DOG_WALK_STATIC", "DOG_SITTING_STATIC" })
+        {
+            SceneBuilder.AddClip(animation, pose, 1.0f, WrapMode.Loop);
+        }
+        foreach (string speech in s_GenericSpeech)
+        {
+            SceneBuilder.AddClip(animation, speech, 1.5f, WrapMode.Once);
+        }
+
+        AnimStateMachine body = group.AddComponent<AnimStateMachine>();
+        body.m_StateMachineType = AnimStateMachine.eStateMachineType.Body;
+        AnimState idle = State<AnimStateRandom>(body, "Idle", animation, WrapMode.Loop, 3.0f, "idle_01");
+        State<AnimStateRandom>(body, "DressingUpIdle", animation, WrapMode.Loop, 3.0f, "dressup_idle_01");
+        State<AnimStateNormal>(body, "Walking", animation, WrapMode.Loop, 1.0f, "walk_FAST");
+        State<AnimStateNormal>(body, "WalkStart", animation, WrapMode.ClampForever, 1.0f, Numbered("walk_start_", 9));
+        State<AnimStateNormal>(body, "WalkUpdateTarget", animation, WrapMode.ClampForever, 1.0f, Numbered("walk_turn_", 9));
+        State<AnimStateNormal>(body, "WalkEnd", animation, WrapMode.ClampForever, 1.0f, Numbered("walk_end_", 9));
+        State<AnimStateNormal>(body, "WalkEndLong", animation, WrapMode.ClampForever, 1.5f, Numbered("walk_end_long_", 9));
+        State<AnimStateNormal>(body, "TurnOnSpot", animation, WrapMode.ClampForever, 1.0f, "turn_on_spot_pos", "turn_on_spot_neg");
+        State<AnimStateNormal>(body, "SleepStart", animation, WrapMode.ClampForever, 2.0f, "sleep_start");
+        State<AnimStateRandom>(body, "Sleeping", animation, WrapMode.Loop, 3.0f, "sleeping_01");
+        State<AnimStateNormal>(body, "SleepEnd", animation, WrapMode.ClampForever, 2.0f, "sleep_end");
+        Disabled(body);
+        body.m_IdleState = idle;
+        body.m_DefaultAnimState = idle;
+
+        AnimStateMachine face = group.AddComponent<AnimStateMachine>();
+        face.m_StateMachineType = AnimStateMachine.eStateMachineType.Face;
+        AnimState faceIdle = State<AnimStateRandom>(face, "FaceIdle", animation, WrapMode.Loop, 2.0f, "face_idle_01");
+        // The face's clip ends are not the AI's business (it reads the body's).
+        faceIdle.m_CallbackOnAnimClipAtEnd = false;
+        Disabled(face);
+        face.m_IdleState = faceIdle;
+        face.m_DefaultAnimState = faceIdle;
+        return group;
+    }
+
+    static string[] Numbered(string prefix, int count)
+    {
+        string[] names = new string[count];
+        for (int i = 0; i < count; i++) names[i] = prefix + i;
+        return names;
+    }
+
+    /// <summary>A state of the machine playing the clips (added to the Animation) in data order.</summary>
+    static T State<T>(AnimStateMachine machine, string name, Animation animation, WrapMode wrapMode, float length, params string[] clips) where T : AnimState
+    {
+        T state = machine.gameObject.AddComponent<T>();
+        state.m_StateName = name;
+        foreach (string clip in clips)
+        {
+            AnimData data = new AnimData();
+            data.m_AnimClip = SceneBuilder.AddClip(animation, clip, length, wrapMode);
+            state.m_Data.Add(data);
+        }
+        machine.m_AnimStates.Add(state);
+        return state;
+    }
+
+    static void Disabled(AnimStateMachine machine)
+    {
+        AnimStateDisabled state = machine.gameObject.AddComponent<AnimStateDisabled>();
+        state.m_StateName = "Disabled";
+        state.m_CallbackOnAnimClipAtEnd = false;
+        machine.m_AnimStates.Add(state);
+    }
+
+    /// <summary>
+    /// A model prefab as DogDefinition takes it apart: its first child holds the parts moved into the animation
+    /// group, the mesh node among them holding Head (its meshes), the body, and Outfits (one skinned mesh per
+    /// outfit slot, named as the slot).
+    /// </summary>
+    static GameObject ModelPrefab(string name)
+    {
+        GameObject model = SceneBuilder.Prefab(name);
+        Transform meshes = SceneBuilder.Chain(model.transform, name + "_Model/Meshes");
+        // The body comes first: DogDefinition takes the first skinned mesh for the dog's bounds.
+        SkinnedMesh(meshes, "Body").localBounds = new Bounds(new Vector3(0f, 4f, 0f), new Vector3(6f, 8f, 12f));
+        Transform head = SceneBuilder.Obj("Head", meshes).transform;
+        SkinnedMesh(head, "HeadMesh");
+        SkinnedMesh(head, "EarsMesh");
+        Transform outfits = SceneBuilder.Obj("Outfits", meshes).transform;
+        foreach (string slot in new[] { "Glasses", "Collar", "Hat", "Jacket" })
+        {
+            SkinnedMesh(outfits, slot);
+        }
+        return model;
+    }
+
+    static SkinnedMeshRenderer SkinnedMesh(Transform parent, string name)
+    {
+        SkinnedMeshRenderer renderer = SceneBuilder.Obj(name, parent).AddComponent<SkinnedMeshRenderer>();
+        renderer.sharedMesh = new Mesh { name = name };
+        return renderer;
+    }
+}
