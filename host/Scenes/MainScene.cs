@@ -16,6 +16,13 @@ public sealed class MainScene
     /// </summary>
     static readonly Action<MainScene>[] s_Parts =
     {
+        ClientExitPart.Build,
+        ChoresPart.Build,
+        FeedingToiletingPart.Build,
+        MinigamesPart.Build,
+        BubblesTugToyPart.Build,
+        RunnerPart.Build,
+        ShopPart.Build,
     };
 
     /// <summary>The main camera: CameraTargetController, MobileInput and the managers (GUI buttons send OnClick here).</summary>
