@@ -53,9 +53,13 @@ public static class GameHost
             switch (w[0])
             {
                 case "click":
-                    return Click(Arg(w, 1));
+                    // The rest of the line: names may hold spaces (shop items, friends).
+                    Arg(w, 1);
+                    return Click(string.Join(" ", w, 1, w.Length - 1));
                 case "drop":
-                    return Drop(Arg(w, 1), Arg(w, 2));
+                    // The target is the last word, the dragged widget's name (spaces and all) the words before it.
+                    Arg(w, 2);
+                    return Drop(string.Join(" ", w, 1, w.Length - 2), w[w.Length - 1]);
                 case "tap":
                     return Tap(Arg(w, 1));
                 case "drag":
@@ -196,11 +200,19 @@ public static class GameHost
         return waited > 0f ? " (after " + waited.ToString("0.00", CultureInfo.InvariantCulture) + " s)" : "";
     }
 
+    /// <summary>UICamera's raycast meets only enabled colliders (a widget without one gets one on its tap).</summary>
+    static bool TakesTouches(GameObject go)
+    {
+        Collider col = go.GetComponent<Collider>();
+        return col == null || col.enabled;
+    }
+
     static string Click(string name)
     {
         float waited;
         GameObject widget = WaitForWidget(name, out waited);
         if (widget == null) return "click: no active " + name;
+        if (!TakesTouches(widget)) return "click: " + UiPath(widget) + " takes no touches (its collider is off)";
         NGUIEvents.Tap(widget);
         Wait(InputSettle);
         return "clicked " + UiPath(widget) + Waited(waited);
@@ -213,6 +225,8 @@ public static class GameHost
         if (dragged == null) return "drop: no active " + draggedName;
         GameObject target = FindActive(targetName);
         if (target == null) return "drop: no active " + targetName;
+        if (!TakesTouches(dragged)) return "drop: " + UiPath(dragged) + " takes no touches (its collider is off)";
+        if (!TakesTouches(target)) return "drop: " + UiPath(target) + " takes no drops (its collider is off)";
         NGUIEvents.DragDrop(dragged, target);
         Wait(InputSettle);
         return "dropped " + UiPath(dragged) + " on " + UiPath(target) + Waited(waited);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's (legacy) Animation: named states of clips that play, cross-fade, blend, queue and stop; each frame it advances their time and fades, and ends non-looping ones.
+// Stand-in for Unity's (legacy) Animation: named states of clips that play, cross-fade, blend, queue and stop; each frame it advances their time and fades, sends the events their time passes, and ends non-looping ones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -281,7 +281,9 @@ namespace UnityEngine
             {
                 if (!s.m_Enabled) continue;
                 if (s.StepFade(dt)) { s.StopAndRewind(); continue; }
+                float before = s.time;
                 if (!m_SyncedLayers.Contains(s.layer)) s.time += dt * s.speed;
+                FireEvents(s, before);
             }
 
             foreach (int layer in m_SyncedLayers)
@@ -314,6 +316,24 @@ namespace UnityEngine
             }
 
             RunQueue();
+        }
+
+        // The clip's events the state's time passed this frame (from its start on the first frame; each pass of a
+        // looping clip, the first pass only of others), sent to this object; a speed-0 scrub fires none.
+        void FireEvents(AnimationState s, float before)
+        {
+            if (s.clip == null || s.speed <= 0f || s.length <= 0f) return;
+            bool loops = s.EffectiveWrapMode == WrapMode.Loop || s.EffectiveWrapMode == WrapMode.PingPong;
+            float last = loops ? s.time : 0f;
+            foreach (AnimationEvent e in s.clip.events)
+            {
+                for (float pass = loops ? Mathf.Floor(before / s.length) * s.length : 0f; pass <= last; pass += s.length)
+                {
+                    float at = pass + e.time;
+                    if ((at > before || (before == 0f && at == 0f)) && at <= s.time)
+                        gameObject.SendMessage(e.functionName, SendMessageOptions.RequireReceiver);
+                }
+            }
         }
 
         internal override void EngineAfterClone(Component source)

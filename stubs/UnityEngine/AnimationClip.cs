@@ -1,4 +1,4 @@
-// Stand-in for Unity's AnimationClip: no curves; a named clip with a length in seconds and a wrap mode, made by the host.
+// Stand-in for Unity's AnimationClip: no curves; a named clip with a length in seconds, a wrap mode and its events, made by the host.
 namespace UnityEngine
 {
     public class AnimationClip : Object
@@ -8,6 +8,17 @@ namespace UnityEngine
 
         /// <summary>The wrap mode states of this clip start with.</summary>
         public WrapMode wrapMode { get; set; }
+
+        readonly System.Collections.Generic.List<AnimationEvent> m_Events = new System.Collections.Generic.List<AnimationEvent>();
+
+        /// <summary>The clip's events, in time order.</summary>
+        public AnimationEvent[] events { get { return m_Events.ToArray(); } }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            m_Events.Add(evt);
+            m_Events.Sort((a, b) => a.time.CompareTo(b.time));
+        }
 
         public AnimationClip() { }
 

@@ -1,6 +1,8 @@
 // Base of the tests: each starts the engine afresh with its own saved-data folder.
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,24 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA", m_DataFolder);
         PSNHelper.ResetService();
         GameHost.Start();
+    }
+
+    /// <summary>What the screen shows for a label or slider, by its path.</summary>
+    protected static string Shown(string screen, string label)
+    {
+        Match m = Regex.Match(screen, "(?:label|slider) " + label + ": (.*)");
+        Assert.True(m.Success, label + " not in:\n" + screen);
+        return m.Groups[1].Value;
+    }
+
+    /// <summary>The game started, the first client welcomed, the room showing for that many seconds.</summary>
+    protected static void ToTheRoom(float settle)
+    {
+        GameHost.Launch();
+        GameHost.Do("click StartButton");
+        GameHost.Do("wait 3");
+        for (int i = 0; i < 3; i++) GameHost.Do("click ContinueButton");
+        GameHost.Do("wait " + settle.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>Closes the game and starts it again on the same saved data, as a second start does.</summary>

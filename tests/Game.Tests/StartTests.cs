@@ -5,13 +5,6 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-    static string Shown(string screen, string label)
-    {
-        Match m = Regex.Match(screen, "label " + label + ": (.*)");
-        Assert.True(m.Success, label + " not in:\n" + screen);
-        return m.Groups[1].Value;
-    }
-
     static TimeSpan Lease(string screen)
     {
         string[] hms = Shown(screen, "Roaming/LeaseLabel").Substring("Lease ".Length).Split(':');
