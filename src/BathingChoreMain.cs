@@ -536,9 +536,10 @@ public class BathingChoreMain : ChoreObjectMain
         // position.
         m_ToolDst = new Vector3(exTouch.position.x, exTouch.position.y) * (m_UIRoot != null ? m_UIRoot.pixelSizeAdjustment : 1.0f);
         m_IdleTimer = 0.0f;
-        // Stage progress builds up only on frames that receive a drag message, by that frame's
-        // delta time.
-        m_CurrentData.TotalActiveTime += Time.deltaTime;
+        // Stage progress builds up only on frames that receive a drag message over the dog (the
+        // activation volume), by that frame's delta time: a drag off the dog did the bath too.
+        if (m_DragInActivationVolume)
+            m_CurrentData.TotalActiveTime += Time.deltaTime;
     }
 
     //=====================================================================

@@ -373,15 +373,18 @@ public class BrushingChoreMain : ChoreObjectMain
             m_DragInActivationVolume = m_ActivationVolume.Raycast(ray, out hitInfo, 100.0f);
         }
 
-        m_Dragging		= true;
+        // Only a stroke over the dog (the activation volume) brushes and earns points; the tool
+        // still follows the finger off it (a stroke off the dog earned points too).
+        m_Dragging		= m_DragInActivationVolume;
 		// Drag positions are in screen pixels and the tool UI is in UIRoot units, so scale by
 		// pixelSizeAdjustment. UpdateToolObject divides by the same factor to get back to pixels
 		// for ScreenToWorldPoint.
 		m_BrushDst 		= new Vector3(exTouch.position.x, exTouch.position.y) * ( (m_UIRoot != null) ? m_UIRoot.pixelSizeAdjustment : 1.0f);
 		m_IdleTimer		= 0.0f;
-		// Brushing time only builds up on frames that get a drag message, and it counts even
-		// outside the activation volume. ChoreComplete requires it to go above m_MinBrushingTime.
-		m_BrushingTime += Time.deltaTime;
+		// Brushing time only builds up on frames that get a drag message over the activation
+		// volume. ChoreComplete requires it to go above m_MinBrushingTime.
+		if (m_DragInActivationVolume)
+			m_BrushingTime += Time.deltaTime;
     }
     #endregion
 
@@ -539,9 +542,10 @@ public class BrushingChoreMain : ChoreObjectMain
 		// Increment the points (based on the tools velocity)
 		if(m_PreDragging)
 		{
-			// Points scale with how far the tool moved this frame and with deltaTime again, so a
-			// faster stroke earns more per frame.
-			float pointIncrease = (brushStep.magnitude * m_PointsRate) * Time.deltaTime;
+			// Points scale with how far the tool moved this frame (brushStep already carries
+			// deltaTime; a second deltaTime made a chore of seconds take minutes), so a faster
+			// stroke earns more per frame.
+			float pointIncrease = brushStep.magnitude * m_PointsRate;
 			AwardPoints(pointIncrease);
 		}
 		

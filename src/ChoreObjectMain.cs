@@ -75,8 +75,9 @@ public abstract class ChoreObjectMain : MonoBehaviour, NavigationListener
 	// Have we awarded the player the max amount of points for the level?
 	protected bool AwardedMaxPoints { get { return m_AddedPoints >= m_UseCap || m_ChoreStartValue + m_AddedPoints >= 1.0f || m_AllowanceStartValue - m_AddedPoints <= 0.0f; } }
 	
-	// Gets the maximum number of points that can be awarded for doing this chore.
-	protected float MaxAvaliablePoints { get { return Mathf.Min(1.0f - m_ChoreStartValue, Mathf.Max(m_UseCap, m_AllowanceStartValue)); } }
+	// Gets the maximum number of points that can be awarded for doing this chore: the level's use
+	// cap and the allowance both bound it (Max let one use award past the cap).
+	protected float MaxAvaliablePoints { get { return Mathf.Min(1.0f - m_ChoreStartValue, Mathf.Min(m_UseCap, m_AllowanceStartValue)); } }
 
 	public ChoreObjectInfo ChoreInfo
 	{

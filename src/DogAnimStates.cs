@@ -849,7 +849,9 @@ public abstract class AnimState : MonoBehaviour
 
     public AnimationState GetActiveAnimation()
     {
-        return m_Anim[m_CurrentAnimClipName];
+        // Mended: a state never woken (Disabled, current while the body blends back to Idle) has no
+        // Animation, and QuickFinish threw here instead of finding no clip to finish.
+        return m_Anim != null ? m_Anim[m_CurrentAnimClipName] : null;
     }
 
     /// Each state should override this function and define its own way

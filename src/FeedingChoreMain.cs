@@ -756,7 +756,10 @@ public class FeedingChoreMain : ChoreObjectMain {
         if( m_WaterDispenserDragTotal > 0.0f || m_FoodDispenserDragTotal > 0.0f ) {
             bool prevLockPropAtFillLevel = m_LockPropAtFillLevel;
             m_LockPropAtFillLevel = false;
-
+            // Mended: nothing retracted the dispensers here (ActiveUpdate no longer runs once the end is
+            // pending), so the end was refused for ever and the chore stalled; step them back, unlocked.
+            UpdateFoodProp();
+            UpdateWaterProp();
             m_LockPropAtFillLevel = prevLockPropAtFillLevel;
             return false;
         }

@@ -1,0 +1,174 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class ChoreTests : GameTest
+{
+    // Strokes in the chore's view: across the dog (in the middle of the screen), and down the screen's left edge, off it.
+    const string OverTheDog = "drag 420 384 640 384 2.5";
+    const string OffTheDog = "drag 100 100 100 700 2.5";
+    static int Credit() { return int.Parse(Shown(GameHost.Do("screen"), "Roaming/CreditLabel")); }
+
+    static float Value(ChoreObjectInfo.EChoreType type)
+    {
+        bool refused;
+        return ClientManager.MainClient.Profile.GetChoreValue(type, out refused);
+    }
+
+    /// <summary>The station tapped and used: the camera at the chore, the chore's group showing.</summary>
+    static string Use(string station)
+    {
+        Assert.StartsWith("tapped " + station, GameHost.Do("tap " + station));
+        GameHost.Do("wait 1.5");
+        Assert.StartsWith("clicked InspectChore/UseButton", GameHost.Do("click UseButton"));
+        GameHost.Do("wait 1.5");
+        return GameHost.Do("screen");
+    }
+
+    /// <summary>The screen once it shows the text, waited for in short steps.</summary>
+    static string WaitFor(string text)
+    {
+        string screen = GameHost.Do("screen");
+        for (int i = 0; i < 40 && !screen.Contains(text); i++)
+        {
+            GameHost.Do("wait 0.25");
+            screen = GameHost.Do("screen");
+        }
+        return screen;
+    }
+
+    static string WaitForGroup(string group) { return WaitFor("group " + group + "\n"); }
+
+    /// <summary>The screens shown over the seconds (the award feed's notices come one after another).</summary>
+    static string Watch(float seconds)
+    {
+        string seen = "";
+        for (float t = 0f; t < seconds; t += 0.25f)
+        {
+            GameHost.Do("wait 0.25");
+            seen += GameHost.Do("screen") + "\n";
+        }
+        return seen;
+    }
+
+    /// <summary>A whole bath: a stroke over the dog for each stage, with the pause the stage change takes.</summary>
+    static void Bath()
+    {
+        for (int stage = 0; stage < 3; stage++)
+        {
+            GameHost.Do(OverTheDog);
+            GameHost.Do("wait 1.2");
+        }
+    }
+
+    [Fact]
+    public void ABathScrubbedOverTheDogThroughItsThreeStagesPaysAndIsSavedInTheClientsProfile()
+    {
+        int errors = Debug.ErrorCount;
+        ToTheRoom(1.5f);
+        Assert.Contains("group ChoreBathing", Use("Bath"));
+
+        // A stroke off the dog does no stage: two strokes over it leave the bath unfinished.
+        GameHost.Do(OffTheDog);
+        GameHost.Do(OverTheDog);
+        GameHost.Do("wait 1.2");
+        GameHost.Do(OverTheDog);
+        GameHost.Do("wait 1.2");
+        Assert.Contains("group ChoreBathing", GameHost.Do("screen"));
+
+        GameHost.Do(OverTheDog);
+        GameHost.Do("wait 1.2");
+        Assert.Contains("Squeaky clean!", GameHost.Do("screen"));
+        string seen = Watch(5f);
+        Assert.Contains("group Roaming", seen);
+        Assert.Contains("Bath time! Credits", seen);
+        Assert.Contains("+Bath bonus Credits", seen);
+        Assert.Contains("Bath time! XP", seen);
+        Assert.True(Credit() > 0);
+        Assert.NotEqual("XP 0/100", Shown(GameHost.Do("screen"), "Roaming/XPLabel"));
+        // Bathed to the full (and worn down a little since): the value saved in the profile.
+        Assert.InRange(Value(ChoreObjectInfo.EChoreType.Bathing), 0.9f, 1.0f);
+        Assert.Equal(1.0f, PlayerPrefs.GetFloat(ClientManager.kMainClientTag + "ChoreAwardsBathing"), 1);
+        Assert.Equal(errors, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void BrushingStrokesOffTheDogDoNothingThenStrokesOverItFinishTheChore()
+    {
+        ToTheRoom(1.5f);
+        Assert.Contains("group ChoreBrushing", Use("Brush"));
+        GameHost.Do(OffTheDog);
+        GameHost.Do(OffTheDog);
+        GameHost.Do("click ChoreBackButton");
+        GameHost.Do("wait 1");
+        Assert.Contains("still a few tangles", GameHost.Do("screen"));
+        Assert.DoesNotContain("Credits", Watch(3f));
+        Assert.Equal(0, Credit());
+
+        Use("Brush");
+        GameHost.Do("drag 400 384 660 384 1.2");
+        GameHost.Do("drag 660 384 400 384 1.2");
+        Assert.Contains("My fur looks lovely!", WaitFor("My fur looks lovely!"));
+        Assert.Contains("Brushed! Credits", Watch(5f));
+        Assert.True(Credit() > 0);
+        Assert.InRange(Value(ChoreObjectInfo.EChoreType.Brushing), 0.9f, 1.1f);
+    }
+
+    [Fact]
+    public void AChoreTheDogDoesNotNeedIsRefusedWithItsLineAndNoPoints()
+    {
+        ToTheRoom(1.5f);
+        ClientManager.MainClient.Profile.AwardPoints(ChoreObjectInfo.EChoreType.Bathing, 1.0f);
+        float value = Value(ChoreObjectInfo.EChoreType.Bathing);
+
+        string refusing = Use("Bath");
+        Assert.Contains("group PrepareTask", refusing);
+        Assert.Contains("No bath for me", refusing);
+        Assert.DoesNotContain("Credits", Watch(4f));
+        Assert.Contains("group Roaming", GameHost.Do("screen"));
+        Assert.Equal(0, Credit());
+        Assert.True(Value(ChoreObjectInfo.EChoreType.Bathing) <= value);
+    }
+
+    [Fact]
+    public void ADoneChoreIsRefusedUntilTheLeaseHasWornItDownAndTheAllowanceBackUp()
+    {
+        ToTheRoom(1.5f);
+        Client.C_Profile profile = ClientManager.MainClient.Profile;
+        bool refused, allowanceRefused;
+        profile.GetChoreValue(ChoreObjectInfo.EChoreType.Brushing, out refused);
+        profile.GetAllowanceValue(ChoreObjectInfo.EChoreType.Brushing, out allowanceRefused);
+        Assert.False(refused || allowanceRefused);
+
+        float value = profile.GetChoreValue(ChoreObjectInfo.EChoreType.Brushing, out refused);
+        profile.AwardPoints(ChoreObjectInfo.EChoreType.Brushing, 1.0f - value);
+        profile.GetChoreValue(ChoreObjectInfo.EChoreType.Brushing, out refused);
+        Assert.Equal(0.0f, profile.GetAllowanceValue(ChoreObjectInfo.EChoreType.Brushing, out allowanceRefused), 2);
+        Assert.True(refused && allowanceRefused);
+
+        // Half the lease later the dog needs brushing again (its chore count is at least one a lease).
+        ClientManager.Timer.Advance(System.TimeSpan.FromSeconds(profile.m_LeaseTime.TotalSeconds / 2));
+        GameHost.Do("wait 0.1");
+        profile.GetChoreValue(ChoreObjectInfo.EChoreType.Brushing, out refused);
+        profile.GetAllowanceValue(ChoreObjectInfo.EChoreType.Brushing, out allowanceRefused);
+        Assert.False(refused || allowanceRefused);
+    }
+
+    [Fact]
+    public void OneBathAwardsNoMoreThanTheLevelsUseCap()
+    {
+        ToTheRoom(1.5f);
+        PlayerLevel.Instance.Level = 6;
+        float cap = PlayerLevel.GetCurrentLevelData().GetUseCap(ChoreObjectInfo.EChoreType.Bathing);
+        Assert.True(cap < 1.0f);
+        float before = Value(ChoreObjectInfo.EChoreType.Bathing);
+        Assert.True(1.0f - before > cap);
+
+        Use("Bath");
+        Bath();
+        Assert.Contains("Squeaky clean!", GameHost.Do("screen"));
+        WaitForGroup(ClientManager.kRoamingGUIName);
+        // The value wears down a little over the bath.
+        Assert.InRange(Value(ChoreObjectInfo.EChoreType.Bathing) - before, cap - 0.05f, cap);
+    }
+}
