@@ -245,16 +245,17 @@ public class BalanceMain : MiniGameMain {
     }
 
     void UpdateCameraMotion() {
-        // Offsets are in camera space and scaled by the lean. The z component reuses the y
-        // strength, so the z strength field has no effect.
-        Vector3 posVel = Camera.main.transform.rotation * new Vector3(m_LeanValue * m_CameraPositionOffsetStrength.x, m_LeanValue * m_CameraPositionOffsetStrength.y, m_LeanValue * m_CameraPositionOffsetStrength.y);
+        // Offsets are in camera space and scaled by the lean. The z component took the y strength
+        // (a slip: the z strength had no effect, the camera moved in z as much as in y); it takes z.
+        Vector3 posVel = Camera.main.transform.rotation * new Vector3(m_LeanValue * m_CameraPositionOffsetStrength.x, m_LeanValue * m_CameraPositionOffsetStrength.y, m_LeanValue * m_CameraPositionOffsetStrength.z);
 
         // Lerping by speed times deltaTime eases the camera toward the target each frame rather
         // than snapping to it.
         Vector3 newPos = Vector3.Lerp(Camera.main.transform.localPosition, m_CameraNormalPosition + posVel, m_CameraPositionOffsetSpeed * Time.deltaTime);
         Camera.main.transform.localPosition = newPos;
 
-        Vector3 targetRot = new Vector3(m_LeanValue * m_CameraRotationOffsetStrength.x, m_LeanValue * m_CameraRotationOffsetStrength.y, m_LeanValue * m_CameraRotationOffsetStrength.y);
+        // The roll took the y strength too (same slip); it takes z.
+        Vector3 targetRot = new Vector3(m_LeanValue * m_CameraRotationOffsetStrength.x, m_LeanValue * m_CameraRotationOffsetStrength.y, m_LeanValue * m_CameraRotationOffsetStrength.z);
         Vector3 targetRotation = m_CameraNormalRotation + targetRot;
 
         Vector3 rot = Vector3.zero;

@@ -930,7 +930,8 @@ public class TugToyMain : MiniGameMain
         }
         else
         {
-            GUIController.SwitchToGroup(m_RoundLostGUIGroup);
+            // Mended: a won round waiting for the player showed the lost round's screen (m_RoundLostGUIGroup).
+            GUIController.SwitchToGroup(m_RoundWonGUIGroup);
             VOEventManager.PlayEvent("MinigameTugToyWon");
         }
 
