@@ -266,12 +266,14 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
 
     private DogAIState m_PrevState = null;
     private DogAIState m_CurrentState = null;
+    private int m_SwitchCount = 0;
     /// <summary>
     /// If the current state refuses to exit, nothing changes. If the new state refuses to enter,
     /// the old state has already run OnExitState but stays current. A null new state is allowed.
     /// </summary>
     public void SwitchState(DogAIState inNewState)
     {
+        int switchCount = ++m_SwitchCount;
         if (m_CurrentState != null && !m_CurrentState.OnExitState())
         {
             Debug.LogError("Couldn't exit previous state of type:" + m_CurrentState.GetType());
@@ -282,7 +284,10 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
             Debug.LogError("Couldn't enter new state of type:" + inNewState.GetType());
             return;
         }
-        m_CurrentState = inNewState;
+        // Mended: a switch made by the new state's own OnEnterState (WalkUpdateTarget going straight on) was
+        // undone here, leaving it current while the dog stood in the state it had switched to, un-updated.
+        if (switchCount == m_SwitchCount)
+            m_CurrentState = inNewState;
     }
 
     private void FindStateMachines()

@@ -30,13 +30,17 @@ public static class DogClients
     public static void Build(ClientGenerator generator)
     {
         GameObject animationGroup = AnimationGroupPrefab();
+        DogAIController walker = null;
         foreach (ClientGenerator.EClientType type in System.Enum.GetValues(typeof(ClientGenerator.EClientType)))
         {
             Resources.Register(ModelPath(type), ModelPrefab(type.ToString()));
             Resources.Register(ModelPath(type) + "_LOD", ModelPrefab(type + "_LOD"));
             GameObject prefab = ClientPrefab(type, animationGroup);
             generator.m_ClientDefinitions.Add(new ClientGenerator.C_ClientDef(0, prefab, type, Client.EGenderType.Any));
+            walker = prefab.GetComponent<DogAIController>();
         }
+        // Every breed walks with the same controller distances.
+        RootMotion(animationGroup.GetComponent<AnimStateMachine>(), walker);
     }
 
     static GameObject ClientPrefab(ClientGenerator.EClientType type, GameObject animationGroup)
@@ -136,6 +140,81 @@ public static class DogClients
         }
         machine.m_AnimStates.Add(state);
         return state;
+    }
+
+    /// <summary>The walk clips' yaw by data index: 0 straight on, 1 to 4 right by 45° a step, 5 to 8 left.</summary>
+    static readonly float[] s_WalkAngles = { 0f, 45f, 90f, 135f, 180f, -45f, -90f, -135f, -180f };
+
+    /// <summary>
+    /// The root motion of the body clips that move the dog, as baked from the root bone into AnimData's curves.
+    /// The ends cover the controller's distances, the walk's last stretch (the walk stops that far short of its
+    /// target) — the transition distance, the long end a half step more — and turn the dog to the marker's facing
+    /// by the clip's angle. Walk start and the turn mid-walk turn the dog by theirs: what follows them measures
+    /// the whole way from where they leave it. The turns on the spot take 22.5° either way (the state fixes the rest).
+    /// </summary>
+    static void RootMotion(AnimStateMachine body, DogAIController ai)
+    {
+        foreach (AnimState state in body.m_AnimStates)
+        {
+            switch (state.m_StateName)
+            {
+                case "WalkStart": RootMotion(state, s_WalkAngles, 0f); break;
+                case "WalkUpdateTarget": RootMotion(state, s_WalkAngles, 0f); break;
+                case "WalkEnd": RootMotion(state, s_WalkAngles, ai.m_WalkTransitionDistance); break;
+                case "WalkEndLong": RootMotion(state, s_WalkAngles, ai.m_WalkEndLongDistance); break;
+                case "TurnOnSpot": RootMotion(state, new[] { 22.5f, -22.5f }, 0f); break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Curves over each clip's length, keyed in steps (piecewise linear): the yaw turning evenly to the clip's angle,
+    /// the root going the distance straight on, along -z (DogAIController.ApplyRootMotion flips x and z into the
+    /// dog's frame).
+    /// </summary>
+    static void RootMotion(AnimState state, float[] angles, float distance)
+    {
+        const int steps = 10;
+        for (int i = 0; i < state.m_Data.Count; i++)
+        {
+            float[][] values = new float[7][];
+            for (int c = 0; c < 7; c++) values[c] = new float[steps + 1];
+            for (int k = 0; k <= steps; k++)
+            {
+                float s = (float)k / steps;
+                Quaternion yaw = Quaternion.Euler(0f, angles[i] * s, 0f);
+                values[2][k] = -distance * s;
+                values[3][k] = yaw.x;
+                values[4][k] = yaw.y;
+                values[5][k] = yaw.z;
+                values[6][k] = yaw.w;
+            }
+            AnimData data = state.m_Data[i];
+            float length = data.m_AnimClip.length;
+            data.m_RootMotionPositionX = Curve(values[0], length);
+            data.m_RootMotionPositionY = Curve(values[1], length);
+            data.m_RootMotionPositionZ = Curve(values[2], length);
+            data.m_RootMotionRotationX = Curve(values[3], length);
+            data.m_RootMotionRotationY = Curve(values[4], length);
+            data.m_RootMotionRotationZ = Curve(values[5], length);
+            data.m_RootMotionRotationW = Curve(values[6], length);
+            data.m_UsesRootMotion = true;
+            data.m_RootMotionCurvesReady = true;
+        }
+    }
+
+    static AnimationCurve Curve(float[] values, float length)
+    {
+        int steps = values.Length - 1;
+        float dt = length / steps;
+        Keyframe[] keys = new Keyframe[values.Length];
+        for (int k = 0; k <= steps; k++)
+        {
+            float slopeIn = k > 0 ? (values[k] - values[k - 1]) / dt : 0f;
+            float slopeOut = k < steps ? (values[k + 1] - values[k]) / dt : 0f;
+            keys[k] = new Keyframe(k * dt, values[k], slopeIn, slopeOut);
+        }
+        return new AnimationCurve(keys);
     }
 
     static void Disabled(AnimStateMachine machine)

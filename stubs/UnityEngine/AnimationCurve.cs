@@ -7,7 +7,8 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        List<Keyframe> m_Keys = new List<Keyframe>();
+        // Serialized, as Unity's curves are: Instantiate copies an inspector curve with its keys.
+        [SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
 
         public AnimationCurve()
         {

@@ -78,7 +78,7 @@ public class ChoreTests : GameTest
 
         GameHost.Do(OverTheDog);
         GameHost.Do("wait 1.2");
-        Assert.Contains("Squeaky clean!", GameHost.Do("screen"));
+        Assert.Contains("Squeaky clean!", WaitFor("Squeaky clean!"));
         string seen = Watch(5f);
         Assert.Contains("group Roaming", seen);
         Assert.Contains("Bath time! Credits", seen);
@@ -166,7 +166,7 @@ public class ChoreTests : GameTest
 
         Use("Bath");
         Bath();
-        Assert.Contains("Squeaky clean!", GameHost.Do("screen"));
+        Assert.Contains("Squeaky clean!", WaitFor("Squeaky clean!"));
         WaitForGroup(ClientManager.kRoamingGUIName);
         // The value wears down a little over the bath.
         Assert.InRange(Value(ChoreObjectInfo.EChoreType.Bathing) - before, cap - 0.05f, cap);

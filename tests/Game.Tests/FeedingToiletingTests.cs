@@ -114,7 +114,7 @@ public class FeedingToiletingTests : GameTest
         Assert.True(outside < inside.z - 10f);
 
         Assert.Contains("CloseArrow/Label: Swipe left to shut the door", WaitFor("CloseArrow", 16f));
-        Assert.True(ClientManager.MainClient.transform.position.z > outside + 5f);
+        Assert.True(Vector3.Distance(ClientManager.MainClient.transform.position, inside) < 1f);
         GameHost.Do("swipe left");
         Assert.True(Playing("DoorClose"));
         string room = WaitFor("group Roaming", 4f);

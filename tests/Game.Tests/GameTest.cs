@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(m_DataFolder);
         Environment.SetEnvironmentVariable("GAME_DATA", m_DataFolder);
         PSNHelper.ResetService();
+        // The same draws every run, so a test takes the same path each time.
+        UnityEngine.Random.seed = 7;
         GameHost.Start();
     }
 
