@@ -78,6 +78,7 @@ public static class GameHost
                     return "";
                 case "resume":
                     Engine.ApplicationPause(false);
+                    Frame();
                     return "";
                 case "screen":
                     return Screen();
