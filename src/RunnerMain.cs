@@ -216,47 +216,6 @@ public class RunnerMain : DodgeAndCollectMain
         }
     }
 
-    public override void SwitchLane( DodgeAndCollectMain.eMoveDirection inDir )
-    {
-        // -1 means the dog is not in any lane and no switch is allowed.
-        if( LaneDogIsIn() == -1 )
-        {
-            return;
-        }
-
-        bool switchedLane = false;
-
-        if( inDir == DodgeAndCollectMain.eMoveDirection.Left )
-        {
-            if( TargetLane > 0 )
-            {
-                TargetLane--;
-                switchedLane = true;
-            }
-        }
-        else if( inDir == DodgeAndCollectMain.eMoveDirection.Right )
-        {
-            if( TargetLane < ( m_Settings.m_LaneCount - 1 ) )
-            {
-                TargetLane++;
-                switchedLane = true;
-            }
-        }
-
-        if( switchedLane )
-        {
-            // The dog runs there and calls OnReturnedToRunning when it arrives.
-            m_RunnerDog.MoveTowards( GetLanePosition( TargetLane ) );
-
-            NGUITools.PlaySound( m_Settings.m_SwitchLaneAudioClip, m_Settings.m_Volume, m_Settings.m_Pitch );
-
-            if( m_VOSwipe.VOInfos.Length > 0 )
-            {
-                m_VOSwipe.PlayRandom();
-            }
-        }
-    }
-
     /// <summary>
     /// Called by the dog when it is back to running after a jump or a lane switch (and at the end
     /// of the intro); a swipe that came in meanwhile is carried out now.
