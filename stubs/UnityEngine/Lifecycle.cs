@@ -62,14 +62,7 @@ namespace UnityEngine
             }
         }
 
-        static bool StillWaiting(object w)
-        {
-            if (w == null) return false;
-            if (w is YieldInstruction y) return y.KeepWaiting;
-            var isDone = w.GetType().GetProperty("isDone");
-            if (isDone != null && isDone.PropertyType == typeof(bool)) return !(bool)isDone.GetValue(w);
-            return false;
-        }
+        static bool StillWaiting(object w) { return w is YieldInstruction y && y.KeepWaiting; }
 
         static void Step(Coroutine c)
         {

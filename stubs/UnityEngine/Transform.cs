@@ -161,9 +161,7 @@ namespace UnityEngine
         void Recompute(List<MonoBehaviour> changed)
         {
             var go = gameObject;
-            bool now = go.m_ActiveSelf && go.ParentActive;
-            bool was = go.m_ActiveInHierarchy;
-            go.m_ActiveInHierarchy = now;
+            go.m_ActiveInHierarchy = go.m_ActiveSelf && go.ParentActive;
             foreach (var c in go.m_Components) if (c is MonoBehaviour mb) changed.Add(mb);
             foreach (var child in m_Children.ToArray()) child.Recompute(changed);
         }
