@@ -47,50 +47,14 @@ public static class ClientExitPart
 
     /// <summary>
     /// Under the ClientExit group (which has its ContinueButton): the title, and the AwardPanel ClientManager finds
-    /// at "ClientExit/AwardPanel" — its running credit and XP counts, the draggable panel with the grid of award rows,
-    /// the row prefab (AwardPanelItem with its label) and the award count's sounds.
+    /// at "ClientExit/AwardPanel".
     /// </summary>
     static void BuildClientExit(MainScene scene)
     {
         Transform exit = SceneBuilder.Root(scene.Group(ClientManager.kClientExitGUIName));
         SceneBuilder.WithClient(SceneBuilder.Label(exit, "TitleLabel", "ClientExitTitle", null, 0f, 250f));
 
-        GameObject panelObj = SceneBuilder.Widget(exit, "AwardPanel", 0f, 50f);
-        AwardPanel panel = panelObj.AddComponent<AwardPanel>();
-
-        GameObject dragObj = SceneBuilder.Widget(panelObj.transform, "Awards");
-        UIDraggablePanel drag = dragObj.AddComponent<UIDraggablePanel>();
-        drag.scale = new Vector3(0f, 1f, 0f);
-        // Room for both awards: the rows fit without scrolling.
-        drag.panel.clipping = UIPanel.Clipping.SoftClip;
-        drag.panel.clipRange = new Vector4(0f, 0f, 500f, 160f);
-        UIGrid grid = SceneBuilder.Widget(dragObj.transform, "Grid", 0f, 50f).AddComponent<UIGrid>();
-        grid.arrangement = UIGrid.Arrangement.Vertical;
-        grid.cellWidth = 500f;
-        grid.cellHeight = 60f;
-        grid.sorted = true;
-
-        SceneBuilder.Label(panelObj.transform, "CreditCaption", "AwardPanelCredit", null, -100f, -120f);
-        UILabel credit = SceneBuilder.Label(panelObj.transform, "CreditLabel", null, "0", 0f, -120f);
-        SceneBuilder.Label(panelObj.transform, "XPCaption", "AwardPanelXP", null, -100f, -160f);
-        UILabel xp = SceneBuilder.Label(panelObj.transform, "XPLabel", null, "0", 0f, -160f);
-
-        GameObject item = SceneBuilder.Prefab("AwardPanelItem");
-        item.layer = SceneBuilder.GuiLayer;
-        item.AddComponent<AwardPanelItem>().m_Label = SceneBuilder.Label(item.transform, "Label", null, string.Empty);
-        item.AddComponent<UIDragPanelContents>();
-
-        panel.m_CreditLabel = credit;
-        panel.m_XPLabel = xp;
-        panel.m_DragPanel = drag;
-        panel.m_ItemGrid = grid;
-        panel.m_ItemPrefab = item;
-        panel.m_AwardLoopSource = panelObj.AddComponent<AudioSource>();
-        panel.m_AwardLoopSource.clip = SceneBuilder.Sound("AwardLoop", 0.5f);
-        panel.m_AwardLoopSource.loop = true;
-        GameObject loopEnd = SceneBuilder.Obj("AwardLoopEnd", panelObj.transform);
-        panel.m_AwardLoopEndSource = loopEnd.AddComponent<AudioSource>();
-        panel.m_AwardLoopEndSource.clip = SceneBuilder.Sound("AwardLoopEnd", 0.5f);
+        SceneBuilder.AwardPanel(exit);
     }
 
     /// <summary>

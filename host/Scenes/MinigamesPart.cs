@@ -197,7 +197,7 @@ public static class MinigamesPart
         // MiniGameMain finds the panel as "GameOver/AwardPanel" in the group's objects.
         GameObject awardRoot = SceneBuilder.Widget(gameOver, "GameOver");
         gameOverGroup.m_GUIObjects.Add(awardRoot);
-        AwardPanel(awardRoot.transform);
+        SceneBuilder.AwardPanel(awardRoot.transform);
         ActiveGameButton(gameOver, "RestartButton", "OnRestartButton", -200f, -300f);
         ActiveGameButton(gameOver, "ContinueButton", "OnContinueToQuitButton", 200f, -300f);
         SceneBuilder.Dialogue(gameOver, 0f, -200f);
@@ -211,31 +211,6 @@ public static class MinigamesPart
         SceneBuilder.Label(roundWon, "RoundWonLabel", "MinigameRoundWon", null, 0f, 200f);
         scene.Button(roundWon, "NextRoundButton", 200f, -250f);
         scene.Button(roundWon, "FinishGameButton", -200f, -250f);
-    }
-
-    /// <summary>The award panel: credit and XP counters, a clipped draggable panel with the grid of award rows.</summary>
-    static AwardPanel AwardPanel(Transform parent)
-    {
-        GameObject go = SceneBuilder.Widget(parent, "AwardPanel", 0f, 50f);
-        AwardPanel panel = go.AddComponent<AwardPanel>();
-        SceneBuilder.Label(go.transform, "CreditTitle", "AwardPanelCredit", null, -150f, -120f);
-        panel.m_CreditLabel = SceneBuilder.Label(go.transform, "CreditLabel", null, "0", -50f, -120f);
-        SceneBuilder.Label(go.transform, "XPTitle", "AwardPanelXP", null, 100f, -120f);
-        panel.m_XPLabel = SceneBuilder.Label(go.transform, "XPLabel", null, "0", 200f, -120f);
-        GameObject drag = SceneBuilder.Widget(go.transform, "DragPanel");
-        panel.m_DragPanel = drag.AddComponent<UIDraggablePanel>();
-        drag.GetComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 400f, 150f);
-        UIGrid grid = SceneBuilder.Widget(drag.transform, "Grid", 0f, 50f).AddComponent<UIGrid>();
-        grid.cellWidth = 400f;
-        grid.cellHeight = 50f;
-        grid.sorted = true;
-        panel.m_ItemGrid = grid;
-        GameObject item = SceneBuilder.Prefab("AwardPanelItem");
-        item.layer = SceneBuilder.GuiLayer;
-        item.AddComponent<AwardPanelItem>().m_Label = SceneBuilder.Label(item.transform, "Label", null, string.Empty);
-        item.AddComponent<UIDragPanelContents>();
-        panel.m_ItemPrefab = item;
-        return panel;
     }
 
     // ---- Balance ----

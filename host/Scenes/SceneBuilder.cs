@@ -246,4 +246,50 @@ public static class SceneBuilder
         camObj.AddComponent<UICamera>().eventReceiverMask = 1 << GuiLayer;
         return root;
     }
+
+    /// <summary>
+    /// The AwardPanel the code finds at ".../AwardPanel" (ClientExit's, a minigame's game over): its running credit
+    /// and XP counts, the draggable panel with the grid of award rows, the row prefab (AwardPanelItem with its label)
+    /// and the award count's sounds.
+    /// </summary>
+    public static AwardPanel AwardPanel(Transform parent)
+    {
+        GameObject panelObj = Widget(parent, "AwardPanel", 0f, 50f);
+        AwardPanel panel = panelObj.AddComponent<AwardPanel>();
+
+        GameObject dragObj = Widget(panelObj.transform, "Awards");
+        UIDraggablePanel drag = dragObj.AddComponent<UIDraggablePanel>();
+        drag.scale = new Vector3(0f, 1f, 0f);
+        // Room for both awards: the rows fit without scrolling.
+        drag.panel.clipping = UIPanel.Clipping.SoftClip;
+        drag.panel.clipRange = new Vector4(0f, 0f, 500f, 160f);
+        UIGrid grid = Widget(dragObj.transform, "Grid", 0f, 50f).AddComponent<UIGrid>();
+        grid.arrangement = UIGrid.Arrangement.Vertical;
+        grid.cellWidth = 500f;
+        grid.cellHeight = 60f;
+        grid.sorted = true;
+
+        Label(panelObj.transform, "CreditCaption", "AwardPanelCredit", null, -100f, -120f);
+        UILabel credit = Label(panelObj.transform, "CreditLabel", null, "0", 0f, -120f);
+        Label(panelObj.transform, "XPCaption", "AwardPanelXP", null, -100f, -160f);
+        UILabel xp = Label(panelObj.transform, "XPLabel", null, "0", 0f, -160f);
+
+        GameObject item = Prefab("AwardPanelItem");
+        item.layer = GuiLayer;
+        item.AddComponent<AwardPanelItem>().m_Label = Label(item.transform, "Label", null, string.Empty);
+        item.AddComponent<UIDragPanelContents>();
+
+        panel.m_CreditLabel = credit;
+        panel.m_XPLabel = xp;
+        panel.m_DragPanel = drag;
+        panel.m_ItemGrid = grid;
+        panel.m_ItemPrefab = item;
+        panel.m_AwardLoopSource = panelObj.AddComponent<AudioSource>();
+        panel.m_AwardLoopSource.clip = Sound("AwardLoop", 0.5f);
+        panel.m_AwardLoopSource.loop = true;
+        GameObject loopEnd = Obj("AwardLoopEnd", panelObj.transform);
+        panel.m_AwardLoopEndSource = loopEnd.AddComponent<AudioSource>();
+        panel.m_AwardLoopEndSource.clip = Sound("AwardLoopEnd", 0.5f);
+        return panel;
+    }
 }

@@ -181,13 +181,7 @@ public static class ShopPart
     /// </summary>
     static GameObject ShopItemPrefab(MainScene scene)
     {
-        GameObject item = SceneBuilder.Prefab("ShopItem");
-        item.layer = SceneBuilder.GuiLayer;
-        item.AddComponent<Collider>().size = new Vector3(160f, 160f, 1f);
-        UIButtonMessage message = item.AddComponent<UIButtonMessage>();
-        message.target = scene.Camera.gameObject;
-        message.functionName = "OnClick";
-        item.AddComponent<UIDragPanelContents>();
+        GameObject item = ListEntryPrefab(scene, "ShopItem", new Vector3(160f, 160f, 1f));
         item.AddComponent<ShopItem>();
         SceneBuilder.Label(item.transform, "LockedLabel", null, string.Empty);
         SceneBuilder.Widget(item.transform, "Thumbnail").AddComponent<UISprite>();
@@ -279,16 +273,23 @@ public static class ShopPart
         return SceneBuilder.Widget(item, "Thumbnail").AddComponent<UISprite>().transform;
     }
 
+    /// <summary>An entry of a draggable list whose click goes to the managers, as a button's does.</summary>
+    static GameObject ListEntryPrefab(MainScene scene, string name, Vector3 size)
+    {
+        GameObject entry = SceneBuilder.Prefab(name);
+        entry.layer = SceneBuilder.GuiLayer;
+        entry.AddComponent<Collider>().size = size;
+        UIButtonMessage message = entry.AddComponent<UIButtonMessage>();
+        message.target = scene.Camera.gameObject;
+        message.functionName = "OnClick";
+        entry.AddComponent<UIDragPanelContents>();
+        return entry;
+    }
+
     /// <summary>One friend of the list (FriendInfo names it and fills its FriendIDLabel); its click goes to the managers.</summary>
     static GameObject FriendPrefab(MainScene scene)
     {
-        GameObject friend = SceneBuilder.Prefab("FriendItem");
-        friend.layer = SceneBuilder.GuiLayer;
-        friend.AddComponent<Collider>().size = new Vector3(300f, 50f, 1f);
-        UIButtonMessage message = friend.AddComponent<UIButtonMessage>();
-        message.target = scene.Camera.gameObject;
-        message.functionName = "OnClick";
-        friend.AddComponent<UIDragPanelContents>();
+        GameObject friend = ListEntryPrefab(scene, "FriendItem", new Vector3(300f, 50f, 1f));
         friend.AddComponent<FriendInfo>();
         SceneBuilder.Label(friend.transform, "FriendIDLabel", null, string.Empty);
         return friend;
