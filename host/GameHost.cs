@@ -37,6 +37,8 @@ public static class GameHost
         Engine.Reset();
         Quitting = false;
         Resources.Fallback = SceneBuilder.PlaceholderAsset;
+        // Project setting: the GUI groups are put away once every script in them has started (the options apply their saved choices).
+        Engine.ExecutionOrder[typeof(GUIController)] = 100;
         RegisterScene(SplashScene.Name, SplashScene.Build);
         RegisterScene(MainScene.Name, MainScene.Build);
         Engine.LoadSceneNow(SplashScene.Name);
@@ -63,7 +65,10 @@ public static class GameHost
                 case "tap":
                     return Tap(Arg(w, 1));
                 case "drag":
-                    return Drag(new Vector2(Num(w, 1), Num(w, 2)), new Vector2(Num(w, 3), Num(w, 4)), Num(w, 5));
+                    float x1;
+                    if (!float.TryParse(Arg(w, 1), NumberStyles.Float, CultureInfo.InvariantCulture, out x1))
+                        return DragWidget(w[1], new Vector2(Num(w, 2), Num(w, 3)), Num(w, 4));
+                    return Drag(new Vector2(x1, Num(w, 2)), new Vector2(Num(w, 3), Num(w, 4)), Num(w, 5));
                 case "swipe":
                     return Swipe(Arg(w, 1));
                 case "tilt":
@@ -238,20 +243,30 @@ public static class GameHost
     /// <summary>A finger down and up at the object's point on screen, through the camera that shows its layer.</summary>
     static string Tap(string name)
     {
-        GameObject go = FindActive(name);
-        if (go == null) return "tap: no active " + name;
-        Camera cam = CameraFor(go);
-        if (cam == null) return "tap: no camera shows " + name;
-        Collider col = go.GetComponent<Collider>();
-        Vector3 p = cam.WorldToScreenPoint(col != null ? col.bounds.center : go.transform.position);
-        if (p.z < cam.nearClipPlane || p.x < 0f || p.y < 0f || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height)
-            return "tap: " + name + " is not on screen";
-        Vector2 at = new Vector2(p.x, p.y);
+        Vector2 at;
+        string missing = OnScreen("tap", name, out at);
+        if (missing != null) return missing;
         Touch(at, Vector2.zero, TouchPhase.Began);
         Touch(at, Vector2.zero, TouchPhase.Ended);
         Input.SetTouches();
         Wait(InputSettle);
         return "tapped " + name + " at " + (int)at.x + "," + (int)at.y;
+    }
+
+    /// <summary>The object's point on screen, through the camera that shows its layer; else what stops the command.</summary>
+    static string OnScreen(string command, string name, out Vector2 at)
+    {
+        at = Vector2.zero;
+        GameObject go = FindActive(name);
+        if (go == null) return command + ": no active " + name;
+        Camera cam = CameraFor(go);
+        if (cam == null) return command + ": no camera shows " + name;
+        Collider col = go.GetComponent<Collider>();
+        Vector3 p = cam.WorldToScreenPoint(col != null ? col.bounds.center : go.transform.position);
+        if (p.z < cam.nearClipPlane || p.x < 0f || p.y < 0f || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height)
+            return command + ": " + name + " is not on screen";
+        at = new Vector2(p.x, p.y);
+        return null;
     }
 
     static Camera CameraFor(GameObject go)
@@ -271,6 +286,15 @@ public static class GameHost
         return "";
     }
 
+    /// <summary>A finger put on the object (a slider's thumb, say) and dragged by the pixels over the seconds.</summary>
+    static string DragWidget(string name, Vector2 by, float seconds)
+    {
+        Vector2 from;
+        string missing = OnScreen("drag", name, out from);
+        if (missing != null) return missing;
+        return Drag(from, from + by, seconds);
+    }
+
     /// <summary>A quick stroke of 300 pixels from the middle of the screen, in the finger's direction.</summary>
     static string Swipe(string direction)
     {
@@ -288,19 +312,36 @@ public static class GameHost
         return "";
     }
 
+    /// <summary>The finger's stroke, to MobileInput and, as UICamera does, to the widget it went down on (press, drag, release).</summary>
     static void Stroke(Vector2 from, Vector2 to, int steps)
     {
+        GameObject widget = WidgetAt(from);
+        if (widget != null) NGUIEvents.Press(widget, true);
         Touch(from, Vector2.zero, TouchPhase.Began);
         Vector2 at = from;
         for (int i = 1; i <= steps; i++)
         {
             Vector2 next = from + (to - from) * ((float)i / steps);
+            if (widget != null) NGUIEvents.Drag(widget, next - at);
             Touch(next, next - at, TouchPhase.Moved);
             at = next;
         }
+        if (widget != null) NGUIEvents.Press(widget, false);
         Touch(at, Vector2.zero, TouchPhase.Ended);
         Input.SetTouches();
         Wait(InputSettle);
+    }
+
+    /// <summary>The widget a UI camera's ray meets at the screen point, or null.</summary>
+    static GameObject WidgetAt(Vector2 point)
+    {
+        foreach (UICamera ui in UnityEngine.Object.FindObjectsOfType<UICamera>())
+        {
+            RaycastHit hit;
+            if (ui.enabled && Physics.Raycast(ui.cachedCamera.ScreenPointToRay(point), out hit, float.MaxValue, ui.eventReceiverMask))
+                return hit.collider.gameObject;
+        }
+        return null;
     }
 
     /// <summary>One frame with the finger (id 0) at the point.</summary>

@@ -207,11 +207,9 @@ public class DownloadObb : MonoBehaviour
 		string mainPath = null;
 		do{
 			yield return new WaitForSeconds(0.5f);
-			mainPath = GooglePlayDownloader.GetMainOBBPath(m_ExpPath);
+			m_MainPath = mainPath = GooglePlayDownloader.GetMainOBBPath(m_ExpPath);
 		}while (mainPath == null);
 
-		// This uses m_MainPath, which is still null here because only the local result of the poll
-		// was set.
 		StartCoroutine( LoadOBB() );
 	}
 

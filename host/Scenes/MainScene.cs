@@ -23,6 +23,7 @@ public sealed class MainScene
         BubblesTugToyPart.Build,
         RunnerPart.Build,
         ShopPart.Build,
+        OptionsPart.Build,
     };
 
     /// <summary>The main camera: CameraTargetController, MobileInput and the managers (GUI buttons send OnClick here).</summary>
@@ -167,7 +168,7 @@ public sealed class MainScene
         Button(welcome, "ContinueButton", 0f, -200f);
 
         Transform howTo = SceneBuilder.Root(AddGroup(ClientManager.kHowToPlayFirstTimeGUIName));
-        SceneBuilder.Label(howTo, "HowToPlayLabel", "HowToPlayFirstTime", null, 0f, 100f);
+        SceneBuilder.WithClient(SceneBuilder.Label(howTo, "HowToPlayLabel", "HowToPlayFirstTime", null, 0f, 100f));
         Button(howTo, "ContinueButton", 0f, -200f);
 
         Transform roaming = SceneBuilder.Root(AddGroup(ClientManager.kRoamingGUIName));

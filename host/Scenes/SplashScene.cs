@@ -24,6 +24,31 @@ public static class SplashScene
         splash.m_ErrorGUI = SceneBuilder.Widget(root.transform, "ErrorGUI");
         splash.m_ErrorLabel = SceneBuilder.Label(splash.m_ErrorGUI.transform, "ErrorLabel", null, string.Empty);
         splash.m_ErrorGUI.SetActive(false);
+
+        // Android, where the expansion storage is (GAME_OBB): the expansion-file downloader, started by SplashScreen
+        // once the logos are done when the main .obb is missing.
+        if (GooglePlayDownloader.GetExpansionFilePath() != null)
+        {
+            BuildDownloader(splash.gameObject, root.transform);
+        }
+    }
+
+    /// <summary>DownloadObb beside SplashScreen, its download screen (DownloadButton) and its loading screen.</summary>
+    static void BuildDownloader(GameObject splash, Transform root)
+    {
+        DownloadObb obb = splash.AddComponent<DownloadObb>();
+        obb.m_MainSceneName = MainScene.Name;
+        obb.m_ActivateOnStart = false;
+
+        obb.m_OBBDownloaderGUI = SceneBuilder.Widget(root, "OBBDownloader");
+        SceneBuilder.Label(obb.m_OBBDownloaderGUI.transform, "MessageLabel", "OBBDownloadMessage", null, 0f, 100f);
+        SceneBuilder.Button(obb.m_OBBDownloaderGUI.transform, "DownloadButton", splash);
+        obb.m_OBBDownloaderGUI.SetActive(false);
+
+        obb.m_OBBLoadingGUI = SceneBuilder.Widget(root, "OBBLoading");
+        obb.m_OBBLoadingCountLabel = SceneBuilder.Label(obb.m_OBBLoadingGUI.transform, "CountLabel", null, "1/2", 0f, 50f);
+        obb.m_ProgressBar = SceneBuilder.Slider(obb.m_OBBLoadingGUI.transform, "ProgressBar", null);
+        obb.m_OBBLoadingGUI.SetActive(false);
     }
 
     static SplashScreen.C_SplashObject Logo(Transform parent, string name)

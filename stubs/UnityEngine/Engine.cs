@@ -23,6 +23,9 @@ namespace UnityEngine
         /// <summary>The fixed frame step the host and the tests run at, in seconds of real time.</summary>
         public static float FrameStep = 0.02f;
 
+        /// <summary>The project's Script Execution Order: scripts of a type listed with a higher number run later in each pass (0 unlisted).</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
         /// <summary>Destroys everything and starts time, input and the scene table afresh (PlayerPrefs reload from GAME_DATA).</summary>
         public static void Reset()
         {
@@ -151,7 +154,7 @@ namespace UnityEngine
                 if (go.m_ActiveInHierarchy && !go.m_Destroyed)
                     foreach (var c in go.m_Components)
                         if (c is MonoBehaviour mb && mb.m_Enabled && !mb.m_Destroyed) list.Add(mb);
-            return list;
+            return list.OrderBy(mb => ExecutionOrder.TryGetValue(mb.GetType(), out int order) ? order : 0);
         }
 
         static void CallAll(string message, bool startedOnly)

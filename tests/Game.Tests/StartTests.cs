@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -45,5 +46,61 @@ public class StartTests : GameTest
         TimeSpan leftNow = Lease(roaming);
         Assert.InRange(leftNow, left - TimeSpan.FromSeconds(10), left);
         Assert.Equal(errors, Debug.ErrorCount);
+    }
+
+    [Fact]
+    public void TheSplashShowsEachLogoInTurnThenStartsTheMainScene()
+    {
+        GameHost.Launch();
+        string first = GameHost.Do("screen");
+        Assert.Contains("[StudioLogo]", first);
+        Assert.DoesNotContain("[GameLogo]", first);
+        GameHost.Do("wait " + (SplashScene.DisplayTime + 0.1f));
+        string second = GameHost.Do("screen");
+        Assert.Contains("[GameLogo]", second);
+        Assert.DoesNotContain("[StudioLogo]", second);
+        GameHost.Do("wait " + SplashScene.DisplayTime);
+        Assert.StartsWith("scene " + MainScene.Name + ", group PressStartScreen", GameHost.Do("screen"));
+    }
+
+    [Fact]
+    public void WithoutTheMainObbTheDownloaderWaitsForItsButtonAndTheFileThenStartsAndWithItTheGameGoesStraightOn()
+    {
+        string obbFolder = Path.Combine(m_DataFolder, "obb");
+        Directory.CreateDirectory(obbFolder);
+        Environment.SetEnvironmentVariable("GAME_OBB", obbFolder);
+        try
+        {
+            GameHost.Launch();
+            GameHost.Do("wait " + (2f * SplashScene.DisplayTime + 0.5f));
+            string downloader = GameHost.Do("screen");
+            Assert.StartsWith("scene Splash", downloader);
+            Assert.Contains("button OBBDownloader/DownloadButton", downloader);
+
+            GameHost.Do("click DownloadButton");
+            GameHost.Do("wait 1");
+            Assert.StartsWith("scene Splash", GameHost.Do("screen"));
+            // The store's download arrives.
+            File.WriteAllText(Path.Combine(obbFolder, "main.1.example.obb"), "");
+            GameHost.Do("wait 1");
+            Assert.StartsWith("scene " + MainScene.Name, GameHost.Do("screen"));
+
+            GameHost.Launch();
+            GameHost.Do("wait " + (2f * SplashScene.DisplayTime + 0.2f));
+            Assert.StartsWith("scene " + MainScene.Name, GameHost.Do("screen"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_OBB", null);
+        }
+    }
+
+    [Fact]
+    public void ASplashWhoseLevelIsNotInTheBuildShowsTheError()
+    {
+        Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
+        Engine.LoadSceneNow(SplashScene.Name);
+        Engine.Step();
+        Assert.Contains("label ErrorGUI/ErrorLabel: ERROR", GameHost.Do("screen"));
     }
 }

@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests : GameTest
+{
+    static CameraTarget CameraOn()
+    {
+        return Camera.main.GetComponent<CameraTargetController>().CurrentTarget;
+    }
+
+    /// <summary>The room showing, then the options opened and the camera settled on them.</summary>
+    static void ToTheOptions()
+    {
+        ToTheRoom(1f);
+        GameHost.Do("click OptionsButton");
+        GameHost.Do("wait 3");
+    }
+
+    [Fact]
+    public void OptionsOpenOverTheirViewHelpGoesBackToThemAndBackReturnsToTheRoom()
+    {
+        ToTheRoom(2f);
+        GameHost.Do("click OptionsButton");
+        // Asked again while the camera moves: refused, the screen stays.
+        GameHost.Do("click Options/BackButton");
+        GameHost.Do("wait 3");
+        Assert.Contains("group Options", GameHost.Do("screen"));
+        Assert.Equal("CT_Options", CameraOn().name);
+
+        GameHost.Do("click HelpButton");
+        Assert.Contains("group Help", GameHost.Do("screen"));
+        Assert.DoesNotContain("<name>", GameHost.Do("screen"));
+        GameHost.Do("click Help/BackButton");
+        Assert.Contains("group Options", GameHost.Do("screen"));
+
+        GameHost.Do("click Options/BackButton");
+        GameHost.Do("wait 3");
+        Assert.Contains("group Roaming", GameHost.Do("screen"));
+        Assert.Equal("CT_Room", CameraOn().name);
+
+        var log = new List<string>();
+        Debug.Listener = log.Add;
+        Assert.False(GUIController.SwitchToGroup("Nowhere"));
+        Debug.Listener = null;
+        Assert.Contains("Warning: Failed to find the GUI group name 'Nowhere'", log);
+        Assert.Contains("group Roaming", GameHost.Do("screen"));
+    }
+
+    [Fact]
+    public void ThePauseButtonStopsTheLeaseAndTheSecondPressRestoresTime()
+    {
+        ToTheRoom(1f);
+        GameHost.Do("click PauseButton");
+        Assert.Equal(0f, Time.timeScale);
+        string paused = Shown(GameHost.Do("screen"), "Roaming/LeaseLabel");
+        GameHost.Do("wait 3");
+        Assert.Equal(paused, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
+
+        GameHost.Do("click PauseButton");
+        Assert.Equal(1f, Time.timeScale);
+        GameHost.Do("wait 3");
+        Assert.NotEqual(paused, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
+    }
+
+    [Fact]
+    public void SubtitlesAndNotificationsSwitchedOffAreSavedAndStayOffOnTheNextStart()
+    {
+        ToTheOptions();
+        GameHost.Do("click SubtitlesToggle");
+        GameHost.Do("click NotificationsToggle");
+        string options = GameHost.Do("screen");
+        Assert.Contains("Options/SubtitlesToggle/Off: Off", options);
+        Assert.Contains("Options/NotificationsToggle/Off: Off", options);
+        Assert.False(NotificationsHandler.Enabled);
+        Assert.Equal(0, PlayerPrefs.GetInt("SubtitlesActive"));
+
+        // A new process starts with both on.
+        VOEventController.ToggleEnabledAll<VODialogue>(true);
+        NotificationsHandler.EnableNotifications(true);
+        GameHost.Launch();
+        GameHost.Do("click StartButton");
+        GameHost.Do("wait 3");
+        string arrived = GameHost.Do("screen");
+        Assert.True(VOEventController.IsPlaying);
+        Assert.DoesNotContain("DialogueLabel", arrived);
+        Assert.False(NotificationsHandler.Enabled);
+        VOEventController.ToggleEnabledAll<VODialogue>(true);
+        NotificationsHandler.EnableNotifications(true);
+    }
+
+    [Fact]
+    public void DraggingTheMusicAndSoundSlidersSetsTheVolumesAndTheSavedValuesComeBack()
+    {
+        ToTheOptions();
+        GameHost.Do("drag MusicSlider -100 0 0.3");
+        GameHost.Do("drag SFXSlider -150 0 0.3");
+        string options = GameHost.Do("screen");
+        Assert.Equal("0.50", Shown(options, "Options/MusicSlider"));
+        Assert.Equal("0.25", Shown(options, "Options/SFXSlider"));
+        Assert.Equal(0.5f, VolumeController.instance.m_MusicSource.volume, 3);
+        Assert.Equal(0.25f, NGUITools.soundVolume, 3);
+
+        // The next start: the client is back, straight to the room.
+        GameHost.Launch();
+        GameHost.Do("click StartButton");
+        GameHost.Do("wait 3");
+        GameHost.Do("click ContinueButton");
+        GameHost.Do("wait 2");
+        GameHost.Do("click OptionsButton");
+        GameHost.Do("wait 3");
+        options = GameHost.Do("screen");
+        Assert.Equal("0.50", Shown(options, "Options/MusicSlider"));
+        Assert.Equal("0.25", Shown(options, "Options/SFXSlider"));
+        Assert.Equal(0.5f, VolumeController.instance.m_MusicSource.volume, 3);
+    }
+
+    [Fact]
+    public void TheOptionsTitleTakesItsLanguagesScaleTheFpsCountsAndTheDogsAnimationIsLoggedUpToItsCap()
+    {
+        ToTheRoom(3f);
+        string roaming = GameHost.Do("screen");
+        Assert.Equal("50.00", Shown(roaming, "Roaming/FPS/FPS_Average"));
+        Assert.Equal("[50.00, 50.00]", Shown(roaming, "Roaming/FPS/FPS_MinMax"));
+
+        GameHost.Do("click OptionsButton");
+        Transform title = GameHost.FindActive("Options/TitleLabel").transform;
+        Assert.Equal(OptionsPart.EnglishTitleScale, title.localScale.x, 3);
+
+        Assert.Contains(CustomLog.GetPendingAnimMessages(), m => m.messageString.Contains("OnStateEnter of AnimState"));
+        Assert.Null(CustomLog.GetPendingAnimMessages());
+        for (int i = 0; i < CustomLog.MAX_ANIM_MESSAGES; i++) CustomLog.LogAnim("more");
+        Assert.Equal(CustomLog.MAX_ANIM_MESSAGES, CustomLog.GetAnimMessagesCount());
+        var log = new List<string>();
+        Debug.Listener = log.Add;
+        CustomLog.Log("not shown");
+        Debug.Listener = null;
+        Assert.Empty(log);
+    }
+}
