@@ -314,13 +314,24 @@ public static class GameHost
 
     // ---- What shows ----
 
-    /// <summary>The scene and active GUI group, every active label's text, slider values and active buttons.</summary>
+    /// <summary>
+    /// The scene, the active GUI group and the camera's target, what the dog is doing (its body animation state and
+    /// clip), every active label's text, slider values and active buttons.
+    /// </summary>
     public static string Screen()
     {
         StringBuilder sb = new StringBuilder();
         GUIController gui = UnityEngine.Object.FindObjectOfType<GUIController>();
         string group = gui != null && GUIController.ActiveGroup != null ? GUIController.ActiveGroup.m_Name : "-";
         sb.Append("scene ").Append(Application.loadedLevelName).Append(", group ").Append(group);
+        CameraTargetController view = UnityEngine.Object.FindObjectOfType<CameraTargetController>();
+        if (view != null && view.CurrentTarget != null)
+            sb.Append("\n  camera ").Append(view.CurrentTarget.name).Append(view.bIsTransitioning ? ", moving to " + view.NextTarget.name : "");
+        // Found, not asked for: ClientManager.instance would add one to a scene without it.
+        ClientManager clients = UnityEngine.Object.FindObjectOfType<ClientManager>();
+        DogAIController dog = clients != null && clients._HasMainClient ? ClientManager.MainClient.GetComponent<DogAIController>() : null;
+        if (dog != null && dog.BodyAnimSM != null && dog.BodyAnimSM.CurrentState != null)
+            sb.Append("\n  dog ").Append(dog.name).Append(": ").Append(dog.BodyAnimSM.CurrentState.m_StateName).Append(" (").Append(dog.BodyAnimSM.CurrentState.m_CurrentAnimClipName).Append(")");
 
         foreach (GameObject go in UiObjects())
         {

@@ -4,7 +4,7 @@ using Xunit;
 public class DogWalkTests : GameTest
 {
     /// <summary>The dog stands on the marker (within a unit), facing as it does.</summary>
-    static void OnMarker(string marker)
+    internal static void OnMarker(string marker)
     {
         Transform dog = ClientManager.MainClient.transform;
         Transform spot = GameHost.FindActive(marker).transform;
