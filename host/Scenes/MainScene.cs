@@ -24,6 +24,7 @@ public sealed class MainScene
         RunnerPart.Build,
         ShopPart.Build,
         OptionsPart.Build,
+        CameraInputDogPart.Build,
     };
 
     /// <summary>The main camera: CameraTargetController, MobileInput and the managers (GUI buttons send OnClick here).</summary>
