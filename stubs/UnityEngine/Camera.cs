@@ -48,8 +48,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The camera now rendering: nothing renders here, so always null, as in Unity outside rendering.</summary>
-        public static Camera current { get { return null; } }
+        /// <summary>The camera now rendering (Rendering's pass); null outside it, as in Unity.</summary>
+        public static Camera current { get { return s_Current; } }
+        internal static Camera s_Current;
 
         /// <summary>Every enabled camera on an active object.</summary>
         public static Camera[] allCameras { get { return LiveCameras().ToArray(); } }

@@ -164,7 +164,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of FrameStep seconds.</summary>
         public static void Step() { Step(FrameStep); }
 
-        /// <summary>Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, the engine's components, destruction, scene loads.</summary>
+        /// <summary>Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, the engine's components, rendering, destruction, scene loads.</summary>
         public static void Step(float realSeconds)
         {
             Time.Advance(realSeconds);
@@ -184,6 +184,7 @@ namespace UnityEngine
                 if (go.m_ActiveInHierarchy && !go.m_Destroyed)
                     foreach (var c in go.m_Components.ToList())
                         if (c.IsLive) c.EngineUpdate();
+            Rendering.RenderFrame(s_Objects.ToList());
             foreach (var d in s_ToDestroy.Where(d => d.time <= Time.time).ToList()) { s_ToDestroy.Remove(d); DestroyNow(d.obj); }
             if (s_PendingOp != null) s_PendingOp.Tick();
             if (s_PendingScene != null && (s_PendingOp == null || s_PendingOp.allowSceneActivation))

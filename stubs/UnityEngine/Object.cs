@@ -60,7 +60,11 @@ namespace UnityEngine
                 foreach (var c in go.m_Components)
                     if (!c.m_Destroyed && type.IsInstanceOfType(c)) found.Add(c);
             }
-            return found.ToArray();
+            // An array of the type asked for, as Unity's is (so "as T[]" takes it).
+            if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
     }
 }

@@ -9,6 +9,8 @@ namespace UnityEngine
         // Which slots hold a copy this renderer made for itself (through material / materials).
         bool[] m_Owned = new bool[0];
         bool m_Enabled = true;
+        /// <summary>Whether a camera saw it in the last rendered frame (Rendering).</summary>
+        internal bool m_Visible;
 
         /// <summary>The drawn box in the object's local space, which bounds puts into world space; the unit cube by default.</summary>
         public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
