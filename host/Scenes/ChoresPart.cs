@@ -91,7 +91,8 @@ public static class ChoresPart
     {
         GameObject tool = SceneBuilder.Prefab(name);
         tool.AddComponent<ParticleSystem>();
-        tool.AddComponent<ParticleTrigger>();
+        // Stopped until the chore starts them (a constant tool's at once, the lather's while it is used).
+        tool.AddComponent<ParticleTrigger>().m_ActiveOnEnabled = false;
         return tool;
     }
 

@@ -23,6 +23,7 @@ public sealed class MainScene
         BubblesTugToyPart.Build,
         RunnerPart.Build,
         ShopPart.Build,
+        RenderingPart.Build,
     };
 
     /// <summary>The main camera: CameraTargetController, MobileInput and the managers (GUI buttons send OnClick here).</summary>

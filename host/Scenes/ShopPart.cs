@@ -357,7 +357,7 @@ public static class ShopPart
 
     /// <summary>
     /// The outfit prefabs DogDefinition loads by item ("UID_Default", for any breed): the full mesh as the first
-    /// child, a skinned mesh named as the item.
+    /// child, the low-res one ("UID_LOD") as the second, skinned meshes named as the child.
     /// </summary>
     static void RegisterOutfits(TextAsset content)
     {
@@ -365,9 +365,12 @@ public static class ShopPart
         {
             string uid = item["UID"].Value;
             GameObject outfit = SceneBuilder.Prefab(uid + "_Default");
-            SkinnedMeshRenderer mesh = SceneBuilder.Obj(uid, outfit.transform).AddComponent<SkinnedMeshRenderer>();
-            mesh.sharedMesh = new Mesh { name = uid };
-            mesh.sharedMaterial = new Material(new Shader("Outfit")) { name = uid };
+            foreach (string name in new[] { uid, uid + "_LOD" })
+            {
+                SkinnedMeshRenderer mesh = SceneBuilder.Obj(name, outfit.transform).AddComponent<SkinnedMeshRenderer>();
+                mesh.sharedMesh = new Mesh { name = name };
+                mesh.sharedMaterial = new Material(new Shader("Outfit")) { name = name };
+            }
             Resources.Register(uid + "_Default", outfit);
         }
     }
