@@ -23,9 +23,10 @@ public class Sway : MonoBehaviour
 		{
 			m_Track += m_Speed * Time.deltaTime;
 
-			// Wrapping at 360 is not a multiple of 2π, so the sway jumps slightly when it wraps.
-			if (m_Track > 360)
-				m_Track -= 360;
+			// Mended: the track is in radians, so it wraps at a whole turn (2π); wrapped at 360 it
+			// jumped to another point of the sine.
+			if (m_Track > 2 * Mathf.PI)
+				m_Track -= 2 * Mathf.PI;
 		}
 	}
 

@@ -17,6 +17,8 @@ public abstract class GameTest : IDisposable
         m_DataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(m_DataFolder);
         Environment.SetEnvironmentVariable("GAME_DATA", m_DataFolder);
+        // The stand-in's own device (SystemInfo), unless a test says otherwise.
+        Environment.SetEnvironmentVariable("GAME_DEVICE", null);
         PSNHelper.ResetService();
         // The same draws every run, so a test takes the same path each time.
         UnityEngine.Random.seed = 7;
