@@ -146,12 +146,13 @@ public class RenderingEffectsTests : GameTest
         Assert.NotEqual(before, offset.PrevPositionalOffset);
         Assert.InRange(offset.PrevPositionalOffset.magnitude, 0f, 0.06f);
 
-        // A finger dragged to the right turns the view by up to the room view's limit, and it comes back once let go.
-        GameHost.Do("drag 300 300 700 300 0.4");
-        float tilt = offset.PrevRotationalOffset.y;
-        Assert.InRange(tilt, 1f, 45f);
-        GameHost.Do("wait 2");
-        Assert.InRange(offset.PrevRotationalOffset.y, -0.5f, 0.5f);
+        // A finger dragged slowly to the right (no swipe: the view stays) turns the view by up to the room view's
+        // limit, and it eases back once let go.
+        GameHost.Do("drag 300 300 450 300 1.5");
+        Assert.Equal("CT_Room", Camera.main.GetComponent<CameraTargetController>().CurrentTarget.name);
+        Assert.InRange(offset.PrevRotationalOffset.y, 1f, 25f);
+        GameHost.Do("wait 1.5");
+        Assert.InRange(offset.PrevRotationalOffset.y, -0.1f, 0.1f);
 
         // A touch on the dog sparkles where it touched; one on something that takes no touches does not.
         Transform effects = GameObject.Find("TouchEffects").transform;
@@ -159,7 +160,9 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(1, effects.childCount);
         Transform sparkle = effects.GetChild(0);
         string[] at = tapped.Substring(tapped.LastIndexOf(' ') + 1).Split(',');
-        Assert.Equal(float.Parse(at[0]), sparkle.localPosition.x, 0);
+        // At the touch's pixel (the tap shows it truncated), the root's pixel size being one.
+        Assert.InRange(sparkle.localPosition.x - float.Parse(at[0]), 0f, 1f);
+        Assert.InRange(sparkle.localPosition.y - float.Parse(at[1]), 0f, 1f);
         Assert.Equal(50, sparkle.GetComponent<UISprite>().depth);
         GameHost.Do("wait 0.5");
         Assert.Equal(0, effects.childCount);
@@ -229,5 +232,51 @@ public class RenderingEffectsTests : GameTest
         GameHost.Do("drag 420 384 640 384 2.5");
         GameHost.Do("wait 1.2");
         Assert.False(GameObject.Find("BathLatherTool(Clone)").GetComponent<ParticleSystem>().isPlaying);
+    }
+
+    /// <summary>
+    /// The orbit camera (no scene has one): a held finger turns it about its target's pivot by the axes, its pitch
+    /// clamped to the limits, two fingers spreading apart zoom it in, down to the nearest distance.
+    /// </summary>
+    [Fact]
+    public void TheOrbitCameraTurnsAboutItsPivotWithinItsLimitsAndZoomsByTwoFingers()
+    {
+        CameraOrbit orbit = null;
+        Engine.Build(() =>
+        {
+            GameObject target = new GameObject("Target");
+            target.transform.position = new Vector3(0f, 1f, 0f);
+            orbit = new GameObject("Orbit").AddComponent<CameraOrbit>();
+            orbit.m_Target = target.transform;
+            orbit.m_Offset = new Vector3(0f, 1f, 0f);
+        });
+        Engine.Step();
+        Vector3 pivot = new Vector3(0f, 2f, 0f);
+        Assert.True(Vector3.Distance(new Vector3(0f, 2f, -10f), orbit.transform.position) < 1e-4f);
+
+        Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved });
+        Input.SetAxis("Mouse X", 10f);
+        Input.SetAxis("Mouse Y", -100f);
+        Engine.Step();
+        Assert.Equal(50f, orbit.transform.eulerAngles.y, 3);
+        Assert.Equal(90f, orbit.transform.eulerAngles.x, 3);
+        Assert.Equal(10f, Vector3.Distance(pivot, orbit.transform.position), 3);
+
+        Input.SetAxis("Mouse X", 0f);
+        Input.SetAxis("Mouse Y", 0f);
+        Pinch(TouchPhase.Began, 200f);
+        Assert.Equal(10f, orbit.m_Distance, 3);
+        Pinch(TouchPhase.Moved, 216f);
+        Assert.Equal(6f, orbit.m_Distance, 3);
+        Pinch(TouchPhase.Moved, 260f);
+        Assert.Equal(5f, orbit.m_Distance, 3);
+    }
+
+    /// <summary>A frame with two fingers that far apart across the screen's middle.</summary>
+    static void Pinch(TouchPhase phase, float apart)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(512f - apart * 0.5f, 384f) },
+            new Touch { fingerId = 1, phase = phase, position = new Vector2(512f + apart * 0.5f, 384f) });
+        Engine.Step();
     }
 }
