@@ -1,8 +1,9 @@
 // Main scene part: rendering and effects. The detail settings DetailAdjuster picks from for the device (its Android
-// rules), the fur (FurLayerManager on the main camera, fur pieces on the dog models, the face cutting fur out of the
-// mask) on the layers the fur passes use, the room's props whose materials follow the quality (a floor with its
-// swaps, window glass in a later render queue, a fish tank's water lit by the sun), the main camera's idle sway
-// and its drag tilt easing back, the touch sparkle on the GUI, and the info popups sliding in (and reset when closed).
+// rules), the GUI's sprite sheet a low setting swaps, the fur (FurLayerManager on the main camera, fur pieces on the
+// dog models, the face cutting fur out of the mask) on the layers the fur passes use, the room's props whose
+// materials follow the quality (a floor with its swaps, window glass in a later render queue, a fish tank's water
+// lit by the sun), the main camera's idle sway and its drag tilt easing back, the touch sparkle on the GUI, and the
+// info popups sliding in (and reset when closed).
 using UnityEngine;
 
 public static class RenderingPart
@@ -31,7 +32,7 @@ public static class RenderingPart
             target.m_CullingMask = target.m_pre_CullingMask = target.m_CullingMask & ~hidden;
         }
         scene.Camera.gameObject.AddComponent<FurLayerManager>();
-        DetailSettings(Object.FindObjectOfType<DetailAdjuster>());
+        DetailSettings(Object.FindObjectOfType<DetailAdjuster>(), GuiAtlas(scene));
         foreach (ClientGenerator.EClientType type in System.Enum.GetValues(typeof(ClientGenerator.EClientType)))
         {
             Fur(Resources.Load<GameObject>(DogClients.ModelPath(type)));
@@ -48,12 +49,14 @@ public static class RenderingPart
 
     /// <summary>
     /// Low for a device short of memory or with a weak GPU (the low-res dog, the fastest quality, one fur layer
-    /// without the negative pass), high for one with plenty of memory, mid otherwise.
+    /// without the negative pass, the GUI's smaller sheet), high for one with plenty of memory, mid otherwise.
     /// </summary>
-    static void DetailSettings(DetailAdjuster detail)
+    static void DetailSettings(DetailAdjuster detail, UIAtlas atlas)
     {
         detail.AndroidDefault = DetailAdjuster.eAndroidLevel.Mid;
         detail.AndroidLow = Setting(1, true, 1, 0.5f, false);
+        detail.AndroidLow.m_OverrideAtlases = true;
+        detail.AndroidLow.m_AtlasOverrides.Add(new DetailAdjuster.AtlasTextureOverride { m_Atlas = atlas.gameObject, m_ReplacementTextureName = "GUIAtlas_Low" });
         detail.AndroidMid = Setting(3, false, 4, 0.75f, true);
         detail.AndroidHigh = Setting(5, false, 6, 1.0f, true);
         detail.AndroidLowRules.Add(new DetailAdjuster.AndroidRule
@@ -71,6 +74,16 @@ public static class RenderingPart
             SystemSetting = DetailAdjuster.eSystemSetting.systemMemorySize, RuleType = DetailAdjuster.eRuleType.intRule,
             Comparison = DetailAdjuster.eIntComparison.Greater, Limit = 1536,
         });
+    }
+
+    /// <summary>The GUI's sprite sheet (UIAtlas), and the half-size sheet a low setting swaps in from Resources.</summary>
+    static UIAtlas GuiAtlas(MainScene scene)
+    {
+        UIAtlas atlas = SceneBuilder.Obj("GUIAtlas", scene.GuiRoot.transform).AddComponent<UIAtlas>();
+        atlas.spriteMaterial = new Material(new Shader("Unlit/Transparent Colored")) { name = "GUIAtlas" };
+        atlas.spriteMaterial.mainTexture = new Texture2D(2048, 2048) { name = "GUIAtlas" };
+        Resources.Register("GUIAtlas_Low", new Texture2D(1024, 1024) { name = "GUIAtlas_Low" });
+        return atlas;
     }
 
     static DetailAdjuster.DetailSetting Setting(int quality, bool lowResDog, int furLayers, float furScale, bool negativeFur)

@@ -54,15 +54,16 @@ public class RenderingEffectsTests : GameTest
 
     /// <summary>
     /// The rules picked in order low, mid, high, the default (mid) when none holds; a string rule matches any of
-    /// its names in any case. The setting gives the quality, the dog's model, the fur, and the floor's material.
+    /// its names in any case. The setting gives the quality, the dog's model, the fur, the floor's material and
+    /// the GUI's sprite sheet.
     /// </summary>
     [Theory]
-    [InlineData("", "Simple", false, 4, "Floor_Mid")]
-    [InlineData("systemMemorySize=512", "Fastest", true, 1, "Floor_Low")]
-    [InlineData("graphicsDeviceName=ARM MALI-400 MP", "Fastest", true, 1, "Floor_Low")]
-    [InlineData("systemMemorySize=2048", "Beautiful", false, 6, "Floor")]
-    [InlineData("systemMemorySize=2048;graphicsDeviceName=Adreno (TM) 200", "Fastest", true, 1, "Floor_Low")]
-    public void TheDetailSettingIsChosenForTheDeviceAndApplied(string device, string quality, bool lowResDog, int furLayers, string floor)
+    [InlineData("", "Simple", false, 4, "Floor_Mid", "GUIAtlas")]
+    [InlineData("systemMemorySize=512", "Fastest", true, 1, "Floor_Low", "GUIAtlas_Low")]
+    [InlineData("graphicsDeviceName=ARM MALI-400 MP", "Fastest", true, 1, "Floor_Low", "GUIAtlas_Low")]
+    [InlineData("systemMemorySize=2048", "Beautiful", false, 6, "Floor", "GUIAtlas")]
+    [InlineData("systemMemorySize=2048;graphicsDeviceName=Adreno (TM) 200", "Fastest", true, 1, "Floor_Low", "GUIAtlas_Low")]
+    public void TheDetailSettingIsChosenForTheDeviceAndApplied(string device, string quality, bool lowResDog, int furLayers, string floor, string atlas)
     {
         Environment.SetEnvironmentVariable("GAME_DEVICE", device);
         GameHost.Launch();
@@ -71,6 +72,7 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(lowResDog, DetailAdjuster.Instance.CurrentDetailSetting.m_UseLowResDogModel);
         Assert.Equal(furLayers, Camera.main.GetComponent<FurLayerManager>().m_MaxLayers);
         Assert.Equal(floor, GameObject.Find("Floor").GetComponent<Renderer>().sharedMaterial.name);
+        Assert.Equal(atlas, GameObject.Find("GUIAtlas").GetComponent<UIAtlas>().spriteMaterial.mainTexture.name);
     }
 
     [Fact]
@@ -270,6 +272,19 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(6f, orbit.m_Distance, 3);
         Pinch(TouchPhase.Moved, 260f);
         Assert.Equal(5f, orbit.m_Distance, 3);
+    }
+
+    /// <summary>An object hidden as it wakes (no scene has one) shows again when activated, its script left off.</summary>
+    [Fact]
+    public void AnObjectDeactivatedOnAwakeShowsAgainWhenActivatedItsScriptOff()
+    {
+        GameObject hidden = null;
+        Engine.Build(() => hidden = new GameObject("Hidden", typeof(DeactivateOnAwake)));
+        Assert.False(hidden.activeSelf);
+        hidden.SetActive(true);
+        Engine.Step();
+        Assert.True(hidden.activeInHierarchy);
+        Assert.False(hidden.GetComponent<DeactivateOnAwake>().enabled);
     }
 
     /// <summary>A frame with two fingers that far apart across the screen's middle.</summary>
