@@ -25,6 +25,7 @@ public sealed class MainScene
         ShopPart.Build,
         OptionsPart.Build,
         CameraInputDogPart.Build,
+        RenderingPart.Build,
     };
 
     /// <summary>The main camera: CameraTargetController, MobileInput and the managers (GUI buttons send OnClick here).</summary>

@@ -137,7 +137,8 @@ public class CameraInputDogTests : GameTest
 
         Assert.True(controller.SetTarget(left, CameraTargetController.ETransitionType.ETT_Snap, record));
         GameHost.Do("wait 0.02");
-        Assert.Equal(left.transform.position, Camera.main.transform.position);
+        // Within the camera's sway.
+        Assert.True(Vector3.Distance(left.transform.position, Camera.main.transform.position) < 0.5f);
         Assert.Equal(new[] { CameraTargetController.ECameraTargetState.Queued, CameraTargetController.ECameraTargetState.Assigned }, states);
         Assert.Same(GameHost.FindActive("M_RoomLeft"), ClientManager.MainClient.GetComponent<DogAIController>().TargetObject);
 
@@ -149,7 +150,8 @@ public class CameraInputDogTests : GameTest
         Assert.False(controller.SetTarget(left));
         Assert.False(controller.QueueTarget(left));
         GameHost.Do("wait 0.6");
-        Assert.Equal(room.transform.position, Camera.main.transform.position);
+        // Within the camera's sway.
+        Assert.True(Vector3.Distance(room.transform.position, Camera.main.transform.position) < 0.5f);
         Assert.Equal(new[] { CameraTargetController.ECameraTargetState.Queued, CameraTargetController.ECameraTargetState.LerpingIn_Under,
             CameraTargetController.ECameraTargetState.LerpingIn_Over, CameraTargetController.ECameraTargetState.Assigned }, states);
         Assert.Same(left, controller.PreviousTarget);
