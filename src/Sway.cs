@@ -23,8 +23,7 @@ public class Sway : MonoBehaviour
 		{
 			m_Track += m_Speed * Time.deltaTime;
 
-			// Mended: the track is in radians, so it wraps at a whole turn (2π); wrapped at 360 it
-			// jumped to another point of the sine.
+			// The track is in radians, so it wraps at a whole turn and the sine carries on smoothly.
 			if (m_Track > 2 * Mathf.PI)
 				m_Track -= 2 * Mathf.PI;
 		}
