@@ -25,20 +25,6 @@ public class ChoreTests : GameTest
         return GameHost.Do("screen");
     }
 
-    /// <summary>The screen once it shows the text, waited for in short steps.</summary>
-    static string WaitFor(string text)
-    {
-        string screen = GameHost.Do("screen");
-        for (int i = 0; i < 40 && !screen.Contains(text); i++)
-        {
-            GameHost.Do("wait 0.25");
-            screen = GameHost.Do("screen");
-        }
-        return screen;
-    }
-
-    static string WaitForGroup(string group) { return WaitFor("group " + group + "\n"); }
-
     /// <summary>The screens shown over the seconds (the award feed's notices come one after another).</summary>
     static string Watch(float seconds)
     {

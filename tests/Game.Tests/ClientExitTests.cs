@@ -17,18 +17,6 @@ public class ClientExitTests : GameTest
         return WaitForGroup(ClientManager.kArriveLeaveGUIName);
     }
 
-    /// <summary>The screen once the group shows (the dog walking to the door first), waited for in short steps.</summary>
-    static string WaitForGroup(string group)
-    {
-        string screen = GameHost.Do("screen");
-        for (int i = 0; i < 50 && !screen.Contains("group " + group + "\n"); i++)
-        {
-            GameHost.Do("wait 0.2");
-            screen = GameHost.Do("screen");
-        }
-        return screen;
-    }
-
     [Fact]
     public void ALeaseRunsOutTheClientLeavesWithItsAwardsAndTheForcedClientComesOnANewLease()
     {

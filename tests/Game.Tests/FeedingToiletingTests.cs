@@ -13,27 +13,12 @@ public class FeedingToiletingTests : GameTest
     /// <summary>The first client welcomed, its station tapped and used: the chore's group showing.</summary>
     static string StartChore(string station)
     {
-        GameHost.Launch();
-        GameHost.Do("click StartButton");
-        GameHost.Do("wait 3");
-        for (int i = 0; i < 3; i++) GameHost.Do("click ContinueButton");
-        GameHost.Do("wait 1.5");
+        ToTheRoom(1.5f);
         Assert.StartsWith("tapped " + station, GameHost.Do("tap " + station));
         GameHost.Do("wait 1.5");
         GameHost.Do("click UseButton");
         GameHost.Do("wait 4");
         return GameHost.Do("screen");
-    }
-
-    static string WaitFor(string text, float seconds)
-    {
-        string screen = GameHost.Do("screen");
-        for (float t = 0f; t < seconds && !screen.Contains(text); t += 0.5f)
-        {
-            GameHost.Do("wait 0.5");
-            screen = GameHost.Do("screen");
-        }
-        return screen;
     }
 
     static bool Shown(string name) { return GameHost.FindActive(name) != null; }
@@ -117,7 +102,8 @@ public class FeedingToiletingTests : GameTest
         Assert.True(Vector3.Distance(ClientManager.MainClient.transform.position, inside) < 1f);
         GameHost.Do("swipe left");
         Assert.True(Playing("DoorClose"));
-        string room = WaitFor("group Roaming", 4f);
+        string room = WaitFor("Wee break! Credits", 4f);
+        Assert.Contains("group Roaming", room);
         Assert.Contains("Wee break! Credits", room);
         // The chore brought the dog's value up to full (its award a touch over 1, as the value had fallen since the start).
         Assert.InRange(PlayerPrefs.GetFloat(ClientManager.kMainClientTag + "ChoreAwardsToileting"), 0.99f, 1.1f);

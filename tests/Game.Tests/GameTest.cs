@@ -33,6 +33,12 @@ public abstract class GameTest : IDisposable
         return m.Groups[1].Value;
     }
 
+    /// <summary>The active GUI group's name on the screen.</summary>
+    protected static string Group(string screen)
+    {
+        return Regex.Match(screen, "group (\\S+)").Groups[1].Value;
+    }
+
     /// <summary>The game started, the first client welcomed, the room showing for that many seconds.</summary>
     protected static void ToTheRoom(float settle)
     {
@@ -42,6 +48,21 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 3; i++) GameHost.Do("click ContinueButton");
         GameHost.Do("wait " + settle.ToString(CultureInfo.InvariantCulture));
     }
+
+    /// <summary>The screen once it shows the text, waited for in quarter seconds, up to the seconds given.</summary>
+    protected static string WaitFor(string text, float seconds = 10f)
+    {
+        string screen = GameHost.Do("screen");
+        for (float t = 0f; t < seconds && !screen.Contains(text); t += 0.25f)
+        {
+            GameHost.Do("wait 0.25");
+            screen = GameHost.Do("screen");
+        }
+        return screen;
+    }
+
+    /// <summary>The screen once the group shows.</summary>
+    protected static string WaitForGroup(string group) { return WaitFor("group " + group + "\n"); }
 
     /// <summary>Closes the game and starts it again on the same saved data, as a second start does.</summary>
     protected void Restart()

@@ -1,17 +1,11 @@
 // The minigames Balance and Walkies, driven as a user does: the room object, PlayButton, the instructions, play,
 // game over with its award, pause, quit through the advert back to the room; then the rules they rest on.
 using System.Globalization;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class MinigameTests : GameTest
 {
-    static string Group(string screen)
-    {
-        return Regex.Match(screen, "group (\\S+)").Groups[1].Value;
-    }
-
     /// <summary>From the room: the game's object tapped, Play, the instructions' Start.</summary>
     static void StartGame(string name)
     {
