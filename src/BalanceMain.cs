@@ -316,7 +316,8 @@ public class BalanceMain : MiniGameMain {
             m_CurrentRound = m_BalanceSettings.m_DefaultRound;
         } else {
             Debug.Log("Went past the last defined round! Using the increased values from previous round.");
-            //use a set of values
+            //use a set of values, on a copy so that the settings' rounds stay as they are
+            m_CurrentRound = m_CurrentRound.Copy();
             m_CurrentRound.m_RoundDuration += 5.0f;
             m_CurrentRound.m_FallSpeedIncrease += 0.1f;
             m_CurrentRound.m_InputStrengthMultiplier += 2.0f;
@@ -681,4 +682,6 @@ public class BalanceRound {
     public float m_InputStrengthMultiplier = 1.0f;
     public float m_MinLeanVelocity = 0.05f;
     public int m_ScoreAwarded = 5;
+
+    public BalanceRound Copy() { return (BalanceRound)MemberwiseClone(); }
 }

@@ -212,10 +212,9 @@ public class CameraTargetController : MonoBehaviour
 		{
 			m_TargetQueue.Clear();
 		
+			m_CurrentTarget.OnCameraLeaveTarget( m_CameraComponent );
 			m_CurrentTarget = target;
-			// Snaps with the inspector flag on, so the VO activator is not touched and the old
-			// target gets no leave call.
-			m_CurrentTarget.ConfigureCamera( m_CameraComponent, true, true );
+			m_CurrentTarget.ConfigureCamera( m_CameraComponent );
 			m_LerpAmt = 0.0f;
 			
 			return true;

@@ -802,8 +802,8 @@ public class TugToyMain : MiniGameMain
 
 		m_BetweenRounds = false;
 		
-        // Rounds past the configured list reuse the previous round, made harder each time. This
-        // happens in place on m_CurrentRound, which is shared with the settings list entry.
+        // Rounds past the configured list reuse a copy of the previous round, made harder each
+        // time, so that the settings list entries stay as they are.
         if (m_GameInfo.Round < m_TugToySettings.m_Rounds.Count)
         {
             m_CurrentRound = m_TugToySettings.m_Rounds[m_GameInfo.Round];
@@ -816,6 +816,7 @@ public class TugToyMain : MiniGameMain
         {
             Debug.Log("Went past the last defined round! Using the increased values from previous round.");
 
+            m_CurrentRound = m_CurrentRound.Copy();
             m_CurrentRound.m_CorrectAreaSize -= m_TugToySettings.m_PastRoundCorrectAreaSizeChange;
             // The correct area never shrinks below the configured minimum.
             m_CurrentRound.m_CorrectAreaSize = Mathf.Max(m_CurrentRound.m_CorrectAreaSize, m_TugToySettings.m_CorrectAreaMinSize);

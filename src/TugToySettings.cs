@@ -23,6 +23,8 @@ public class TugToyRound
     public float    m_CorrectSpotOffsetMax = 0.08f; // 8% (min, max are calculated as a random value between -m_CorrectSpotOffset, m_CorrectSpotOffset)
 
     #endregion
+
+    public TugToyRound Copy() { return (TugToyRound)MemberwiseClone(); }
 }
 
 /// <summary>

@@ -121,6 +121,8 @@ public class MinigameTests : GameTest
         int errors = Debug.ErrorCount;
         ToTheRoom(3f);
         StartGame("Walkies");
+        // Played straight from the tap, the room's idle lines are off while it is played.
+        Assert.Equal(EVOEventError.FAILED_TO_FIND, VOEventController.PlayNextEvent(true));
         GameHost.Do("click DebugStepButton");
         Walk(4);
         Assert.Equal("4", Shown(GameHost.Do("screen"), "Walkies/ScoreTotalLabel"));
@@ -210,5 +212,32 @@ public class MinigameTests : GameTest
         Assert.Equal("1.00", Shown(GameHost.Do("screen"), "Balance/BalanceSlider"));
         GameHost.Do("wait 2");
         Assert.Equal("MiniGameGameOver", Group(GameHost.Do("screen")));
+    }
+
+    [Fact]
+    public void BalanceRoundsPastTheSettingsAreMadeHarderWithoutChangingTheSettingsForTheNextGame()
+    {
+        ToTheRoom(3f);
+        StartGame("Balance");
+        GameHost.Do("wait 3");
+        for (int round = 0; round < 3; round++)
+        {
+            Assert.Equal("MiniGameRoundWon", Group(Balance(20f)));
+            GameHost.Do("wait 3");
+        }
+        // Past the last round (15 s), it lasts 5 s more.
+        Assert.StartsWith("00:19", Shown(GameHost.Do("screen"), "Balance/TimeLabel"));
+
+        GameHost.Do("tilt 1 0 0");
+        GameHost.Do("wait 4.5");
+        GameHost.Do("tilt 0 0 0");
+        GameHost.Do("click RestartButton");
+        GameHost.Do("wait 3");
+        for (int round = 0; round < 2; round++)
+        {
+            Assert.Equal("MiniGameRoundWon", Group(Balance(20f)));
+            GameHost.Do("wait 3");
+        }
+        Assert.StartsWith("00:14", Shown(GameHost.Do("screen"), "Balance/TimeLabel"));
     }
 }
