@@ -39,6 +39,8 @@ public static class GameHost
         Resources.Fallback = SceneBuilder.PlaceholderAsset;
         // Project setting: the GUI groups are put away once every script in them has started (the options apply their saved choices).
         Engine.ExecutionOrder[typeof(GUIController)] = 100;
+        // The checked tabs send their state once the shop's listeners have started.
+        Engine.ExecutionOrder[typeof(UICheckbox)] = 50;
         RegisterScene(SplashScene.Name, SplashScene.Build);
         RegisterScene(MainScene.Name, MainScene.Build);
         Engine.LoadSceneNow(SplashScene.Name);

@@ -66,12 +66,11 @@ public static class ShopPart
         replace.Tag = tag;
     }
 
-    /// <summary>A tab: clicking it sends OnActivate to its own object (as NGUI's checkbox tabs do).</summary>
+    /// <summary>A checkbox tab: clicking it sends OnActivate to its own object; the first of a row starts checked.</summary>
     static GameObject Tab(Transform parent, string name, float x, float y)
     {
         GameObject tab = SceneBuilder.Button(parent, name, null, null, x, y);
-        // No target: UIButtonMessage sends to its own object.
-        tab.AddComponent<UIButtonMessage>().functionName = "OnActivate";
+        tab.AddComponent<UICheckbox>().startsChecked = parent.childCount == 1;
         return tab;
     }
 

@@ -24,11 +24,12 @@ public class UILocalize : MonoBehaviour
         }
     }
 
+    /// <summary>Localizes again each time it is enabled after it has started.</summary>
     void OnEnable()
     {
         if (mStarted)
         {
-            OnLocalize(Localization.instance);
+            Localize();
         }
     }
 

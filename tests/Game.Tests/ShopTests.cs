@@ -51,16 +51,18 @@ public class ShopTests : GameTest
     {
         ToTheRoom(100);
         Use("ShopCounter");
-        Assert.Contains("ShoppingTab/NewItemNotification: New!", GameHost.Do("screen"));
-        Assert.Contains(RedHat + "/PriceTag/PriceLabel: 50", Screen("click ShoppingTab", "click HatsTab"));
+        // It opens on Shopping and its first tab, the hats: both seen, no new item is left to buy.
+        string opened = GameHost.Do("screen");
+        Assert.Contains("ShoppingHeader: Shopping", opened);
+        Assert.DoesNotContain("GiftingHeader", opened);
+        Assert.Contains(RedHat + "/PriceTag/PriceLabel: 50", opened);
+        Assert.DoesNotContain("ShoppingTab/NewItemNotification", opened);
 
         Assert.Contains("Popup_EnsurePurchase/Item/PriceTag/PriceLabel: 50", Screen("click " + RedHat));
         string bought = Screen("click ConfirmButton");
         Assert.Contains("Popup_PurchaseSuccess/MessageLabel: Bought!", bought);
         Assert.Equal(50, GameCredit.Instance.InGameCredit);
         Assert.Contains(RedHat + "/PriceTag/BoughtLabel: Bought", bought);
-        // Both hats seen: no new item left to buy.
-        Assert.DoesNotContain("ShoppingTab/NewItemNotification", bought);
         Assert.Equal(1, PlayerPrefs.GetInt("HatRedPurchased"));
 
         GameHost.Do("click Popup_BackButton");
@@ -84,6 +86,12 @@ public class ShopTests : GameTest
         Assert.Contains("Popup_GiftSuccess/GiftItemToLabel: Your gift is on its way to bob!", Screen("click ConfirmButton", "wait 0.2"));
         PSNHelper.SentGift gift = Assert.Single(PSNHelper.SentGifts);
         Assert.Equal(("CollarBlue", "me", "bob"), (gift.ItemUID, gift.FromId, gift.ToId));
+
+        // The next gift names its own friend.
+        GameHost.Do("click Popup_BackButton");
+        Screen("click GlassesTab", "click Item [0000 000060 Round Glasses]", "click ConfirmButton", "wait 0.2");
+        Assert.Contains("GiftItemToLabel: Send this gift to ann?", Screen("click FriendItem: ann"));
+        Assert.Contains("GiftItemToLabel: Your gift is on its way to ann!", Screen("click ConfirmButton", "wait 0.2"));
     }
 
     [Fact]
@@ -137,7 +145,7 @@ public class ShopTests : GameTest
         ToTheRoom();
         Use("Wardrobe");
         GameHost.Do("wait 1.2");
-        GameHost.Do("click HatsTab");
+        // It opens on the hats.
         Assert.Contains("takes no touches", GameHost.Do("drop " + NotOwned + RedHat + " Closet"));
         Assert.Equal("Hat", Worn("Hat"));
         Assert.False(PlayerPrefs.HasKey("ClientEquiped_Hats"));
