@@ -213,6 +213,7 @@ public class VOEventController : MonoBehaviour
     {
         if (!Collect() || string.IsNullOrEmpty(uid) || !m_Container.EventExists(uid))
         {
+            Debug.LogWarning("VO event '" + uid + "' not found: skipped");
             return EVOEventError.FAILED_TO_FIND;
         }
 

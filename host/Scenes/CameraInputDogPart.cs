@@ -32,11 +32,12 @@ public static class CameraInputDogPart
         right.m_LeftNeighbour = scene.RoomTarget;
     }
 
-    /// <summary>A view of the room looking at the dog's spot from the front, its marker facing the camera.</summary>
+    /// <summary>A view of the room looking at the dog's spot from the front, its marker facing the camera, with the room's idle lines.</summary>
     static CameraTarget RoomView(MainScene scene, string name, Vector3 dogSpot)
     {
         CameraTarget view = scene.AddCameraTarget("CT_" + name, dogSpot + new Vector3(0f, 10f, 26f), dogSpot + new Vector3(0f, 2f, 0f));
         SceneBuilder.Marker(view, "M_" + name, dogSpot, 0f);
+        OptionsPart.BuildIdleLines(view);
         return view;
     }
 

@@ -35,7 +35,9 @@ public static class ClientExitPart
         advance.m_Timer = scene.Camera.GetComponent<LeaseTimer>();
         advance.m_Minutes = AdvanceLeaseMinutes;
 
-        UILabel notice = SceneBuilder.Label(roaming, "ForceClientLabel", "ForceClientNotice", null, 420f, 50f);
+        // The first press links the key's text to the chosen element; until then the label shows nothing.
+        UILabel notice = SceneBuilder.Label(roaming, "ForceClientLabel", "ForceClientNotice", string.Empty, 420f, 50f);
+        notice.GetComponent<UILocalize>().enabled = false;
         ClientGenerator generator = scene.Camera.GetComponent<ClientGenerator>();
         for (int i = 0; i < generator.m_ClientDefinitions.Count; i++)
         {

@@ -1,11 +1,13 @@
 // Main scene part: the options screen (subtitles and notifications toggles, music and SFX sliders) and its help
-// screen, the room HUD's client gender, pause, progression debug buttons and FPS counter, and the room view's idle VO lines.
+// screen, the room HUD's client gender, pause (and its paused screen), progression debug buttons and FPS counter, and
+// the room views' idle VO lines.
 using UnityEngine;
 
 public static class OptionsPart
 {
     public const string OptionsGUIName = "Options";
     public const string HelpGUIName = "Help";
+    public const string PausedGUIName = "RoomPaused";
 
     /// <summary>What the HUD's debug buttons add: credit, XP, levels.</summary>
     public const int RewardCredit = 100, RewardXP = 50, RewardLevel = 1;
@@ -30,7 +32,15 @@ public static class OptionsPart
         BS_SetGUIGroupAndCameraTarget options = SceneBuilder.Button(roaming, "OptionsButton", null, "OnClick", 450f, -340f).AddComponent<BS_SetGUIGroupAndCameraTarget>();
         options.m_GroupName = OptionsGUIName;
         options.m_Target = optionsTarget;
-        SceneBuilder.Button(roaming, "PauseButton", null, "OnClick", 450f, -270f).AddComponent<BS_SetPause>().m_Type = BS_SetPause.ESetType.Toggle;
+        // Pausing puts the paused screen up, so nothing else is started until its button resumes and goes back.
+        GameObject pause = SceneBuilder.Button(roaming, "PauseButton", null, "OnClick", 450f, -270f);
+        pause.AddComponent<BS_SetPause>().m_Type = BS_SetPause.ESetType.Pause;
+        pause.AddComponent<BS_SetGUIGroupAndCameraTarget>().m_GroupName = PausedGUIName;
+        Transform paused = SceneBuilder.Root(scene.AddGroup(PausedGUIName));
+        SceneBuilder.Label(paused, "PausedLabel", "MinigamePaused", null, 0f, 200f);
+        GameObject resume = SceneBuilder.Button(paused, "ResumeButton", null, "OnClick", 0f, 50f);
+        resume.AddComponent<BS_SetPause>().m_Type = BS_SetPause.ESetType.UnPause;
+        resume.AddComponent<BS_SetPreviousGUIGroup>();
 
         // The client's gender picks the label's key ("Gender" + Male / Female).
         ActiveClientReplaceKey gender = SceneBuilder.Label(roaming, "ClientGenderLabel", "Gender<gender>", null, -250f, 340f).gameObject.AddComponent<ActiveClientReplaceKey>();
@@ -89,10 +99,10 @@ public static class OptionsPart
     }
 
     /// <summary>
-    /// The room view's idle lines (VOEventActivator, on while the camera is there): a hint for each chore, the more
+    /// A room view's idle lines (VOEventActivator, on while the camera is there): a hint for each chore, the more
     /// likely the more the dog needs it and never while it would refuse, and one for the upgrades and one for the shop.
     /// </summary>
-    static void BuildIdleLines(CameraTarget room)
+    public static void BuildIdleLines(CameraTarget room)
     {
         VOEventActivator activator = room.gameObject.AddComponent<VOEventActivator>();
         activator.m_Events = new[]

@@ -199,20 +199,24 @@ public static class RenderingPart
         effect.m_EffectLifeTime = 0.5f;
     }
 
-    /// <summary>The info popups (a group with a BackButton) slide up each time they show, back to the start when closed.</summary>
+    /// <summary>
+    /// The info popups and the help screen (a group with a BackButton) slide up each time they show. The help screen's
+    /// Back, which always goes back, puts it back to the start; an info popup's Back waits for the camera.
+    /// </summary>
     static void InfoPopups(MainScene scene)
     {
         foreach (GUIController.C_GUIGroup group in scene.Gui.m_GUIGroups)
         {
             Transform root = SceneBuilder.Root(group);
             Transform back = root.Find("BackButton");
-            if (!group.m_Name.EndsWith("Info") || back == null) continue;
+            bool help = group.m_Name == OptionsPart.HelpGUIName;
+            if (!(help || group.m_Name.EndsWith("Info")) || back == null) continue;
             TweenPosition slide = root.gameObject.AddComponent<TweenPosition>();
             slide.from = root.localPosition + new Vector3(0f, -200f, 0f);
             slide.to = root.localPosition;
             slide.duration = 0.25f;
             root.gameObject.AddComponent<OnEnableTweenReset>();
-            back.gameObject.AddComponent<BS_ResetTween>().m_Tweener = slide;
+            if (help) back.gameObject.AddComponent<BS_ResetTween>().m_Tweener = slide;
         }
     }
 }

@@ -23,7 +23,7 @@ public static class SplashScene
 
         splash.m_ErrorGUI = SceneBuilder.Widget(root.transform, "ErrorGUI");
         splash.m_ErrorLabel = SceneBuilder.Label(splash.m_ErrorGUI.transform, "ErrorLabel", null, string.Empty);
-        splash.m_ErrorGUI.SetActive(false);
+        splash.m_ErrorGUI.AddComponent<DeactivateOnAwake>();
 
         // Android, where the expansion storage is (GAME_OBB): the expansion-file downloader, started by SplashScreen
         // once the logos are done when the main .obb is missing.

@@ -213,16 +213,27 @@ public class RenderingEffectsTests : GameTest
     }
 
     [Fact]
-    public void InfoPopupsSlideUpWhenShownAndAreResetWhenClosed()
+    public void InfoPopupsSlideUpWhenShownARefusedBackLeavesThemAndTheHelpScreensBackResetsItsSlide()
     {
         ToTheRoomOn("");
         GameHost.Do("tap Wardrobe");
         Transform popup = GameObject.Find("DressupInfo").transform;
         Assert.InRange(popup.localPosition.y, -200f, -1f);
+        GameHost.Do("click BackButton");
         GameHost.Do("wait 0.3");
         Assert.Equal(0f, popup.localPosition.y, 3);
+        Assert.Contains("group DressupInfo", GameHost.Do("screen"));
+
+        GameHost.Do("wait 3");
         GameHost.Do("click BackButton");
-        Assert.Equal(-200f, popup.localPosition.y, 3);
+        GameHost.Do("wait 3");
+        GameHost.Do("click OptionsButton");
+        GameHost.Do("click HelpButton");
+        Transform help = GameObject.Find(OptionsPart.HelpGUIName).transform;
+        GameHost.Do("wait 0.3");
+        Assert.Equal(0f, help.localPosition.y, 3);
+        GameHost.Do("click BackButton");
+        Assert.Equal(-200f, help.localPosition.y, 3);
     }
 
     [Fact]
@@ -272,19 +283,6 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(6f, orbit.m_Distance, 3);
         Pinch(TouchPhase.Moved, 260f);
         Assert.Equal(5f, orbit.m_Distance, 3);
-    }
-
-    /// <summary>An object hidden as it wakes (no scene has one) shows again when activated, its script left off.</summary>
-    [Fact]
-    public void AnObjectDeactivatedOnAwakeShowsAgainWhenActivatedItsScriptOff()
-    {
-        GameObject hidden = null;
-        Engine.Build(() => hidden = new GameObject("Hidden", typeof(DeactivateOnAwake)));
-        Assert.False(hidden.activeSelf);
-        hidden.SetActive(true);
-        Engine.Step();
-        Assert.True(hidden.activeInHierarchy);
-        Assert.False(hidden.GetComponent<DeactivateOnAwake>().enabled);
     }
 
     /// <summary>A frame with two fingers that far apart across the screen's middle.</summary>

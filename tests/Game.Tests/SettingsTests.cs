@@ -48,19 +48,22 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void ThePauseButtonStopsTheLeaseAndTheSecondPressRestoresTime()
+    public void ThePauseButtonStopsTheLeaseUnderThePausedScreenAndResumeRestoresTime()
     {
         ToTheRoom(1f);
+        string before = Shown(GameHost.Do("screen"), "Roaming/LeaseLabel");
         GameHost.Do("click PauseButton");
         Assert.Equal(0f, Time.timeScale);
-        string paused = Shown(GameHost.Do("screen"), "Roaming/LeaseLabel");
         GameHost.Do("wait 3");
-        Assert.Equal(paused, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
+        string paused = GameHost.Do("screen");
+        Assert.Contains("group RoomPaused", paused);
+        Assert.DoesNotContain("OptionsButton", paused);
 
-        GameHost.Do("click PauseButton");
+        GameHost.Do("click ResumeButton");
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(before, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
         GameHost.Do("wait 3");
-        Assert.NotEqual(paused, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
+        Assert.NotEqual(before, Shown(GameHost.Do("screen"), "Roaming/LeaseLabel"));
     }
 
     [Fact]

@@ -17,7 +17,9 @@ public class StartTests : GameTest
     {
         int errors = Debug.ErrorCount;
         GameHost.Launch();
-        Assert.StartsWith("scene Splash", GameHost.Do("screen"));
+        string splash = GameHost.Do("screen");
+        Assert.StartsWith("scene Splash", splash);
+        Assert.DoesNotContain("ErrorGUI", splash);
         GameHost.Do("click StartButton");
         GameHost.Do("wait 3");
         string arrived = GameHost.Do("screen");
@@ -102,5 +104,6 @@ public class StartTests : GameTest
         Engine.LoadSceneNow(SplashScene.Name);
         Engine.Step();
         Assert.Contains("label ErrorGUI/ErrorLabel: ERROR", GameHost.Do("screen"));
+        Assert.False(GameObject.Find("ErrorGUI").GetComponent<DeactivateOnAwake>().enabled);
     }
 }

@@ -63,8 +63,13 @@ public class VOTests : GameTest
         var log = new List<string>();
         Debug.Listener = log.Add;
         Assert.Equal(EVOEventError.FAILED_TO_FIND, VOEventManager.PlayEvent("NoSuchLine", true));
+        Assert.Equal(EVOEventError.FAILED_TO_FIND, VOEventManager.PlayEventAfterDelay("NoQueuedLine", 1f));
         Debug.Listener = null;
         Assert.Contains("Warning: VO event 'NoSuchLine' not found: skipped", log);
+        Assert.Contains("Warning: VO event 'NoQueuedLine' not found: skipped", log);
+        GameHost.Do("swipe left");
+        GameHost.Do("wait 3");
+        Assert.Equal(EVOEventError.OK, VOEventController.PlayNextEvent(true));
         GameHost.Do("click OptionsButton");
         GameHost.Do("wait 3");
         Assert.Equal(EVOEventError.FAILED_TO_FIND, VOEventController.PlayNextEvent(true));
