@@ -240,16 +240,13 @@ public static class GameHost
 
     // ---- Touches (MobileInput) ----
 
-    /// <summary>A finger down and up at the object's point on screen, through the camera that shows its layer.</summary>
+    /// <summary>A finger down and up at the object's point on screen, through the camera that shows its layer (a widget there is clicked).</summary>
     static string Tap(string name)
     {
         Vector2 at;
         string missing = OnScreen("tap", name, out at);
         if (missing != null) return missing;
-        Touch(at, Vector2.zero, TouchPhase.Began);
-        Touch(at, Vector2.zero, TouchPhase.Ended);
-        Input.SetTouches();
-        Wait(InputSettle);
+        Stroke(at, at, 0);
         return "tapped " + name + " at " + (int)at.x + "," + (int)at.y;
     }
 
@@ -312,7 +309,7 @@ public static class GameHost
         return "";
     }
 
-    /// <summary>The finger's stroke, to MobileInput and, as UICamera does, to the widget it went down on (press, drag, release).</summary>
+    /// <summary>The finger's stroke, to MobileInput and, as UICamera does, to the widget it went down on (press, drag when it moves, release; a click if it did not).</summary>
     static void Stroke(Vector2 from, Vector2 to, int steps)
     {
         GameObject widget = WidgetAt(from);
@@ -322,7 +319,7 @@ public static class GameHost
         for (int i = 1; i <= steps; i++)
         {
             Vector2 next = from + (to - from) * ((float)i / steps);
-            if (widget != null) NGUIEvents.Drag(widget, next - at);
+            if (widget != null && next != at) NGUIEvents.Drag(widget, next - at);
             Touch(next, next - at, TouchPhase.Moved);
             at = next;
         }
