@@ -89,8 +89,14 @@ public class CameraInputDogTests : GameTest
         GameHost.Do("swipe left");
         GameHost.Do("wait 2");
 
-        // The shop counter, behind a debug button's lower half: a tap on the button leaves it, a tap above opens it.
-        Assert.Contains("group Roaming", TapAt(860, 484));
+        // The shop counter, behind a debug button's lower half: a tap on the button clicks it (the lease moves on) and
+        // leaves the counter, as does a tap by the button's name; a tap above opens it.
+        System.TimeSpan before = ClientManager.Timer.RemainingTime;
+        Assert.Contains("group Roaming\n  camera CT_Room\n", TapAt(860, 484));
+        Assert.StartsWith("tapped AdvanceLeaseButton", GameHost.Do("tap AdvanceLeaseButton"));
+        Assert.Contains("group Roaming\n  camera CT_Room\n", GameHost.Do("screen"));
+        System.TimeSpan advanced = System.TimeSpan.FromMinutes(2 * ClientExitPart.AdvanceLeaseMinutes);
+        Assert.InRange(before - ClientManager.Timer.RemainingTime, advanced, advanced + System.TimeSpan.FromSeconds(1));
         Assert.Contains("group ShopInfo\n  camera CT_Room, moving to CT_Shop", TapAt(860, 580));
     }
 
