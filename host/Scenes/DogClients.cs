@@ -1,7 +1,8 @@
 // The dog clients ClientGenerator spawns: one placeholder prefab per breed (DogDefinition, DogAIController and its
 // states), the animation group they share (the Animation with the clips DogAIController's states and VOAnimation
-// play, the body and face AnimStateMachines, the skeleton), and the model prefabs DogDefinition loads from
-// Resources (the meshes it moves into the animation group, with the Head and Outfits nodes it looks up).
+// play, the body and face AnimStateMachines), and the model prefabs DogDefinition loads from Resources (the
+// skeleton and meshes it moves into the animation group, with the Head, Whole and Outfits nodes it looks up; the
+// husky's ear-fix heads it swaps in under a hat).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,7 +11,7 @@ public static class DogClients
     /// <summary>Resources path of a breed's model prefab (DogDefinition.m_ModelPrefabName); "_LOD" ends the low-res one's.</summary>
     public static string ModelPath(ClientGenerator.EClientType type) { return "Dogs/" + type; }
 
-    /// <summary>Bones below the animation group's first child; minigames and VO search them by name.</summary>
+    /// <summary>Bones below the model's first child, moved into the animation group; minigames and VO search them by name.</summary>
     static readonly string[] s_Bones =
     {
         "CAT_Root/CAT_Pelvis/CAT_Spine/CAT_Neck/CAT_Head/CAT_HEAD_PROP",
@@ -20,12 +21,15 @@ public static class DogClients
         "CAT_Root/CAT_Pelvis/CAT_RHip/CAT_RKnee/CAT_RAnkle",
     };
 
+    /// <summary>The head's meshes, in the order the ear fix pairs them with its own.</summary>
+    static readonly string[] s_HeadMeshes = { "HeadMesh", "EarsMesh" };
+
     /// <summary>The clips VOAnimation picks for a "GENERIC" line.</summary>
     static readonly string[] s_GenericSpeech = { "sp_lab_gen_speech_01", "sp_lab_gen_speech_03", "sp_lab_gen_speech_04", "sp_lab_gen_speech_05" };
 
     /// <summary>
     /// Fills the generator's definitions (every breed from level 0, either gender) and registers the model
-    /// prefabs in Resources.
+    /// prefabs in Resources, with the husky's ear-fix ones.
     /// </summary>
     public static void Build(ClientGenerator generator)
     {
@@ -33,9 +37,18 @@ public static class DogClients
         DogAIController walker = null;
         foreach (ClientGenerator.EClientType type in System.Enum.GetValues(typeof(ClientGenerator.EClientType)))
         {
-            Resources.Register(ModelPath(type), ModelPrefab(type.ToString()));
-            Resources.Register(ModelPath(type) + "_LOD", ModelPrefab(type + "_LOD"));
+            Resources.Register(ModelPath(type), ModelPrefab(type.ToString(), false));
+            Resources.Register(ModelPath(type) + "_LOD", ModelPrefab(type + "_LOD", true));
             GameObject prefab = ClientPrefab(type, animationGroup);
+            if (type == ClientGenerator.EClientType.Husky)
+            {
+                // Only a husky's ears need the fix under a hat (DogDefinition.UpdateEarFix).
+                DogDefinition definition = prefab.GetComponent<DogDefinition>();
+                definition.m_EarFixHeadModelPrefabName = ModelPath(type) + "_EarFix";
+                definition.m_EarFixLODModelPrefabName = ModelPath(type) + "_LOD_EarFix";
+                Resources.Register(definition.m_EarFixHeadModelPrefabName, EarFixPrefab(type + "_EarFix", s_HeadMeshes));
+                Resources.Register(definition.m_EarFixLODModelPrefabName, EarFixPrefab(type + "_LOD_EarFix", "Body"));
+            }
             generator.m_ClientDefinitions.Add(new ClientGenerator.C_ClientDef(0, prefab, type, Client.EGenderType.Any));
             walker = prefab.GetComponent<DogAIController>();
         }
@@ -70,17 +83,12 @@ public static class DogClients
     }
 
     /// <summary>
-    /// The animation group: the Animation and both state machines on its root, the skeleton as its first child
-    /// (root motion mixes from the first grandchild).
+    /// The animation group: the Animation and both state machines on its root; the model's skeleton becomes its
+    /// first child (root motion mixes from the first grandchild), the model's mesh node its second.
     /// </summary>
     static GameObject AnimationGroupPrefab()
     {
         GameObject group = SceneBuilder.Prefab("DogAnimationGroup");
-        foreach (string bone in s_Bones)
-        {
-            SceneBuilder.Chain(group.transform, bone);
-        }
-
         Animation animation = group.AddComponent<Animation>();
         // One-shot body clips hold their last frame (ClampForever) so the states see them reach their end.
         foreach (string pose in new[] { "DOG_STAND_STATIC", "DOG_WALK_STATIC", "DOG_SITTING_STATIC" })
@@ -227,24 +235,47 @@ public static class DogClients
 
     /// <summary>
     /// A model prefab as DogDefinition takes it apart: its first child holds the parts moved into the animation
-    /// group, the mesh node among them holding Head (its meshes), the body, and Outfits (one skinned mesh per
-    /// outfit slot, named as the slot).
+    /// group, the skeleton then the mesh node (the second child, where the ear fix looks), holding the body (in
+    /// Whole on the low-res model, the node its ear fix swaps), Head (its meshes) and Outfits (one skinned mesh
+    /// per outfit slot, named as the slot).
     /// </summary>
-    static GameObject ModelPrefab(string name)
+    static GameObject ModelPrefab(string name, bool lowRes)
     {
         GameObject model = SceneBuilder.Prefab(name);
-        Transform meshes = SceneBuilder.Chain(model.transform, name + "_Model/Meshes");
+        Transform parts = SceneBuilder.Obj(name + "_Model", model.transform).transform;
+        foreach (string bone in s_Bones)
+        {
+            SceneBuilder.Chain(parts, bone);
+        }
+        Transform meshes = SceneBuilder.Obj("Meshes", parts).transform;
         // The body comes first: DogDefinition takes the first skinned mesh for the dog's bounds.
-        SkinnedMesh(meshes, "Body").localBounds = new Bounds(new Vector3(0f, 4f, 0f), new Vector3(6f, 8f, 12f));
+        Transform whole = lowRes ? SceneBuilder.Obj("Whole", meshes).transform : meshes;
+        SkinnedMesh(whole, "Body").localBounds = new Bounds(new Vector3(0f, 4f, 0f), new Vector3(6f, 8f, 12f));
         Transform head = SceneBuilder.Obj("Head", meshes).transform;
-        SkinnedMesh(head, "HeadMesh");
-        SkinnedMesh(head, "EarsMesh");
+        foreach (string mesh in s_HeadMeshes)
+        {
+            SkinnedMesh(head, mesh);
+        }
         Transform outfits = SceneBuilder.Obj("Outfits", meshes).transform;
         foreach (string slot in new[] { "Glasses", "Collar", "Hat", "Jacket" })
         {
             SkinnedMesh(outfits, slot);
         }
         return model;
+    }
+
+    /// <summary>
+    /// An ear-fix model prefab (DogDefinition.EnableEarFix): below its root, a blank mesh for each of the meshes it
+    /// stands in for, in their order, named as they are with "_EarFix".
+    /// </summary>
+    static GameObject EarFixPrefab(string name, params string[] meshes)
+    {
+        GameObject fix = SceneBuilder.Prefab(name);
+        foreach (string mesh in meshes)
+        {
+            SkinnedMesh(fix.transform, mesh + "_EarFix");
+        }
+        return fix;
     }
 
     static SkinnedMeshRenderer SkinnedMesh(Transform parent, string name)
