@@ -160,6 +160,33 @@ public class ShopTests : GameTest
         Assert.False(PlayerPrefs.HasKey("ClientEquiped_Costumes"));
     }
 
+    /// <summary>
+    /// A husky under a hat wears the ear-fix head (on a weak device, the ear-fix low-res dog, its whole), and the
+    /// meshes it came with again once the hat is cleared.
+    /// </summary>
+    [Theory]
+    [InlineData("", "Head", "HeadMesh_EarFix EarsMesh_EarFix", "HeadMesh EarsMesh")]
+    [InlineData("systemMemorySize=512", "Whole", "Body_EarFix", "Body")]
+    public void AHuskyUnderAHatWearsTheEarFixHeadUntilTheHatIsCleared(string device, string node, string fixedMeshes, string ownMeshes)
+    {
+        Environment.SetEnvironmentVariable("GAME_DEVICE", device);
+        PlayerPrefs.SetInt("HatRedPurchased", 1);
+        // Draws whose first client is a husky.
+        UnityEngine.Random.seed = 13;
+        ToTheRoom();
+        Assert.Equal(ClientGenerator.EClientType.Husky, ClientManager.MainClient.Definition.m_Type);
+        Func<string> meshes = () => string.Join(" ", ClientManager.MainClient.GetComponentsInChildren<SkinnedMeshRenderer>()
+            .Where(r => r.transform.parent.name == node).Select(r => r.sharedMesh.name));
+        Assert.Equal(ownMeshes, meshes());
+
+        Use("Wardrobe");
+        GameHost.Do("click HatsTab");
+        Assert.StartsWith("dropped", GameHost.Do("drop " + Owned + RedHat + " Closet"));
+        Assert.Equal(fixedMeshes, meshes());
+        GameHost.Do("click ClearButton");
+        Assert.Equal(ownMeshes, meshes());
+    }
+
     [Fact]
     public void TheKioskOpensItsPageAndPlaysATrailerThenQuitsBack()
     {
