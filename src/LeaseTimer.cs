@@ -19,19 +19,9 @@ public class LeaseTimer : MonoBehaviour
 	/// </summary>
 	private long m_SavedSeconds = -1;
 
-	public TimeSpan LeaseTime
-	{
-		get { return m_LeaseTime; }
-	}
-
 	public TimeSpan RemainingTime
 	{
 		get { return m_RemainingTime; }
-	}
-
-	public bool IsRunning
-	{
-		get { return m_bRunning; }
 	}
 
 	/// <summary>

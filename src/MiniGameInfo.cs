@@ -49,11 +49,6 @@ public class MiniGameInfo : InspectableObjectInfo
 		set { m_TimePlayed = value; }
 	}
 
-	public float BestTimePlayed
-	{
-		get { return m_BestTimePlayed; }
-	}
-
 	/// <summary>
 	/// Keyed by the game's name when one is linked, else by this object's name.
 	/// </summary>

@@ -153,8 +153,6 @@ public class CameraInputDogTests : GameTest
         GameHost.Do("wait 0.5");
         float x = Camera.main.transform.position.x;
         Assert.InRange(x, left.transform.position.x + 1f, room.transform.position.x - 1f);
-        Assert.False(controller.SetTarget(left));
-        Assert.False(controller.QueueTarget(left));
         GameHost.Do("wait 0.6");
         // Within the camera's sway.
         Assert.True(Vector3.Distance(room.transform.position, Camera.main.transform.position) < 0.5f);

@@ -15,16 +15,6 @@ public class ChoreTests : GameTest
         return ClientManager.MainClient.Profile.GetChoreValue(type, out refused);
     }
 
-    /// <summary>The station tapped and used: the camera at the chore, the chore's group showing.</summary>
-    static string Use(string station)
-    {
-        Assert.StartsWith("tapped " + station, GameHost.Do("tap " + station));
-        GameHost.Do("wait 1.5");
-        Assert.StartsWith("clicked InspectChore/UseButton", GameHost.Do("click UseButton"));
-        GameHost.Do("wait 1.5");
-        return GameHost.Do("screen");
-    }
-
     /// <summary>The screens shown over the seconds (the award feed's notices come one after another).</summary>
     static string Watch(float seconds)
     {

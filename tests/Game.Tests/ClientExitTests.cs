@@ -45,8 +45,6 @@ public class ClientExitTests : GameTest
         Assert.Equal(credit, GameCredit.Instance.InGameCredit);
         Assert.Equal(xp, PlayerLevel.Instance.XP);
         Assert.Equal(ClientGenerator.EClientType.Husky, ClientManager.MainClient.Definition.m_Type);
-        Assert.True(ClientManager.Timer.IsRunning);
-        Assert.Equal(ClientManager.MainClient.Profile.m_LeaseTime, ClientManager.Timer.LeaseTime);
 
         Assert.Contains("Hello! I'm staying with you", WaitForGroup(ClientManager.kArriveLeaveGUIName));
         GameHost.Do("click ContinueButton");
@@ -55,7 +53,8 @@ public class ClientExitTests : GameTest
         string roaming = GameHost.Do("screen");
         Assert.Equal(credit.ToString(), Shown(roaming, "Roaming/CreditLabel"));
         Assert.Equal("XP " + xp + "/100", Shown(roaming, "Roaming/XPLabel"));
-        Assert.InRange(ClientManager.Timer.LeaseTime - ClientManager.Timer.RemainingTime, System.TimeSpan.FromSeconds(4), System.TimeSpan.FromSeconds(20));
+        // The new client's whole lease, running.
+        Assert.InRange(ClientManager.MainClient.Profile.m_LeaseTime - ClientManager.Timer.RemainingTime, System.TimeSpan.FromSeconds(4), System.TimeSpan.FromSeconds(20));
         Assert.Equal(errors, Debug.ErrorCount);
     }
 

@@ -22,6 +22,10 @@ public abstract class GameTest : IDisposable
         PSNHelper.ResetService();
         // The same draws every run, so a test takes the same path each time.
         UnityEngine.Random.seed = 7;
+        // The shop's and closet's tabs as a fresh start of the game has them (statics outlive a scene).
+        ShopMain.FunctionState = ShopMain.EFunctions.None;
+        ShopMain.CategoryState = ShopMain.ECategories.None;
+        ClosetMain.CategoryState = ShopMain.ECategories.None;
         GameHost.Start();
     }
 
@@ -47,6 +51,16 @@ public abstract class GameTest : IDisposable
         GameHost.Do("wait 3");
         for (int i = 0; i < 3; i++) GameHost.Do("click ContinueButton");
         GameHost.Do("wait " + settle.ToString(CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>The object tapped and used, the camera settled each time: the screen then.</summary>
+    protected static string Use(string obj)
+    {
+        Assert.StartsWith("tapped " + obj, GameHost.Do("tap " + obj));
+        GameHost.Do("wait 1.5");
+        Assert.StartsWith("clicked", GameHost.Do("click UseButton"));
+        GameHost.Do("wait 1.5");
+        return GameHost.Do("screen");
     }
 
     /// <summary>The screen once it shows the text, waited for in quarter seconds, up to the seconds given.</summary>

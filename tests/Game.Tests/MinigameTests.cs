@@ -198,17 +198,9 @@ public class MinigameTests : GameTest
         Vector3 offset = Quaternion.Inverse(restRotation) * (cam.position - rest);
         Assert.InRange(offset.z / offset.y, 3.5f, 4.5f);
 
-        GameHost.Do("tilt 1 0 0");
-        GameHost.Do("wait 1");
-        string falling = GameHost.Do("screen");
-        Assert.Equal("Balance", Group(falling));
-        Assert.Equal("0.00", Shown(falling, "Balance/BalanceSlider"));
-        GameHost.Do("wait 2");
-        Assert.Equal("MiniGameGameOver", Group(GameHost.Do("screen")));
-
+        // Past the other end from the first test's fall, the dog falls too.
         GameHost.Do("tilt -1 0 0");
-        GameHost.Do("click RestartButton");
-        GameHost.Do("wait 4");
+        GameHost.Do("wait 2");
         Assert.Equal("1.00", Shown(GameHost.Do("screen"), "Balance/BalanceSlider"));
         GameHost.Do("wait 2");
         Assert.Equal("MiniGameGameOver", Group(GameHost.Do("screen")));

@@ -10,13 +10,6 @@ public class RenderingEffectsTests : GameTest
 {
     const string BlueCollar = "(0)Item [0000 000040 Blue Collar]";
 
-    public RenderingEffectsTests()
-    {
-        ShopMain.FunctionState = ShopMain.EFunctions.None;
-        ShopMain.CategoryState = ShopMain.ECategories.None;
-        ClosetMain.CategoryState = ShopMain.ECategories.None;
-    }
-
     /// <summary>The game started on a device (GAME_DEVICE), its first client in the room.</summary>
     static void ToTheRoomOn(string device)
     {
@@ -29,14 +22,6 @@ public class RenderingEffectsTests : GameTest
     static Renderer Part(Transform root, string name)
     {
         return root.GetComponentsInChildren<Renderer>(true).First(r => r.name == name);
-    }
-
-    static void Use(string obj)
-    {
-        GameHost.Do("tap " + obj);
-        GameHost.Do("wait 1.2");
-        GameHost.Do("click UseButton");
-        GameHost.Do("wait 4");
     }
 
     [Fact]
@@ -95,6 +80,7 @@ public class RenderingEffectsTests : GameTest
         // In the closet, close up: a layer (and mask) each, the nearer drawn later; the chest, past the back layer's
         // distance, in the back layer, drawn after them.
         Use("Wardrobe");
+        GameHost.Do("wait 2.5");
         Assert.Equal(new[] { 3001, 3000, 3002 }, new[] { "Fur_Tail", "Fur_Back", "Fur_Chest" }.Select(n => Part(Dog, n + "_outer").sharedMaterial.renderQueue));
         Assert.Equal(3, outers.Select(o => o.sharedMaterial.GetTexture("_AlphaTex")).Distinct().Count());
     }

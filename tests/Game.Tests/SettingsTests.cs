@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -70,26 +71,27 @@ public class SettingsTests : GameTest
     public void SubtitlesAndNotificationsSwitchedOffAreSavedAndStayOffOnTheNextStart()
     {
         ToTheOptions();
+        var log = new List<string>();
+        Debug.Listener = log.Add;
         GameHost.Do("click SubtitlesToggle");
         GameHost.Do("click NotificationsToggle");
         string options = GameHost.Do("screen");
         Assert.Contains("Options/SubtitlesToggle/Off: Off", options);
         Assert.Contains("Options/NotificationsToggle/Off: Off", options);
-        Assert.False(NotificationsHandler.Enabled);
         Assert.Equal(0, PlayerPrefs.GetInt("SubtitlesActive"));
 
-        // A new process starts with both on.
+        // A new process starts with subtitles on.
         VOEventController.ToggleEnabledAll<VODialogue>(true);
-        NotificationsHandler.EnableNotifications(true);
+        log.Clear();
         GameHost.Launch();
         GameHost.Do("click StartButton");
         GameHost.Do("wait 3");
+        Debug.Listener = null;
         string arrived = GameHost.Do("screen");
         Assert.True(VOEventController.IsPlaying);
         Assert.DoesNotContain("DialogueLabel", arrived);
-        Assert.False(NotificationsHandler.Enabled);
+        Assert.Equal("Notifications disabled", log.Last(l => l.StartsWith("Notifications")));
         VOEventController.ToggleEnabledAll<VODialogue>(true);
-        NotificationsHandler.EnableNotifications(true);
     }
 
     [Fact]

@@ -10,27 +10,11 @@ public class ShopTests : GameTest
     const string RainJacket = "Item [0002 000120 Rain Jacket]", BlueCollar = "Item [0000 000040 Blue Collar]";
     const string Owned = "(0)", NotOwned = "(1)";
 
-    public ShopTests()
-    {
-        // As a fresh start of the game has them (statics outlive a scene).
-        ShopMain.FunctionState = ShopMain.EFunctions.None;
-        ShopMain.CategoryState = ShopMain.ECategories.None;
-        ClosetMain.CategoryState = ShopMain.ECategories.None;
-    }
-
     /// <summary>The game started with the credit saved, the client welcomed, the room showing.</summary>
     static void ToTheRoom(int credit = 0)
     {
         PlayerPrefs.SetInt("InGameCredit", credit);
         ToTheRoom(1.2f);
-    }
-
-    /// <summary>The object tapped, the camera settled on it, UseButton clicked.</summary>
-    static void Use(string obj)
-    {
-        GameHost.Do("tap " + obj);
-        GameHost.Do("wait 1.2");
-        GameHost.Do("click UseButton");
     }
 
     static string Screen(params string[] commands)
