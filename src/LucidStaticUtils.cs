@@ -11,12 +11,10 @@ using Random = UnityEngine.Random;
 public static class LucidStaticUtils
 {
 	/// <summary>
-	/// Which match BinarySearchIntKey returns when several entries share the key.
+	/// Which match BinarySearchIntKey returns when several entries share the key: the last.
 	/// </summary>
 	public enum EBinarySearchOption
 	{
-		FindAnyInstance,
-		FindFirstInstance,
 		FindLastInstance
 	}
 
@@ -172,24 +170,16 @@ public static class LucidStaticUtils
 	}
 
 	/// <summary>
-	/// Puts dst where src is. In world space, position and rotation are matched in the world and
-	/// the local scale copied; otherwise the local values are copied.
+	/// Puts dst where src is: position and rotation are matched in the world and the local scale
+	/// copied. Only world space is done; the callers pass bWorldSpace true.
 	/// </summary>
 	public static void CopyTransform(Transform src, Transform dst, bool bWorldSpace)
 	{
 		if (src == null || dst == null)
 			return;
 
-		if (bWorldSpace)
-		{
-			dst.position = src.position;
-			dst.rotation = src.rotation;
-		}
-		else
-		{
-			dst.localPosition = src.localPosition;
-			dst.localRotation = src.localRotation;
-		}
+		dst.position = src.position;
+		dst.rotation = src.rotation;
 		dst.localScale = src.localScale;
 	}
 
@@ -222,11 +212,6 @@ public static class LucidStaticUtils
 	public static bool InstallContextToBridge(string javaClass)
 	{
 		AndroidJavaClass bridge = new AndroidJavaClass(javaClass);
-		if (bridge == null)
-		{
-			Debug.LogError("Failed to create an AndroidJavaClass with address: " + javaClass);
-			return false;
-		}
 		return bridge.CallStatic<bool>("InstallContext");
 	}
 
@@ -241,7 +226,8 @@ public static class LucidStaticUtils
 	/// <summary>
 	/// Searches list[lo..hi], sorted by key, for an entry whose compare(key, entry) is 0; compare
 	/// gives a positive result when the key is above the entry. Returns the index, or -1 when no
-	/// entry has the key. With several equal entries the option picks the first, the last or any.
+	/// entry has the key. With several equal entries the last is returned (FindLastInstance, the
+	/// only option).
 	/// </summary>
 	public static int BinarySearchIntKey<T>(int key, List<T> list, int lo, int hi, Func<int, T, int> compare, EBinarySearchOption option)
 	{
@@ -259,12 +245,7 @@ public static class LucidStaticUtils
 			if (result == 0)
 			{
 				found = mid;
-				if (option == EBinarySearchOption.FindLastInstance)
-					lo = mid + 1;
-				else if (option == EBinarySearchOption.FindFirstInstance)
-					hi = mid - 1;
-				else
-					break;
+				lo = mid + 1;
 			}
 			else if (result > 0)
 			{
