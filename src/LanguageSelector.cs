@@ -12,26 +12,10 @@ public static class LanguageSelector
 	private static readonly Dictionary<string, string> m_LanguageCodes = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase)
 	{
 		{ "English", "en" },
-		{ "French", "fr" },
-		{ "German", "de" },
-		{ "Spanish", "es" },
-		{ "Italian", "it" },
-		{ "Dutch", "nl" },
-		{ "Portuguese", "pt" },
-		{ "Russian", "ru" },
-		{ "Polish", "pl" },
-		{ "Swedish", "sv" },
-		{ "Danish", "da" },
-		{ "Norwegian", "no" },
-		{ "Finnish", "fi" },
-		{ "Turkish", "tr" },
-		{ "Japanese", "ja" },
-		{ "Korean", "ko" },
-		{ "Chinese", "zh" },
 	};
 
 	/// <summary>
-	/// The code of Localization's current language, e.g. "fr" for "French". A language already
+	/// The code of Localization's current language, e.g. "en" for "English". A language already
 	/// named by a two-letter code gives that code; an unknown name gives the name lower-cased, and
 	/// no language "en".
 	/// </summary>
