@@ -25,8 +25,8 @@ public class RunnerMain : DodgeAndCollectMain
     //------------------------------
 
     /// <summary>
-    /// The turning world; its object's position is the centre the collectables turn about. Looked
-    /// up in the children when not set.
+    /// The turning world; its object's position is the centre the collectables turn about. Must be
+    /// set: it is not looked up.
     /// </summary>
     public RunnerWorld m_RunnerWorld;
 
@@ -74,11 +74,6 @@ public class RunnerMain : DodgeAndCollectMain
         if( LucidStaticUtils.ObjectIsNull( m_RunnerSettings, "m_RunnerSettings" ) )
         {
             return;
-        }
-
-        if( m_RunnerWorld == null )
-        {
-            m_RunnerWorld = GetComponentInChildren<RunnerWorld>();
         }
 
         if( m_ScoreLabel != null )
@@ -210,7 +205,7 @@ public class RunnerMain : DodgeAndCollectMain
     public override void UpdateWorld()
     {
         // Turns the same way and at the same rate as the collectables, so they stay on the ground.
-        if( ( m_RunnerWorld != null ) && ( m_RunnerWorld.m_WorldObject != null ) )
+        if( m_RunnerWorld.m_WorldObject != null )
         {
             m_RunnerWorld.m_WorldObject.transform.Rotate( Vector3.up, m_Speed * Time.deltaTime );
         }
@@ -517,12 +512,12 @@ public class RunnerMain : DodgeAndCollectMain
 
     /// <summary>
     /// Where a collectable turns about: the world's centre in the pool's space, or the pool's own
-    /// origin without a world. Each collectable prefab's local position is its offset from there
-    /// to the dog's line at angle 0.
+    /// origin without a world object. Each collectable prefab's local position is its offset from
+    /// there to the dog's line at angle 0.
     /// </summary>
     private Vector3 GetCollectableStartPosition()
     {
-        if( ( m_RunnerWorld != null ) && ( m_RunnerWorld.m_WorldObject != null ) )
+        if( m_RunnerWorld.m_WorldObject != null )
         {
             return m_PoolContainer.transform.InverseTransformPoint( m_RunnerWorld.m_WorldObject.transform.position );
         }
@@ -622,10 +617,7 @@ public class RunnerMain : DodgeAndCollectMain
 
         m_RunnerDog.InitDog( this );
 
-        if( m_RunnerWorld != null )
-        {
-            m_RunnerWorld.InitWorld();
-        }
+        m_RunnerWorld.InitWorld();
 
         // Interactions stay off until this callback ends the intro.
         Invoke( "OnPlayStartGameAnimationDone", m_RunnerDog.PlayStartGameAnimation() );
@@ -656,10 +648,7 @@ public class RunnerMain : DodgeAndCollectMain
 
         m_RunnerDog.CleanUp();
 
-        if( m_RunnerWorld != null )
-        {
-            m_RunnerWorld.CleanUp();
-        }
+        m_RunnerWorld.CleanUp();
 
         m_WorldUpdateEnabled = false;
         m_CollectableUpdateEnabled = false;
@@ -677,10 +666,7 @@ public class RunnerMain : DodgeAndCollectMain
 
         CancelInvoke();
 
-        if( m_RunnerWorld != null )
-        {
-            m_RunnerWorld.DestroyWorld();
-        }
+        m_RunnerWorld.DestroyWorld();
 
         m_State = eGameState.Inactive;
 
