@@ -141,8 +141,8 @@ public static class ChoresPart
 
         GUIController.C_GUIGroup inspect = scene.AddGroup(InspectGUIName);
         Transform root = SceneBuilder.Root(inspect);
-        WithInfo(SceneBuilder.Label(root, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
-        WithInfo(SceneBuilder.Label(root, "InstructionsLabel", null, "<instructions>", 0f, 250f), InspectableObjectManager.eGameInfoDataType.Instructions);
+        SceneBuilder.WithInfo(SceneBuilder.Label(root, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
+        SceneBuilder.WithInfo(SceneBuilder.Label(root, "InstructionsLabel", null, "<instructions>", 0f, 250f), InspectableObjectManager.eGameInfoDataType.Instructions);
         scene.Button(root, "UseButton", 300f, -300f);
         scene.Button(root, "BackButton", -300f, -300f);
         inspect.m_GUIObjects.Add(s_Shared.Dialogue);
@@ -227,14 +227,5 @@ public static class ChoresPart
         station.Group.m_GUIObjects.Add(shared.BackButton);
         station.Group.m_GUIObjects.Add(shared.Dialogue);
         return station;
-    }
-
-    /// <summary>The label shows the inspected object's value in place of its tag.</summary>
-    static UILabel WithInfo(UILabel label, InspectableObjectManager.eGameInfoDataType type)
-    {
-        ActiveInfoReplace replace = label.gameObject.AddComponent<ActiveInfoReplace>();
-        replace.Type = type;
-        replace.Tag = InspectableObjectManager.GetDefaultReplacementTagForType(type);
-        return label;
     }
 }

@@ -69,10 +69,10 @@ public static class ClientExitPart
     {
         GUIController.C_GUIGroup inspectGroup = scene.AddGroup(InspectGUIName);
         Transform inspect = SceneBuilder.Root(inspectGroup);
-        WithInfo(SceneBuilder.Label(inspect, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
-        WithInfo(SceneBuilder.Label(inspect, "DescriptionLabel", null, "<description>", 0f, 250f), InspectableObjectManager.eGameInfoDataType.Description);
-        WithInfo(SceneBuilder.Label(inspect, "LevelLabel", "InspectObjectLevel", null, 0f, 200f), InspectableObjectManager.eGameInfoDataType.Level);
-        ActiveOn(WithInfo(SceneBuilder.Label(inspect, "CostLabel", "InspectObjectCost", null, 300f, -250f), InspectableObjectManager.eGameInfoDataType.NextLevelCost).gameObject,
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "DescriptionLabel", null, "<description>", 0f, 250f), InspectableObjectManager.eGameInfoDataType.Description);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "LevelLabel", "InspectObjectLevel", null, 0f, 200f), InspectableObjectManager.eGameInfoDataType.Level);
+        ActiveOn(SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "CostLabel", "InspectObjectCost", null, 300f, -250f), InspectableObjectManager.eGameInfoDataType.NextLevelCost).gameObject,
             ActiveOnActiveInfoCondition.ActiveInfoCondition.HasNextLevel, true);
         ActiveOn(SceneBuilder.Label(inspect, "MaxLevelLabel", "InspectObjectMaxLevel", null, 300f, -250f).gameObject,
             ActiveOnActiveInfoCondition.ActiveInfoCondition.HasNextLevel, false);
@@ -82,13 +82,13 @@ public static class ClientExitPart
         GUIController.C_GUIGroup ensureGroup = scene.AddGroup("EnsureUpgrade");
         Transform ensure = SceneBuilder.Root(ensureGroup);
         UILabel question = SceneBuilder.Label(ensure, "QuestionLabel", "EnsureUpgradeQuestion", null, 0f, 100f);
-        WithInfo(WithInfo(question, InspectableObjectManager.eGameInfoDataType.Title), InspectableObjectManager.eGameInfoDataType.NextLevelCost);
+        SceneBuilder.WithInfo(SceneBuilder.WithInfo(question, InspectableObjectManager.eGameInfoDataType.Title), InspectableObjectManager.eGameInfoDataType.NextLevelCost);
         scene.Button(ensure, "ConfirmUpgradeButton", 150f, -100f);
         scene.Button(ensure, "CancelUpgradeButton", -150f, -100f);
 
         GUIController.C_GUIGroup deniedGroup = scene.AddGroup("DeniedUpgrade");
         Transform denied = SceneBuilder.Root(deniedGroup);
-        WithInfo(SceneBuilder.Label(denied, "DeniedLabel", "DeniedUpgradeNotice", null, 0f, 100f), InspectableObjectManager.eGameInfoDataType.NextLevelCost);
+        SceneBuilder.WithInfo(SceneBuilder.Label(denied, "DeniedLabel", "DeniedUpgradeNotice", null, 0f, 100f), InspectableObjectManager.eGameInfoDataType.NextLevelCost);
         scene.Button(denied, "CancelUpgradeButton", 0f, -100f);
 
         GameObject dialogue = SceneBuilder.Widget(scene.GuiRoot.transform, "UpgradeDialogue");
@@ -96,15 +96,6 @@ public static class ClientExitPart
         inspectGroup.m_GUIObjects.Add(dialogue);
         ensureGroup.m_GUIObjects.Add(dialogue);
         deniedGroup.m_GUIObjects.Add(dialogue);
-    }
-
-    /// <summary>The label shows the inspected object's value in place of its tag.</summary>
-    static UILabel WithInfo(UILabel label, InspectableObjectManager.eGameInfoDataType type)
-    {
-        ActiveInfoReplace replace = label.gameObject.AddComponent<ActiveInfoReplace>();
-        replace.Type = type;
-        replace.Tag = InspectableObjectManager.GetDefaultReplacementTagForType(type);
-        return label;
     }
 
     /// <summary>The widget shows only while the inspected object meets the condition (or fails it, activeWhenTrue false).</summary>

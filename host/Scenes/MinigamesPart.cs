@@ -148,15 +148,6 @@ public static class MinigamesPart
         return clip != null ? clip : SceneBuilder.AddClip(animation, name, length, wrapMode);
     }
 
-    /// <summary>A label showing the inspected minigame's value in place of its tag (ActiveInfoReplace).</summary>
-    static UILabel WithInfo(UILabel label, InspectableObjectManager.eGameInfoDataType type)
-    {
-        ActiveInfoReplace replace = label.gameObject.AddComponent<ActiveInfoReplace>();
-        replace.Type = type;
-        replace.Tag = InspectableObjectManager.GetDefaultReplacementTagForType(type);
-        return label;
-    }
-
     // ---- The shared groups ----
 
     static void EnsureSharedGroups(MainScene scene)
@@ -167,18 +158,18 @@ public static class MinigamesPart
         }
 
         Transform inspect = SceneBuilder.Root(scene.AddGroup(InspectGUI));
-        WithInfo(SceneBuilder.Label(inspect, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
-        WithInfo(SceneBuilder.Label(inspect, "DescriptionLabel", null, "<description>", 0f, 220f), InspectableObjectManager.eGameInfoDataType.Description);
-        WithInfo(SceneBuilder.Label(inspect, "HighScoreLabel", "MinigameHighScore", null, 0f, 150f), InspectableObjectManager.eGameInfoDataType.HighScore);
-        WithInfo(SceneBuilder.Label(inspect, "BestRoundLabel", "MinigameBestRound", null, 0f, 110f), InspectableObjectManager.eGameInfoDataType.BestRound);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "DescriptionLabel", null, "<description>", 0f, 220f), InspectableObjectManager.eGameInfoDataType.Description);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "HighScoreLabel", "MinigameHighScore", null, 0f, 150f), InspectableObjectManager.eGameInfoDataType.HighScore);
+        SceneBuilder.WithInfo(SceneBuilder.Label(inspect, "BestRoundLabel", "MinigameBestRound", null, 0f, 110f), InspectableObjectManager.eGameInfoDataType.BestRound);
         ActiveGameButton(inspect, "PlayButton", "OnPlayButtonClick", 0f, -200f);
         // Through the manager to the inspected info (InspectableObjectInfo.OnClick: back to the room).
         scene.Button(inspect, "BackButton", -400f, -300f);
         SceneBuilder.Dialogue(inspect);
 
         Transform instructions = SceneBuilder.Root(scene.AddGroup(InstructionsGUI));
-        WithInfo(SceneBuilder.Label(instructions, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
-        WithInfo(SceneBuilder.Label(instructions, "InstructionsLabel", null, "<instructions>", 0f, 150f), InspectableObjectManager.eGameInfoDataType.Instructions);
+        SceneBuilder.WithInfo(SceneBuilder.Label(instructions, "TitleLabel", null, "<title>", 0f, 300f), InspectableObjectManager.eGameInfoDataType.Title);
+        SceneBuilder.WithInfo(SceneBuilder.Label(instructions, "InstructionsLabel", null, "<instructions>", 0f, 150f), InspectableObjectManager.eGameInfoDataType.Instructions);
         ActiveGameButton(instructions, "StartButton", "OnEnsurePlaySuccess", 200f, -200f);
         ActiveGameButton(instructions, "BackButton", "OnEnsurePlayFailButton", -200f, -200f);
         SceneBuilder.Dialogue(instructions);
@@ -192,8 +183,8 @@ public static class MinigamesPart
         GUIController.C_GUIGroup gameOverGroup = scene.AddGroup(GameOverGUI);
         Transform gameOver = SceneBuilder.Root(gameOverGroup);
         SceneBuilder.Label(gameOver, "GameOverLabel", "MinigameGameOver", null, 0f, 320f);
-        WithInfo(SceneBuilder.Label(gameOver, "HighScoreLabel", "MinigameHighScore", null, 0f, 280f), InspectableObjectManager.eGameInfoDataType.HighScore);
-        WithInfo(SceneBuilder.Label(gameOver, "BestRoundLabel", "MinigameBestRound", null, 0f, 250f), InspectableObjectManager.eGameInfoDataType.BestRound);
+        SceneBuilder.WithInfo(SceneBuilder.Label(gameOver, "HighScoreLabel", "MinigameHighScore", null, 0f, 280f), InspectableObjectManager.eGameInfoDataType.HighScore);
+        SceneBuilder.WithInfo(SceneBuilder.Label(gameOver, "BestRoundLabel", "MinigameBestRound", null, 0f, 250f), InspectableObjectManager.eGameInfoDataType.BestRound);
         // MiniGameMain finds the panel as "GameOver/AwardPanel" in the group's objects.
         GameObject awardRoot = SceneBuilder.Widget(gameOver, "GameOver");
         gameOverGroup.m_GUIObjects.Add(awardRoot);

@@ -156,6 +156,15 @@ public static class SceneBuilder
         return label;
     }
 
+    /// <summary>The label shows the inspected object's value (a minigame's too) in place of its tag (ActiveInfoReplace).</summary>
+    public static UILabel WithInfo(UILabel label, InspectableObjectManager.eGameInfoDataType type)
+    {
+        ActiveInfoReplace replace = label.gameObject.AddComponent<ActiveInfoReplace>();
+        replace.Type = type;
+        replace.Tag = InspectableObjectManager.GetDefaultReplacementTagForType(type);
+        return label;
+    }
+
     /// <summary>
     /// A button: a widget with a collider (so touches on it count as touches on the GUI), whose click NGUI's
     /// UIButtonMessage forwards to the target (as OnClick unless another function is named).
