@@ -1,4 +1,3 @@
-// Station helper ready.
 // Main scene part: the chores' shared GUI and stations (AddStation, used by the other chores' parts too), bathing and
 // brushing.
 using UnityEngine;

@@ -1,4 +1,3 @@
-// Minigame helper ready.
 // Main scene part: the minigames' shared GUI groups (the inspect screen of a tapped minigame object, instructions,
 // pause, game over with its award panel, advert, round won), the helper adding one minigame (AddMinigame), and the
 // Balance and Walkies minigames.
