@@ -10,7 +10,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject == null ? null : m_GameObject.transform; } }
         public override string name { get { return m_GameObject == null ? base.name : m_GameObject.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
 
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
@@ -22,8 +21,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() where T : Component { return m_GameObject.GetComponentInChildren<T>(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-        public T GetComponentInParent<T>() where T : Component { return m_GameObject.GetComponentInParent<T>(); }
 
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
@@ -33,19 +30,12 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value) { m_GameObject.BroadcastMessage(methodName, value); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName) { m_GameObject.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { m_GameObject.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, value, options); }
 
         public Renderer renderer { get { return m_GameObject.renderer; } }
         public Animation animation { get { return m_GameObject.animation; } }
         public Collider collider { get { return m_GameObject.collider; } }
         public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
-        public Camera camera { get { return m_GameObject.camera; } }
         public ParticleSystem particleSystem { get { return m_GameObject.particleSystem; } }
-        public AudioSource audio { get { return m_GameObject.audio; } }
-        public Light light { get { return m_GameObject.light; } }
 
         /// <summary>Engine hook: once a frame after LateUpdate, for components on active objects (Behaviours when enabled).</summary>
         internal virtual void EngineUpdate() { }
