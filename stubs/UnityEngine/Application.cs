@@ -3,28 +3,17 @@ using System;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         internal static string s_LoadedLevelName = "";
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static bool isLoadingLevel { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string loadedLevelName { get { return s_LoadedLevelName; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
-
-        /// <summary>Loads the registered scene at the end of this frame.</summary>
-        public static void LoadLevel(string name)
-        {
-            if (!Engine.HasScene(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
-            Engine.RequestLoad(name, null);
-        }
 
         /// <summary>Loads the registered scene in the background; null for an unknown one.</summary>
         public static AsyncOperation LoadLevelAsync(string name)
@@ -36,7 +25,6 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-        public static void Quit() { Console.WriteLine("Application.Quit"); }
     }
 
     public class AsyncOperation : YieldInstruction
