@@ -24,65 +24,29 @@ namespace UnityEngine
             return new Rect(left, top, right - left, bottom - top);
         }
 
-        public float x { get { return m_XMin; } set { m_XMin = value; } }
-        public float y { get { return m_YMin; } set { m_YMin = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
+        public float x { get { return m_XMin; } }
+        public float y { get { return m_YMin; } }
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
 
-        public Vector2 center
-        {
-            get { return new Vector2(x + m_Width / 2f, y + m_Height / 2f); }
-            set
-            {
-                m_XMin = value.x - m_Width / 2f;
-                m_YMin = value.y - m_Height / 2f;
-            }
-        }
-
-        // Setting a min keeps the opposite max where it was; setting a max keeps the min.
         public float xMin
         {
             get { return m_XMin; }
-            set
-            {
-                float oldMax = xMax;
-                m_XMin = value;
-                m_Width = oldMax - m_XMin;
-            }
         }
 
         public float yMin
         {
             get { return m_YMin; }
-            set
-            {
-                float oldMax = yMax;
-                m_YMin = value;
-                m_Height = oldMax - m_YMin;
-            }
         }
 
         public float xMax
         {
             get { return m_Width + m_XMin; }
-            set { m_Width = value - m_XMin; }
         }
 
         public float yMax
         {
             get { return m_Height + m_YMin; }
-            set { m_Height = value - m_YMin; }
-        }
-
-        // Min edges inside, max edges outside.
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
 
         public static bool operator ==(Rect a, Rect b)
