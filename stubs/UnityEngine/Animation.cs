@@ -243,20 +243,6 @@ namespace UnityEngine
             return s != null && s.m_Enabled;
         }
 
-        public void Rewind()
-        {
-            foreach (AnimationState s in m_States) s.time = 0f;
-        }
-
-        public void Rewind(string name)
-        {
-            AnimationState s = Find(name);
-            if (s != null) s.time = 0f;
-        }
-
-        /// <summary>Nothing is posed here.</summary>
-        public void Sample() { }
-
         /// <summary>Keeps the playing states of the layer at one normalised time, moving at their weighted normalised speed.</summary>
         public void SyncLayer(int layer)
         {

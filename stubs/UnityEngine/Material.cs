@@ -84,7 +84,6 @@ namespace UnityEngine
             return propertyName != null && (m_Floats.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName));
         }
 
-        public void SetFloat(string propertyName, float value) { OwnTables(); m_Floats[propertyName] = value; }
         public float GetFloat(string propertyName) { float v; return m_Floats.TryGetValue(propertyName, out v) ? v : 0f; }
 
         public void SetVector(string propertyName, Vector4 vector) { OwnTables(); m_Vectors[propertyName] = vector; }

@@ -19,8 +19,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { m_Invokes.Add(new Invoker { Name = methodName, Due = Time.time + time, Rate = repeatRate }); }
         public void CancelInvoke() { m_Invokes.Clear(); }
         public void CancelInvoke(string methodName) { m_Invokes.RemoveAll(i => i.Name == methodName); }
-        public bool IsInvoking() { return m_Invokes.Count > 0; }
-        public bool IsInvoking(string methodName) { return m_Invokes.Exists(i => i.Name == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -29,9 +27,6 @@ namespace UnityEngine
             var result = Messages.Call(this, methodName, value, true);
             return result is IEnumerator e ? Coroutines.Start(this, e, methodName) : null;
         }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.MethodName == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Root == routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
     }
 

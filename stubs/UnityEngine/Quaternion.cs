@@ -134,13 +134,6 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
-        // Degrees between the two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Dot(a, b);
-            return Mathf.Acos(Math.Min(Math.Abs(d), 1f)) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);
@@ -172,15 +165,6 @@ namespace UnityEngine
                 wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
                 wb = (float)(Math.Sin(t * theta) / sinTheta);
             }
-            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
-        // Normalised linear blend, t clamped to 0..1; the shorter way round.
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float sign = Dot(a, b) < 0f ? -1f : 1f;
-            float wa = 1f - t, wb = t * sign;
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
