@@ -42,18 +42,6 @@ public class PSNHelper : MonoBehaviour
     static List<string> s_Friends = new List<string>();
     static List<SentGift> s_SentGifts = new List<SentGift>();
 
-    /// <summary>The user signed in to PSN on this device, or null when signed out.</summary>
-    public static string AccountId
-    {
-        get { return s_AccountId; }
-    }
-
-    /// <summary>The signed-in user's friends' online ids.</summary>
-    public static List<string> Friends
-    {
-        get { return new List<string>(s_Friends); }
-    }
-
     /// <summary>When true, the service refuses gifts (PSN_GiftSent(false)).</summary>
     public static bool GiftsFail = false;
 
