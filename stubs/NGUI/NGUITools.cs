@@ -1,4 +1,4 @@
-// Stands in for NGUI's NGUITools: activation, UI sound playback, child creation and parent search helpers.
+// Stands in for NGUI's NGUITools: UI sound playback, the active check and the parent search helper.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -74,77 +74,6 @@ public static class NGUITools
     public static bool GetActive(GameObject go)
     {
         return go != null && go.activeInHierarchy;
-    }
-
-    /// <summary>
-    /// Activating turns the object on and, when none of its children is on, every child too, down
-    /// the tree; deactivating turns off the object only (its children go dark with it).
-    /// </summary>
-    public static void SetActive(GameObject go, bool state)
-    {
-        if (go == null)
-        {
-            return;
-        }
-        if (state)
-        {
-            Activate(go.transform);
-        }
-        else
-        {
-            go.SetActive(false);
-        }
-    }
-
-    static void Activate(Transform t)
-    {
-        t.gameObject.SetActive(true);
-
-        for (int i = 0; i < t.childCount; ++i)
-        {
-            if (t.GetChild(i).gameObject.activeSelf)
-            {
-                return;
-            }
-        }
-
-        for (int i = 0; i < t.childCount; ++i)
-        {
-            Activate(t.GetChild(i));
-        }
-    }
-
-    /// <summary>A new empty object under the parent, at its origin and on its layer.</summary>
-    public static GameObject AddChild(GameObject parent)
-    {
-        GameObject go = new GameObject();
-        Attach(parent, go);
-        return go;
-    }
-
-    /// <summary>A copy of the prefab under the parent, at its origin and on its layer.</summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab)
-    {
-        GameObject go = Object.Instantiate(prefab) as GameObject;
-        if (go != null)
-        {
-            Attach(parent, go);
-        }
-        return go;
-    }
-
-    static void Attach(GameObject parent, GameObject go)
-    {
-        if (parent == null)
-        {
-            return;
-        }
-        Transform t = go.transform;
-        t.parent = parent.transform;
-        t.localPosition = Vector3.zero;
-        t.localRotation = Quaternion.identity;
-        t.localScale = Vector3.one;
-        go.layer = parent.layer;
     }
 
     /// <summary>The component on the object, else on the nearest parent having one; null if none does.</summary>

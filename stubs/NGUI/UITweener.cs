@@ -177,20 +177,6 @@ public abstract class UITweener : MonoBehaviour
         Sample(mFactor, false);
     }
 
-    /// <summary>Plays the other way.</summary>
-    public void Toggle()
-    {
-        if (mFactor > 0f)
-        {
-            mAmountPerDelta = -amountPerDelta;
-        }
-        else
-        {
-            mAmountPerDelta = Mathf.Abs(amountPerDelta);
-        }
-        enabled = true;
-    }
-
     /// <summary>Sets the tweened property for the shaped factor.</summary>
     protected abstract void OnUpdate(float factor, bool isFinished);
 
