@@ -38,15 +38,10 @@ public static class NGUIEvents
 
         UICamera.MouseOrTouch touch = new UICamera.MouseOrTouch();
         touch.pos = ScreenPoint(widget);
-        touch.lastPos = touch.pos;
         touch.current = widget;
         touch.pressed = widget;
-        touch.clickTime = Time.realtimeSinceStartup;
 
         UICamera.currentTouch = touch;
-        UICamera.currentTouchID = 0;
-        UICamera.lastTouchPosition = touch.pos;
-        UICamera.hoveredObject = widget;
         UICamera.lastHit = HitOn(widget);
 
         UICamera.Notify(widget, "OnPress", true);
@@ -70,11 +65,8 @@ public static class NGUIEvents
 
         UICamera.MouseOrTouch touch = UICamera.currentTouch;
         touch.dragged = widget;
-        touch.lastPos = touch.pos;
         touch.pos += delta;
         touch.delta = delta;
-        touch.totalDelta += delta;
-        UICamera.lastTouchPosition = touch.pos;
 
         UICamera.Notify(widget, "OnDrag", delta);
         return true;
@@ -100,8 +92,6 @@ public static class NGUIEvents
         {
             touch.current = target;
             touch.pos = ScreenPoint(target);
-            UICamera.lastTouchPosition = touch.pos;
-            UICamera.hoveredObject = target;
             UICamera.lastHit = HitOn(target);
         }
         else
@@ -132,7 +122,6 @@ public static class NGUIEvents
     static void EndTouch()
     {
         UICamera.currentTouch = null;
-        UICamera.currentTouchID = -1;
     }
 
     /// <summary>A hit on the widget's collider at its position, as UICamera's raycast gives it.</summary>
