@@ -29,16 +29,13 @@ public class Localization : MonoBehaviour
     /// <summary>Used when no language was saved in PlayerPrefs ("Language").</summary>
     public string startingLanguage = "English";
 
-    /// <summary>Language files looked at (by name) before Resources.</summary>
-    public TextAsset[] languages;
-
     Dictionary<string, string> mDictionary = new Dictionary<string, string>();
     string mLanguage;
 
     /// <summary>
-    /// The language's name. Setting it loads the file of that name (from languages, else
-    /// Resources.Load(name)), saves the choice, and sends OnLocalize(this) to every UI root. A
-    /// language without a file leaves an empty table, so every key reads as itself.
+    /// The language's name. Setting it loads the file of that name (Resources.Load(name)), saves
+    /// the choice, and sends OnLocalize(this) to every UI root. A language without a file leaves
+    /// an empty table, so every key reads as itself.
     /// </summary>
     public string currentLanguage
     {
@@ -54,18 +51,6 @@ public class Localization : MonoBehaviour
 
             if (!string.IsNullOrEmpty(value))
             {
-                if (languages != null)
-                {
-                    foreach (TextAsset asset in languages)
-                    {
-                        if (asset != null && asset.name == value)
-                        {
-                            Load(value, asset);
-                            return;
-                        }
-                    }
-                }
-
                 TextAsset txt = Resources.Load(value, typeof(TextAsset)) as TextAsset;
                 if (txt != null)
                 {
@@ -91,11 +76,6 @@ public class Localization : MonoBehaviour
             DontDestroyOnLoad(gameObject);
 
             currentLanguage = PlayerPrefs.GetString("Language", startingLanguage);
-
-            if (string.IsNullOrEmpty(mLanguage) && languages != null && languages.Length > 0 && languages[0] != null)
-            {
-                currentLanguage = languages[0].name;
-            }
         }
         else
         {
