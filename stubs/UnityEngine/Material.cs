@@ -65,10 +65,9 @@ namespace UnityEngine
             set { m_RenderQueue = value; }
         }
 
-        /// <summary>The "_Color" property; white until set.</summary>
+        /// <summary>Sets the "_Color" property.</summary>
         public Color color
         {
-            get { return HasProperty("_Color") ? GetColor("_Color") : Color.white; }
             set { SetColor("_Color", value); }
         }
 
@@ -77,11 +76,6 @@ namespace UnityEngine
         {
             get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
-        }
-
-        public bool HasProperty(string propertyName)
-        {
-            return propertyName != null && (m_Floats.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName));
         }
 
         public float GetFloat(string propertyName) { float v; return m_Floats.TryGetValue(propertyName, out v) ? v : 0f; }

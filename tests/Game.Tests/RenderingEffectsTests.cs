@@ -121,7 +121,7 @@ public class RenderingEffectsTests : GameTest
         Assert.Same(tank.GetComponent<WaterBase>(), tile.waterBase);
         Assert.Same(tank.GetComponent<PlanarReflection>(), tile.reflection);
         Vector4 light = tank.GetComponent<WaterBase>().sharedMaterial.GetVector("_WorldLightDir");
-        Assert.True(Vector3.Distance(GameObject.Find("Sun").transform.forward, light) < 1e-4f);
+        Assert.True(Vector3.Distance(GameObject.Find("Sun").transform.forward, new Vector3(light.x, light.y, light.z)) < 1e-4f);
     }
 
     [Fact]
