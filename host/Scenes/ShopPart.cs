@@ -60,10 +60,7 @@ public static class ShopPart
 
     static void InfoLabel(Transform parent, string name, InspectableObjectManager.eGameInfoDataType type, float y)
     {
-        string tag = InspectableObjectManager.GetDefaultReplacementTagForType(type);
-        ActiveInfoReplace replace = SceneBuilder.Label(parent, name, null, tag, 0f, y).gameObject.AddComponent<ActiveInfoReplace>();
-        replace.Type = type;
-        replace.Tag = tag;
+        SceneBuilder.WithInfo(SceneBuilder.Label(parent, name, null, InspectableObjectManager.GetDefaultReplacementTagForType(type), 0f, y), type);
     }
 
     /// <summary>A checkbox tab: clicking it sends OnActivate to its own object; the first of a row starts checked.</summary>

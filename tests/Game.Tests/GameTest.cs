@@ -53,6 +53,16 @@ public abstract class GameTest : IDisposable
         GameHost.Do("wait " + settle.ToString(CultureInfo.InvariantCulture));
     }
 
+    /// <summary>A later start on the same saved data: the client is back, the room shows.</summary>
+    protected static void BackToTheRoom()
+    {
+        GameHost.Launch();
+        GameHost.Do("click StartButton");
+        GameHost.Do("wait 3");
+        GameHost.Do("click ContinueButton");
+        GameHost.Do("wait 2");
+    }
+
     /// <summary>The object tapped and used, the camera settled each time: the screen then.</summary>
     protected static string Use(string obj)
     {

@@ -84,11 +84,8 @@ public class MinigameTests : GameTest
         Assert.Equal("XP 5/100", Shown(room, "Roaming/XPLabel"));
 
         // The next start finds the high score and best round.
-        GameHost.Launch();
-        GameHost.Do("click StartButton");
-        GameHost.Do("wait 3");
-        GameHost.Do("click ContinueButton");
-        GameHost.Do("wait 3");
+        BackToTheRoom();
+        GameHost.Do("wait 1");
         GameHost.Do("tap BalanceObject");
         string back = GameHost.Do("screen");
         Assert.Equal("High score 5", Shown(back, "MiniGameInspect/HighScoreLabel"));

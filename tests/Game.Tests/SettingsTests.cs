@@ -107,11 +107,7 @@ public class SettingsTests : GameTest
         Assert.Equal(0.25f, NGUITools.soundVolume, 3);
 
         // The next start: the client is back, straight to the room.
-        GameHost.Launch();
-        GameHost.Do("click StartButton");
-        GameHost.Do("wait 3");
-        GameHost.Do("click ContinueButton");
-        GameHost.Do("wait 2");
+        BackToTheRoom();
         GameHost.Do("click OptionsButton");
         GameHost.Do("wait 3");
         options = GameHost.Do("screen");
