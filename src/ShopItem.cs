@@ -328,15 +328,19 @@ public class ShopItem : DragPanelItem, IShopStateChangeListener
         if (StoreDisplayObjects() == false)
             return;
             
-        // None means no change has reached this item yet, so it takes the current shop states.
+        // None means no change has reached this item yet, so it takes the current shop states and
+        // is listed or hidden by them, as a change would do.
         if (m_ShopFunctionState == ShopMain.EFunctions.None)
         {
             m_ShopFunctionState = ShopMain.FunctionState;
+            m_ActiveByFunction = (m_ShopFunctionState != ShopMain.EFunctions.Gifting || IsGiftable);
         }
-        if (m_ShopCategoryState == ShopMain.ECategories.None)
+        if (m_ShopCategoryState == ShopMain.ECategories.None && ShopMain.CategoryState != ShopMain.ECategories.None)
         {
             m_ShopCategoryState = ShopMain.CategoryState;
+            m_ActiveByCategory = (m_ShopCategoryState == Type);
         }
+        gameObject.SetActive(m_ActiveByFunction && m_ActiveByCategory);
 
         bool bUnlocked = ItemUnlocked;
 

@@ -107,6 +107,17 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void OnTheNextStartTheShopListsOnlyTheOpenTabsItems()
+    {
+        ToTheRoom();
+        Restart();
+        BackToTheRoom();
+        string hats = Use("ShopCounter");
+        Assert.Contains(RedHat, hats);
+        Assert.DoesNotContain(BlueCollar, hats);
+    }
+
+    [Fact]
     public void AnOutfitDroppedOnTheDogIsWornSavedAndWornAgainAfterARestart()
     {
         ToTheRoom();
