@@ -181,6 +181,11 @@ public class SplashScreen : MonoBehaviour
 
 					m_State = ESplashScreenStates.AllDone;
 				}
+				else
+				{
+					// Until then the splash objects cycle within m_CycleBounds.
+					goto case ESplashScreenStates.Playing;
+				}
 				
 				break;
 
@@ -223,9 +228,6 @@ public class SplashScreen : MonoBehaviour
 	private void OnSplashComplete()
 	{
 		m_bSplashComplete = true;
-		// Stop calls Reset and hides every splash object, and the state is then moved straight to
-		// WaitingLevel.
-		Stop();
 		
 		// If we need to show the obb downloader, do it now
 		m_State = ESplashScreenStates.WaitingLevel;
@@ -233,6 +235,8 @@ public class SplashScreen : MonoBehaviour
 		DownloadObb obbDownloader = GetComponent<DownloadObb>();
 		if(obbDownloader != null && !obbDownloader.OBBFileExists()) 
 		{
+			// Stop calls Reset and hides every splash object, so the downloader shows alone.
+			Stop();
 			obbDownloader.MakeActive();
 			// If we use the OBB downloader, also move on to allSet.
 			// Internally, the obb downloader will make sure this instance is killed off when that is finished, so we won't need to do anything else here.

@@ -61,7 +61,15 @@ public class StartTests : GameTest
         string second = GameHost.Do("screen");
         Assert.Contains("[GameLogo]", second);
         Assert.DoesNotContain("[StudioLogo]", second);
-        GameHost.Do("wait " + SplashScene.DisplayTime);
+        // The last logo stays up, frame by frame, until the main scene is ready.
+        string screen = second;
+        for (int frame = 0; frame < 100 && screen.StartsWith("scene Splash"); frame++)
+        {
+            Assert.Contains("[GameLogo]", screen);
+            GameHost.Do("wait 0.02");
+            screen = GameHost.Do("screen");
+        }
+        GameHost.Do("wait 0.1");
         Assert.StartsWith("scene " + MainScene.Name + ", group PressStartScreen", GameHost.Do("screen"));
     }
 
