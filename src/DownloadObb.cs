@@ -242,10 +242,11 @@ public class DownloadObb : MonoBehaviour
 				yield return null;
 			}
 
-			// On an error the state stays LoadingOBB and no error screen is shown.
 			if ( !string.IsNullOrEmpty( www.error ) )
 			{
 				Log( "---www error: " + www.error );
+				m_CurrentState = eDownloaderState.Error;
+				ShowErrorInSplash( "ERROR" );
 			}
 			else
 			{
