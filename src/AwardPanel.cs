@@ -443,9 +443,9 @@ public class AwardPanel : MonoBehaviour
 
         bool timeOut        = m_AwardTweenTime < 0.0f;
 
-        // Rises from 0 to 1 as the current phase timer runs down. It is scaled by the fade-in time
-        // even in the Award and FadeOut phases.
-        float fadeAlpha     = m_AwardFadeInTime == 0.0f ? 1.0f : 1.0f - ( m_AwardTweenTime / m_AwardFadeInTime );
+        // Rises from 0 to 1 as the current phase timer runs down over that phase's time.
+        float phaseTime     = m_AwardingState == EAwardingAnimState.FadeIn ? m_AwardFadeInTime : m_AwardingState == EAwardingAnimState.Award ? m_AwardAwardTime : m_AwardFadeOutTime;
+        float fadeAlpha     = phaseTime == 0.0f ? 1.0f : 1.0f - ( m_AwardTweenTime / phaseTime );
 
         float deltaCredit   = 0.0f;
         float deltaXP       = 0.0f;
@@ -473,12 +473,12 @@ public class AwardPanel : MonoBehaviour
                     if( m_Awards[ m_ActiveAwardIdx ].CreditValue != 0 ||
                         m_Awards[ m_ActiveAwardIdx ].XPValue != 0 )
                     {
-                        // On timeout the rest of the award is added in one step. The value is
-                        // amount * remaining seconds, which equals the remainder only when
-                        // m_AwardAwardTime is 1. For example, 100 credit with 0.2 s left adds 20.
-                        float remainingTime = m_AwardAwardTime - m_TimeSpentAwarding;
-                        deltaCredit = (float)m_Awards[ m_ActiveAwardIdx ].CreditValue * remainingTime;
-                        deltaXP = (float)m_Awards[ m_ActiveAwardIdx ].XPValue * remainingTime;
+                        // On timeout the rest of the award is added in one step: the amount times
+                        // the share of the award time left. For example, 100 credit with 0.2 s of
+                        // 1 s left adds 20.
+                        float remainingShare = m_AwardAwardTime == 0.0f ? 1.0f : ( m_AwardAwardTime - m_TimeSpentAwarding ) / m_AwardAwardTime;
+                        deltaCredit = (float)m_Awards[ m_ActiveAwardIdx ].CreditValue * remainingShare;
+                        deltaXP = (float)m_Awards[ m_ActiveAwardIdx ].XPValue * remainingShare;
                     }
 
                     m_AwardingState     = EAwardingAnimState.FadeOut;
