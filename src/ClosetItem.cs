@@ -217,7 +217,7 @@ public class ClosetItem : DragPanelItem
 	}
 
 	/// <summary>
-	/// The outlines are hidden while the item is dragged.
+	/// The outlines are hidden while the item is dragged, and shown again when it is let go.
 	/// </summary>
 	public void	OnDragDropStart()
 	{
@@ -229,5 +229,9 @@ public class ClosetItem : DragPanelItem
 
 	public void	OnDragDropStop()
 	{
+		if (!StoreDisplayObjects())
+			return;
+		m_EquipedSprite.gameObject.SetActive(m_bEquiped);
+		m_OutlineSprite.gameObject.SetActive(true);
 	}
 }
