@@ -106,6 +106,9 @@ public class DragPanelContentManager : SerializableObject
 
     public void RefreshContent()   
     {
+        if (ItemsInfo == null)
+            return;
+
         // Refreshes every component linked to each item info.
         foreach (KeyValuePair<string, DragPanelItemInfo> entry in ItemsInfo)
         {
