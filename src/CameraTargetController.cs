@@ -180,7 +180,7 @@ public class CameraTargetController : MonoBehaviour
 	
 	public bool QueueTarget( CameraTarget target, ETransitionType trasitionType = m_kDefaultTransitionType, CameraTargetInfo.StateChangeFoo callback = null )
 	{
-		if ( target == null || bIsTransitioning || m_TargetQueue.Count >= m_MaxQueueSize )
+		if ( target == null || m_TargetQueue.Count >= m_MaxQueueSize )
 		{
 			return false;
 		}
@@ -210,12 +210,17 @@ public class CameraTargetController : MonoBehaviour
 		CameraTarget target = bIsTransitioning ? NextTarget : null;
 		if ( target )
 		{
+			CameraTargetInfo info = m_TargetQueue.Peek();
 			m_TargetQueue.Clear();
+			m_TargetQueueEnd = null;
 		
 			m_CurrentTarget.OnCameraLeaveTarget( m_CameraComponent );
+			m_PreviousTarget = m_CurrentTarget;
 			m_CurrentTarget = target;
 			m_CurrentTarget.ConfigureCamera( m_CameraComponent );
 			m_LerpAmt = 0.0f;
+			
+			info.State = ECameraTargetState.Assigned;
 			
 			return true;
 		}

@@ -160,10 +160,16 @@ public class CameraInputDogTests : GameTest
             CameraTargetController.ECameraTargetState.LerpingIn_Over, CameraTargetController.ECameraTargetState.Assigned }, states);
         Assert.Same(left, controller.PreviousTarget);
 
-        // Cut short: the next target is taken at once; nothing to go to is refused.
+        // Cut short: the next target is taken at once, the view left is the one to go back to, and the caller is told
+        // of the arrival; nothing to go to is refused.
         Assert.True(controller.QueuePreviousTarget());
         Assert.True(controller.ForceFinishTransition());
         Assert.Equal(left.transform.rotation, Camera.main.transform.rotation);
+        Assert.Same(room, controller.PreviousTarget);
+        states.Clear();
+        Assert.True(controller.QueueTarget(room, CameraTargetController.ETransitionType.ETT_Lerp, record));
+        Assert.True(controller.ForceFinishTransition());
+        Assert.Equal(new[] { CameraTargetController.ECameraTargetState.Queued, CameraTargetController.ECameraTargetState.Assigned }, states);
         Assert.False(controller.ForceFinishTransition());
         Assert.False(controller.SetTarget(null));
     }
