@@ -97,11 +97,10 @@ public class FPS : MonoBehaviour
 
 				m_CurrentSampleIndex = 0;
 			}
-
-			// With one sample per update the index stays 0, so every counted frame updates the
-			// labels.
-			if ( m_SamplesPerUpdate > 1 )
+			else
 			{
+				// Never reached with one sample per update, so the index stays 0 and every counted
+				// frame updates the labels.
 				++m_CurrentSampleIndex;
 			}
 		}

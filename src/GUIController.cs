@@ -149,7 +149,7 @@ public class GUIController : MonoBehaviour
 					{
 						// Comparing with == null uses Unity's overloaded operator, so this also
 						// catches a list slot whose object has been destroyed.
-						if(obj.gameObject == null) {
+						if(obj == null) {
 							Debug.LogWarning("An empty GUIObj detected in GUIGroup '" + m_Name + "'");
 							continue;
 						} else {

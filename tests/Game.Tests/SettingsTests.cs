@@ -46,6 +46,14 @@ public class SettingsTests : GameTest
         Debug.Listener = null;
         Assert.Contains("Warning: Failed to find the GUI group name 'Nowhere'", log);
         Assert.Contains("group Roaming", GameHost.Do("screen"));
+
+        // A slot of the room's group left empty is passed over with a warning as the room's group is put away.
+        GUIController.FindGroup("Roaming").m_GUIObjects.Add(null);
+        Debug.Listener = log.Add;
+        GameHost.Do("click OptionsButton");
+        Debug.Listener = null;
+        Assert.Contains("Warning: An empty GUIObj detected in GUIGroup 'Roaming'", log);
+        Assert.Contains("group Options", GameHost.Do("screen"));
     }
 
     [Fact]
@@ -123,6 +131,9 @@ public class SettingsTests : GameTest
         string roaming = GameHost.Do("screen");
         Assert.Equal("50.00", Shown(roaming, "Roaming/FPS/FPS_Average"));
         Assert.Equal("[50.00, 50.00]", Shown(roaming, "Roaming/FPS/FPS_MinMax"));
+        // Slower frames (25 fps): the next average is theirs alone.
+        for (int i = 0; i < 6; i++) Engine.Step(0.04f);
+        Assert.Equal("25.00", Shown(GameHost.Do("screen"), "Roaming/FPS/FPS_Average"));
 
         GameHost.Do("click OptionsButton");
         Transform title = GameHost.FindActive("Options/TitleLabel").transform;
