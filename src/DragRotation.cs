@@ -75,16 +75,16 @@ public class DragRotation : MonoBehaviour
             rotation.x *= m_YSpeed;
             rotation.y *= m_XSpeed;
 
-            // Clamps so the total never passes the limit; e.g. total 20, step 10, limit 25 gives a
-            // step of 5, keeping the original step's sign.
+            // Clamps so the total never passes the limit on the side it heads for; e.g. total 20,
+            // limit 25: a step of 10 gives 5, a step of -60 gives -45.
             if (Mathf.Abs(m_TotalRotation.x + rotation.x) > m_MaxYAngle)
             {
-                rotation.x = (m_MaxYAngle - Mathf.Abs(m_TotalRotation.x)) * ((rotation.x > 0) ? 1 : -1);
+                rotation.x = m_MaxYAngle * ((m_TotalRotation.x + rotation.x > 0) ? 1 : -1) - m_TotalRotation.x;
             }
 
             if (Mathf.Abs(m_TotalRotation.y + rotation.y) > m_MaxXAngle)
             {
-                rotation.y = (m_MaxXAngle - Mathf.Abs(m_TotalRotation.y)) * ((rotation.y > 0) ? 1 : -1);
+                rotation.y = m_MaxXAngle * ((m_TotalRotation.y + rotation.y > 0) ? 1 : -1) - m_TotalRotation.y;
             }
 
             if (m_DragTouch.phase == TouchPhase.Ended || m_DragTouch.phase == TouchPhase.Canceled)

@@ -376,14 +376,15 @@ public class MobileInput : MonoBehaviour
                         {
                             // A swipe is decided on release from the averaged recent deltas, not
                             // the total distance from origin.
-                            if (exTouch.averageDeltaPosition.magnitude > SwipeThreashold)
+                            bool bFingerSwiped = exTouch.averageDeltaPosition.magnitude > SwipeThreashold;
+                            if (bFingerSwiped)
                             {
                                 bSwiped = true;
                             }
 
                             foreach (GameObject go in m_ExtraListeners)
                             {
-                                if (bSwiped)
+                                if (bFingerSwiped)
                                 {
                                     go.SendMessage(m_kSWIPE_MSG_NAME, exTouch.averageDeltaPosition, SendMessageOptions.DontRequireReceiver);
                                 }

@@ -42,14 +42,16 @@ public class OTS_SetGUIGroupAndCameraTarget : MonoBehaviour {
 	void Start()
 	{
 		m_Controller = Camera.main.GetComponent<CameraTargetController>();
-		// Disabling the component does not stop MESSAGE_OnTouch being called, and that method uses
-		// m_Controller directly.
+		// Disabling the component does not stop MESSAGE_OnTouch being called, so that method
+		// checks m_Controller itself.
 		if (m_Controller == null)
 			enabled = false;
 	}
 
     public void MESSAGE_OnTouch()
     {
+		if (m_Controller == null) return;
+
 		// When the check is enabled, touching does nothing unless the attached info reports that
 		// it can be activated.
 		if (m_CheckInspectableInfo && !InspectableInfoCheck()) return;

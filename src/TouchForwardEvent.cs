@@ -158,7 +158,7 @@ public class TouchForwardEvent : CollisionCAndPComponent
                         count++;
                     }
 
-                    m_LinkedTarget = parent.gameObject;
+                    m_LinkedTarget = parent != null ? parent.gameObject : null;
                 }
             }
             else

@@ -130,6 +130,33 @@ public class CameraInputDogTests : GameTest
         Assert.False(copy.m_ForwardOnTouch);
         copy.m_TargetType = TouchForwardEvent.ETargetType.MainClient;
         Assert.Equal("{\"m_TargetType\":1,\"m_ForwardOnDrag\":false,\"m_ForwardOnSwipe\":false,\"m_ForwardOnTouch\":false}", copy.Serialize().ToString());
+        // A parent count past the copy's own parents links nothing; its flags are still read.
+        copy.DeSerialize(JSON.Parse("{\"m_TargetType\":0,\"m_TargetParentCount\":9,\"m_ForwardOnTouch\":true}"));
+        Assert.Null(copy.m_LinkedTarget);
+        Assert.True(copy.m_ForwardOnTouch);
+    }
+
+    /// <summary>A view's touch handler where the camera has no target controller turns itself off: a tap on it does nothing.</summary>
+    [Fact]
+    public void ATapOnAViewsHandlerWithNoCameraControllerDoesNothing()
+    {
+        OTS_SetGUIGroupAndCameraTarget handler = null;
+        Engine.Build(() =>
+        {
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.AddComponent<MobileInput>();
+            GameObject box = new GameObject("Box");
+            box.transform.position = new Vector3(0f, 0f, 10f);
+            box.AddComponent<Collider>();
+            handler = box.AddComponent<OTS_SetGUIGroupAndCameraTarget>();
+        });
+        Engine.Step();
+        int errors = Debug.ErrorCount;
+        Assert.StartsWith("tapped Box", GameHost.Do("tap Box"));
+        Assert.False(handler.enabled);
+        Assert.Equal(errors, Debug.ErrorCount);
     }
 
     [Fact]

@@ -156,6 +156,20 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(0, effects.childCount);
         GameHost.Do("tap FishTank");
         Assert.Equal(0, effects.childCount);
+
+        // Turned to the limit and, the finger still down, drawn back quickly: the view turns to the other side.
+        Finger(TouchPhase.Began, 0f);
+        for (int i = 0; i < 10; i++) Finger(TouchPhase.Moved, 2f);
+        Assert.True(offset.PrevRotationalOffset.y > 1f);
+        for (int i = 0; i < 5; i++) Finger(TouchPhase.Moved, -20f);
+        Assert.True(offset.PrevRotationalOffset.y < -1f);
+    }
+
+    /// <summary>A frame with one finger down in the room's middle, moved sideways by the pixels.</summary>
+    static void Finger(TouchPhase phase, float dx)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(300f, 300f), deltaPosition = new Vector2(dx, 0f), deltaTime = Engine.FrameStep });
+        Engine.Step();
     }
 
     /// <summary>The sway's track wraps at a whole turn (2π), so its offset carries on as the sine it follows.</summary>
