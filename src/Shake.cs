@@ -129,7 +129,7 @@ public class Shake : MonoBehaviour
         m_Infos.Add(m_DefaultShake);
 
         if (m_PlayOnStart)
-            Play();
+            Play(true);
 
         m_TransOffset = TransformOffset.GetComponentFrom(gameObject);
 
@@ -145,7 +145,7 @@ public class Shake : MonoBehaviour
             Reset();
 
         if (m_PlayOnEnable)
-            Play();
+            Play(true);
     }
 
     void Update()
@@ -165,6 +165,7 @@ public class Shake : MonoBehaviour
         bool bFirst = true;
         Vector3 tmp = Vector3.zero;
         int numInfosDone = 0;
+        int numInfosPlayed = 0;
 
         for (int j = 0; j < m_Infos.Count; j++)
         {
@@ -172,6 +173,8 @@ public class Shake : MonoBehaviour
 
             if (!m_bPlayDefault && info == m_DefaultShake)
                 continue;
+
+            numInfosPlayed++;
 
             // A shake lasts until its longest curve ends; each curve needs at least one key or
             // this indexing fails.
@@ -213,9 +216,8 @@ public class Shake : MonoBehaviour
                 m_Infos.Remove(info);
         }
 
-        // Done infos are counted before removal, so this stops only when every counted info has
-        // finished and was kept, or all are gone.
-        if (numInfosDone == m_Infos.Count)
+        // Stops once every info played this frame has finished, or none was played.
+        if (numInfosDone == numInfosPlayed)
             Stop();
 
         return result;

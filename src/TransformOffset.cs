@@ -13,6 +13,7 @@ public class TransformOffset : MonoBehaviour
 
 	private Vector3 m_PositionalOffset = Vector3.zero;
 	private Vector3 m_RotationalOffset = Vector3.zero;
+	private Quaternion m_AppliedRotation = Quaternion.identity;
 	private Vector3 m_ScaleOffset = Vector3.zero;
 
 	private bool m_ResetPosition = true;
@@ -102,9 +103,10 @@ public class TransformOffset : MonoBehaviour
 		if (m_ResetRotation)
 			ResetRotation();
 
-		// Adding through Euler angles can pick a different but equivalent angle triple, so removal
-		// may not restore the exact base Euler values.
+		// The turn applied is kept, so that removing it restores the base rotation exactly.
+		Quaternion baseRotation = transform.localRotation;
 		transform.localRotation = Quaternion.Euler(transform.localRotation.eulerAngles + m_RotationalOffset);
+		m_AppliedRotation = Quaternion.Inverse(baseRotation) * transform.localRotation;
 		PrevRotationalOffset = m_RotationalOffset;
 		m_ResetRotation = true;
 
@@ -124,7 +126,8 @@ public class TransformOffset : MonoBehaviour
 
 	private void ResetRotation()
 	{
-		transform.localRotation = Quaternion.Euler(transform.localRotation.eulerAngles - m_RotationalOffset);
+		transform.localRotation = transform.localRotation * Quaternion.Inverse(m_AppliedRotation);
+		m_AppliedRotation = Quaternion.identity;
 		m_RotationalOffset = Vector3.zero;
 	}
 

@@ -248,6 +248,55 @@ public class RenderingEffectsTests : GameTest
     }
 
     /// <summary>
+    /// Shakes set to play on start or on enable play their own shake and end with it; two one-off shakes ending
+    /// together end the play, so the next one plays in full. A turn past straight down comes off as it went on.
+    /// </summary>
+    [Fact]
+    public void ShakesPlayTheirOwnShakeAndEndAndATurnPastStraightDownComesOffExactly()
+    {
+        Shake onStart = null, onEnable = null;
+        TransformOffset turned = null;
+        Engine.Build(() =>
+        {
+            onStart = new GameObject("OnStart").AddComponent<Shake>();
+            onStart.m_PlayOnStart = true;
+            onEnable = new GameObject("OnEnable").AddComponent<Shake>();
+            onEnable.m_PlayOnEnable = true;
+            onStart.m_DefaultShake = Bump();
+            onEnable.m_DefaultShake = Bump();
+            turned = new GameObject("Turned").AddComponent<TransformOffset>();
+        });
+        Engine.Step();
+        TransformOffset offset = onStart.GetComponent<TransformOffset>();
+        Assert.Equal(1f, offset.PrevPositionalOffset.x);
+        Assert.Equal(1f, onEnable.GetComponent<TransformOffset>().PrevPositionalOffset.x);
+        for (int i = 0; i < 60; i++) Engine.Step();
+        Assert.Equal(Vector3.zero, offset.PrevPositionalOffset);
+
+        onStart.Play(new[] { Bump(), Bump() });
+        for (int i = 0; i < 60; i++) Engine.Step();
+        onStart.Play(Bump());
+        Engine.Step();
+        Assert.Equal(1f, offset.PrevPositionalOffset.x);
+
+        Quaternion down = Quaternion.Euler(80f, 0f, 0f);
+        turned.transform.localRotation = down;
+        for (int i = 0; i < 3; i++)
+        {
+            turned.AddRotationalOffset(new Vector3(20f, 0f, 0f));
+            Engine.Step();
+        }
+        Engine.Step();
+        Assert.True(Vector3.Distance(down * Vector3.forward, turned.transform.forward) < 1e-4f);
+    }
+
+    /// <summary>A shake one along x for a second.</summary>
+    static Shake.C_ShakeInfo Bump()
+    {
+        return new Shake.C_ShakeInfo { m_XCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f) };
+    }
+
+    /// <summary>
     /// The orbit camera (no scene has one): a held finger turns it about its target's pivot by the axes, its pitch
     /// clamped to the limits, two fingers spreading apart zoom it in, down to the nearest distance.
     /// </summary>
