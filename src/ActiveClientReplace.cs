@@ -25,6 +25,7 @@ public class ActiveClientReplace : MonoBehaviour
 	/// <summary>
 	/// Used by OnValidate to spot a change of Type.
 	/// </summary>
+	[SerializeField, HideInInspector]
 	private ClientManager.eClientInfoType				prevType;
 
 	void Start ()

@@ -22,6 +22,7 @@ public class ActiveClientReplaceKey : MonoBehaviour
 	public ClientManager.eClientInfoType				Type;
 	public string										Tag;
 
+	[SerializeField, HideInInspector]
 	private ClientManager.eClientInfoType				prevType;
 
 	void Start ()

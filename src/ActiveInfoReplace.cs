@@ -22,6 +22,7 @@ public class ActiveInfoReplace : MonoBehaviour
 	public InspectableObjectManager.eGameInfoDataType	Type;
 	public string										Tag;
 
+	[SerializeField, HideInInspector]
 	private InspectableObjectManager.eGameInfoDataType	prevType;
 
 	void Start ()

@@ -52,6 +52,7 @@ public class UserDataReplace : MonoBehaviour
 	public string										m_Message = "OnDataChange";
 
 	private Ref											m_Ref;
+	[SerializeField, HideInInspector]
 	private UserDataDistributor.eUserDataType			prevType;
 	private string										m_PrevValue = string.Empty;
 

@@ -49,6 +49,7 @@ public class UserDataReplaceKey : MonoBehaviour
 	public UserDataDistributor.eUserDataType			Type;
 	public string										Tag;
 
+	[SerializeField, HideInInspector]
 	private UserDataDistributor.eUserDataType			prevType;
 
 	void Start ()
