@@ -61,9 +61,8 @@ public sealed class ORef<T> : Ref where T : UnityEngine.Object
     /// </summary>
     public override string ToString()
 	{
-		// Throws if Value is null while the reference is enabled; when disabled the value is never
-		// touched, so a null asset is harmless then.
-		return Enabled ? m_Value.ToString() : string.Empty;
+		// Empty when disabled or when no asset is set.
+		return ( Enabled && m_Value != null ) ? m_Value.ToString() : string.Empty;
 	}
     
 }
