@@ -337,9 +337,7 @@ public class FurLayerManager : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		// Destroys the Camera component itself; the hidden GameObject holding it is not destroyed
-		// here.
-		DestroyImmediate(m_FurCamera);
+		DestroyImmediate(m_FurCamera.gameObject);
 
 		foreach(C_FurLayer layer in m_Layers)
 		{

@@ -261,7 +261,11 @@ public class FurShader : MonoBehaviour {
 		}
 		if(!m_FinsObject.renderer.sharedMaterial.shader.name.StartsWith("Basic/TexturedAddAlpha"))
 		{
-			m_FinsObject.renderer.sharedMaterial.shader = Shader.Find("Basic/TexturedAddAlpha");
+			Shader shader = Shader.Find("Basic/TexturedAddAlpha");
+			if(shader != null)
+			{
+				m_FinsObject.renderer.material.shader = shader;
+			}
 		}
 
 		bool bHasCameraCounterPart = false;

@@ -59,12 +59,12 @@ public class GUIController : MonoBehaviour
 		private bool m_bSearchedForDialoguePlayer = false;
 
 		/// <summary>
-		/// Clears the cached dialogue player after an editor change. m_bSearchedForDialoguePlayer
-		/// is left as it is, so a group that has already been searched does not search again.
+		/// Clears the cached dialogue player after an editor change, so the next call searches again.
 		/// </summary>
 		public void OnValidate()
 		{
 			m_DialoguePlayer = null;
+			m_bSearchedForDialoguePlayer = false;
 		}
 
 		/// <summary>

@@ -70,7 +70,7 @@ public class ParticleTrigger : MonoBehaviour
 		{
 			Start();
 		}
-		if (!m_ParticleSystem.isPlaying)
+		if (m_ParticleSystem != null && !m_ParticleSystem.isPlaying)
 		{
 			Activate();
 		}
@@ -82,7 +82,7 @@ public class ParticleTrigger : MonoBehaviour
 		{
 			Start();
 		}
-		if (m_ParticleSystem.isPlaying)
+		if (m_ParticleSystem != null && m_ParticleSystem.isPlaying)
 		{
 			Deactivate();
 		}
