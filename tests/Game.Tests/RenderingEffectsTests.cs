@@ -156,6 +156,20 @@ public class RenderingEffectsTests : GameTest
         Assert.Equal(0, effects.childCount);
         GameHost.Do("tap FishTank");
         Assert.Equal(0, effects.childCount);
+
+        // Turned to the limit and, the finger still down, drawn back quickly: the view turns to the other side.
+        Finger(TouchPhase.Began, 0f);
+        for (int i = 0; i < 10; i++) Finger(TouchPhase.Moved, 2f);
+        Assert.True(offset.PrevRotationalOffset.y > 1f);
+        for (int i = 0; i < 5; i++) Finger(TouchPhase.Moved, -20f);
+        Assert.True(offset.PrevRotationalOffset.y < -1f);
+    }
+
+    /// <summary>A frame with one finger down in the room's middle, moved sideways by the pixels.</summary>
+    static void Finger(TouchPhase phase, float dx)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(300f, 300f), deltaPosition = new Vector2(dx, 0f), deltaTime = Engine.FrameStep });
+        Engine.Step();
     }
 
     /// <summary>The sway's track wraps at a whole turn (2π), so its offset carries on as the sine it follows.</summary>
@@ -231,6 +245,55 @@ public class RenderingEffectsTests : GameTest
         GameHost.Do("drag 420 384 640 384 2.5");
         GameHost.Do("wait 1.2");
         Assert.False(GameObject.Find("BathLatherTool(Clone)").GetComponent<ParticleSystem>().isPlaying);
+    }
+
+    /// <summary>
+    /// Shakes set to play on start or on enable play their own shake and end with it; two one-off shakes ending
+    /// together end the play, so the next one plays in full. A turn past straight down comes off as it went on.
+    /// </summary>
+    [Fact]
+    public void ShakesPlayTheirOwnShakeAndEndAndATurnPastStraightDownComesOffExactly()
+    {
+        Shake onStart = null, onEnable = null;
+        TransformOffset turned = null;
+        Engine.Build(() =>
+        {
+            onStart = new GameObject("OnStart").AddComponent<Shake>();
+            onStart.m_PlayOnStart = true;
+            onEnable = new GameObject("OnEnable").AddComponent<Shake>();
+            onEnable.m_PlayOnEnable = true;
+            onStart.m_DefaultShake = Bump();
+            onEnable.m_DefaultShake = Bump();
+            turned = new GameObject("Turned").AddComponent<TransformOffset>();
+        });
+        Engine.Step();
+        TransformOffset offset = onStart.GetComponent<TransformOffset>();
+        Assert.Equal(1f, offset.PrevPositionalOffset.x);
+        Assert.Equal(1f, onEnable.GetComponent<TransformOffset>().PrevPositionalOffset.x);
+        for (int i = 0; i < 60; i++) Engine.Step();
+        Assert.Equal(Vector3.zero, offset.PrevPositionalOffset);
+
+        onStart.Play(new[] { Bump(), Bump() });
+        for (int i = 0; i < 60; i++) Engine.Step();
+        onStart.Play(Bump());
+        Engine.Step();
+        Assert.Equal(1f, offset.PrevPositionalOffset.x);
+
+        Quaternion down = Quaternion.Euler(80f, 0f, 0f);
+        turned.transform.localRotation = down;
+        for (int i = 0; i < 3; i++)
+        {
+            turned.AddRotationalOffset(new Vector3(20f, 0f, 0f));
+            Engine.Step();
+        }
+        Engine.Step();
+        Assert.True(Vector3.Distance(down * Vector3.forward, turned.transform.forward) < 1e-4f);
+    }
+
+    /// <summary>A shake one along x for a second.</summary>
+    static Shake.C_ShakeInfo Bump()
+    {
+        return new Shake.C_ShakeInfo { m_XCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f) };
     }
 
     /// <summary>
