@@ -41,8 +41,10 @@ public class BalanceDog : MinigameDog
 		
 		if (m_DogState == eDogState.Starting)
 		{
-			// Idle and lean clips are enabled only once the start clip has stopped.
-			if (m_DogAnimation[m_GameStartAnim.name].enabled == false)
+			// Idle and lean clips are enabled only once the start clip (if any) and the round-won clip
+			// (if any) have stopped.
+			if ((m_GameStartAnim == null || m_DogAnimation[m_GameStartAnim.name].enabled == false)
+				&& (m_RoundWonAnim == null || m_DogAnimation[m_RoundWonAnim.name].enabled == false))
 			{
 				m_DogAnimation[m_IdleAnim.name].enabled = true;
 				m_DogAnimation[m_LeanLeftAnim.name].enabled = true;
@@ -176,8 +178,7 @@ public class BalanceDog : MinigameDog
 	
 	public float PlayRoundWonAnimation()
 	{
-		// Update tests only the start clip in this state, so leaning resumes once that clip is
-		// off, whether or not this clip has ended.
+		// In this state Update waits for this clip to end before leaning resumes.
 		m_DogState = eDogState.Starting;
 		
 		if (m_RoundWonAnim)

@@ -42,7 +42,7 @@ public class MinigameDog : MonoBehaviour
 			return;
 		}
 
-		m_DogInstance = (GameObject)m_DogPrefab;
+		m_DogInstance = m_UseClientDog ? m_DogPrefab : (GameObject)Instantiate(m_DogPrefab);
 		// Parented here so that moving this object with SetPosition carries the dog with it.
 		m_DogInstance.transform.parent = transform;
 		// disable dog ai
@@ -98,6 +98,10 @@ public class MinigameDog : MonoBehaviour
 
 				DogAI.Teleport(TargetPosition, TargetRotation, true);
 				DogAI.Enable(true);
+			}
+			if (!m_UseClientDog)
+			{
+				Destroy(m_DogInstance);
 			}
 			// Cleared so a second DestroyDog call does nothing.
 			m_DogInstance = null;

@@ -93,6 +93,40 @@ public class MinigameTests : GameTest
         Assert.Equal(errors, Debug.ErrorCount);
     }
 
+    [Fact]
+    public void ADogOfTheGamesOwnIsACopyThatLeansWithoutAStartClipWaitsOutTheRoundWonClipAndGoesAtTheEnd()
+    {
+        int errors = Debug.ErrorCount;
+        ToTheRoom(3f);
+        // The dog a prefab of the game's own (not the client's), with the client's clips; no start clip set.
+        BalanceDog dog = Object.FindObjectOfType<BalanceDog>();
+        GameObject prefab = SceneBuilder.Prefab("OwnDog");
+        Animation clips = prefab.AddComponent<Animation>();
+        foreach (AnimationState s in ClientManager.MainClient.GetComponentInChildren<Animation>()) clips.AddClip(s.clip, s.name);
+        dog.m_UseClientDog = false;
+        dog.m_DogPrefab = prefab;
+        dog.m_GameStartAnim = null;
+        StartGame("Balance");
+        GameHost.Do("wait 0.5");
+        Animation copy = dog.GetComponentInChildren<Animation>();
+        Assert.NotSame(clips, copy);
+        Assert.False(prefab.activeInHierarchy);
+        Assert.True(copy.IsPlaying("balance_idle"));
+
+        // The round won: its clip plays alone to its end (2.5 s), then the dog leans again.
+        Assert.Equal("MiniGameRoundWon", Group(Balance(8f)));
+        GameHost.Do("wait 1");
+        Assert.True(copy.IsPlaying("balance_round_won"));
+        Assert.False(copy.IsPlaying("balance_idle"));
+        GameHost.Do("wait 2");
+        Assert.True(copy.IsPlaying("balance_idle"));
+
+        GameHost.Do("click PauseButton");
+        GameHost.Do("click QuitButton");
+        Assert.True(copy == null);
+        Assert.Equal(errors, Debug.ErrorCount);
+    }
+
     /// <summary>Walking with the device: the acceleration's size rising and falling, a step each time but the first.</summary>
     static void Walk(int strides)
     {
