@@ -101,7 +101,7 @@ public class TugToyDogNew : MinigameDog
 
             //Once the start game anim has finished trigger
             //the dogs default rolling animation
-            if( !m_DogAnimation[m_GameStartAnim.name].enabled )
+            if( m_GameStartAnim == null || !m_DogAnimation[m_GameStartAnim.name].enabled )
             {
                 if( m_ShouldPlantFeet )
                 {
