@@ -371,7 +371,7 @@ public class TugToyMain : MiniGameMain
             }
 
             if(m_CameraMovementEnabled)
-                Camera.main.transform.localPosition = m_CameraNormalPosition + (Camera.main.transform.rotation * ((m_CameraPullOffset * Mathf.Min(m_DogPullValue, 0)) + (m_CameraPullOffset * Mathf.Max(new float[]{m_DogPullValue}))));
+                Camera.main.transform.localPosition = m_CameraNormalPosition + (Camera.main.transform.rotation * ((m_CameraPullOffset * Mathf.Min(m_DogPullValue, 0)) + (m_CameraPullOffset * Mathf.Max(m_DogPullValue, 0))));
         }
 
         if (m_DrawDebugLines)
