@@ -88,6 +88,14 @@ public abstract class GameTest : IDisposable
     /// <summary>The screen once the group shows.</summary>
     protected static string WaitForGroup(string group) { return WaitFor("group " + group + "\n"); }
 
+    /// <summary>A lane game's patterns file, registered under the name: the rows (one string a row) in every section.</summary>
+    protected static void Patterns(string name, params string[] rows)
+    {
+        string pattern = "<Pattern pattern=\"P\" laneCount=\"3\"><Rows><Row>" + string.Join("</Row><Row>", rows) + "</Row></Rows></Pattern>";
+        string xml = "<P><Start>" + pattern + "</Start><Middle>" + pattern + "</Middle><ImpossibleLoop>" + pattern + "</ImpossibleLoop></P>";
+        Resources.Register(name, new TextAsset(System.Text.Encoding.UTF8.GetBytes(xml)));
+    }
+
     /// <summary>Closes the game and starts it again on the same saved data, as a second start does.</summary>
     protected void Restart()
     {

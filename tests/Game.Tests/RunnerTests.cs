@@ -1,4 +1,3 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -67,16 +66,6 @@ public class RunnerTests : GameTest
         Assert.Equal(errors, Debug.ErrorCount);
     }
 
-    /// <summary>A patterns file (registered under the name) whose every pattern brings rows of hurdles across all lanes.</summary>
-    static void HurdlePatterns(string name)
-    {
-        string rows = "<Rows><Row>000</Row><Row>444</Row><Row>000</Row><Row>000</Row><Row>000</Row><Row>444</Row><Row>000</Row></Rows>";
-        string xml = "<P><Start><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></Start>"
-            + "<Middle><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></Middle>"
-            + "<ImpossibleLoop><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></ImpossibleLoop></P>";
-        Resources.Register(name, new TextAsset(Encoding.UTF8.GetBytes(xml)));
-    }
-
     /// <summary>The turn (degrees) of the nearest live hurdle still coming, 0 at the dog.</summary>
     static float HurdleAngle(GameObject runner)
     {
@@ -94,7 +83,8 @@ public class RunnerTests : GameTest
     {
         ToTheRunner();
         GameObject runner = GameObject.Find("Runner");
-        HurdlePatterns("RunnerHurdlePatterns");
+        // Every pattern brings rows of hurdles across all lanes.
+        Patterns("RunnerHurdlePatterns", "000", "444", "000", "000", "000", "444", "000");
         runner.GetComponent<RunnerSettings>().m_XMLFileName = "RunnerHurdlePatterns";
         RunnerDog dog = runner.GetComponentInChildren<RunnerDog>();
         Play();
