@@ -183,7 +183,7 @@ public class BubblesMain : DodgeAndCollectMain
         // below stop.
         UpdateCollectables();
         
-        if( ( m_State != eGameState.Starting ) && ( m_State != eGameState.Started ) )
+        if( m_State != eGameState.Started )
         {
             return;
         }
@@ -474,7 +474,7 @@ public class BubblesMain : DodgeAndCollectMain
     {
         Bubble retVal = null;
 
-        if( m_FreeCollectablePoolIndex != -1 )
+        if( ( m_FreeCollectablePoolIndex != -1 ) && !m_CollectablePool[ m_FreeCollectablePoolIndex ].m_IsAlive )
         {
             retVal = m_CollectablePool[ m_FreeCollectablePoolIndex ] as Bubble;
         }
@@ -483,8 +483,8 @@ public class BubblesMain : DodgeAndCollectMain
             Debug.LogWarning( "Could not get m_FreeBubblePoolIndex so no new Bubble was set! Waiting for new slots..." );
         }
 
-        // The index cycles 0 to 63 whatever the result, so the slot handed out may still hold a
-        // live bubble.
+        // The index cycles 0 to 63 whatever the result; a slot still holding a live bubble is not
+        // handed out.
         m_FreeCollectablePoolIndex = ( ( m_FreeCollectablePoolIndex == ( 64 - 1 ) ) ? 0 : ++m_FreeCollectablePoolIndex );
 
         CustomLog.Log( "m_FreeBubblePoolIndex after = " + m_FreeCollectablePoolIndex );
