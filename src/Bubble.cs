@@ -28,7 +28,7 @@ public class Bubble : DodgeAndCollectCollectable {
     public bool IsGoodBubble {
         get { return m_IsGoodBubble; }
         set {
-            m_MaterialNeedsSetting = !(m_IsGoodBubble == value);
+            m_MaterialNeedsSetting = m_MaterialNeedsSetting || !(m_IsGoodBubble == value);
             m_IsGoodBubble = value;
         }
     }
@@ -66,6 +66,7 @@ public class Bubble : DodgeAndCollectCollectable {
         m_IsCollected = false;
 
         if (m_MaterialNeedsSetting) {
+            m_MaterialNeedsSetting = false;
             Material newMat = m_IsGoodBubble ? m_GoodMaterial : m_BadMaterial;
             if (newMat == null) {
                 Debug.LogWarning("Bubble could not find material!");
