@@ -33,6 +33,7 @@ public class RunnerCollectable : DodgeAndCollectCollectable
             {
                 // Destroy Instance
                 Destroy(m_CollectableInstance);
+                m_Particles = null;
                 
                 // Create New instance
                 m_CollectableInstance = Instantiate(inCollectablePrefab, Vector3.zero, Quaternion.identity) as GameObject; 

@@ -66,6 +66,33 @@ public class RunnerTests : GameTest
         Assert.Equal(errors, Debug.ErrorCount);
     }
 
+    [Fact]
+    public void APoolItemTakenAgainAsAnotherKindBurstsIntoItsOwnParticlesWhenCollected()
+    {
+        ToTheRunner();
+        GameObject runner = GameObject.Find("Runner");
+        RunnerSettings settings = runner.GetComponent<RunnerSettings>();
+        // A treat, then two bones, down the dog's lane; both burst into particles when collected.
+        Patterns("RunnerTreatBoneBone", "010", "020", "020");
+        settings.m_XMLFileName = "RunnerTreatBoneBone";
+        foreach (GameObject item in new[] { settings.m_RewardCollectables[0], settings.m_HighRewardCollectables[0] })
+        {
+            SceneBuilder.Obj("Sparkle", item.transform).AddComponent<ParticleSystem>();
+            item.GetComponent<RunnerCollectableSettings>().m_OnCollectedShowParticles = true;
+        }
+        Play();
+
+        // Past the first 64 items (22 treats, 42 bones: 232 points) the pool's slots are taken again, two in
+        // three by the other kind.
+        MiniGameInfo info = runner.GetComponent<RunnerMain>().GameInfo;
+        for (int i = 0; i < 120 && info.Score <= 240; i++) GameHost.Do("wait 0.5");
+        Assert.True(info.Score > 240);
+        foreach (RunnerCollectable c in runner.GetComponentsInChildren<RunnerCollectable>())
+        {
+            if (c.m_IsCollected) Assert.True(c.m_CollectableInstance.GetComponentInChildren<ParticleSystem>().particleCount > 0);
+        }
+    }
+
     /// <summary>The turn (degrees) of the nearest live hurdle still coming, 0 at the dog.</summary>
     static float HurdleAngle(GameObject runner)
     {
