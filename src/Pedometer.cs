@@ -344,10 +344,8 @@ public class Pedometer : MonoBehaviour
             set 
             {
                 m_Enabled = value;
-                if (!m_Enabled)
+                if (!m_Enabled && m_Renderer != null)
                 {
-                    // Only safe after Update has created the renderer; if the graph is disabled
-                    // before drawing, this is null.
                     m_Renderer.SetVertexCount(0);
                 }
             }
