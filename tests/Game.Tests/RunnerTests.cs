@@ -1,4 +1,3 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -67,14 +66,31 @@ public class RunnerTests : GameTest
         Assert.Equal(errors, Debug.ErrorCount);
     }
 
-    /// <summary>A patterns file (registered under the name) whose every pattern brings rows of hurdles across all lanes.</summary>
-    static void HurdlePatterns(string name)
+    [Fact]
+    public void APoolItemTakenAgainAsAnotherKindBurstsIntoItsOwnParticlesWhenCollected()
     {
-        string rows = "<Rows><Row>000</Row><Row>444</Row><Row>000</Row><Row>000</Row><Row>000</Row><Row>444</Row><Row>000</Row></Rows>";
-        string xml = "<P><Start><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></Start>"
-            + "<Middle><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></Middle>"
-            + "<ImpossibleLoop><Pattern pattern=\"H\" laneCount=\"3\">" + rows + "</Pattern></ImpossibleLoop></P>";
-        Resources.Register(name, new TextAsset(Encoding.UTF8.GetBytes(xml)));
+        ToTheRunner();
+        GameObject runner = GameObject.Find("Runner");
+        RunnerSettings settings = runner.GetComponent<RunnerSettings>();
+        // A treat, then two bones, down the dog's lane; both burst into particles when collected.
+        Patterns("RunnerTreatBoneBone", "010", "020", "020");
+        settings.m_XMLFileName = "RunnerTreatBoneBone";
+        foreach (GameObject item in new[] { settings.m_RewardCollectables[0], settings.m_HighRewardCollectables[0] })
+        {
+            SceneBuilder.Obj("Sparkle", item.transform).AddComponent<ParticleSystem>();
+            item.GetComponent<RunnerCollectableSettings>().m_OnCollectedShowParticles = true;
+        }
+        Play();
+
+        // Past the first 64 items (22 treats, 42 bones: 232 points) the pool's slots are taken again, two in
+        // three by the other kind.
+        MiniGameInfo info = runner.GetComponent<RunnerMain>().GameInfo;
+        for (int i = 0; i < 120 && info.Score <= 240; i++) GameHost.Do("wait 0.5");
+        Assert.True(info.Score > 240);
+        foreach (RunnerCollectable c in runner.GetComponentsInChildren<RunnerCollectable>())
+        {
+            if (c.m_IsCollected) Assert.True(c.m_CollectableInstance.GetComponentInChildren<ParticleSystem>().particleCount > 0);
+        }
     }
 
     /// <summary>The turn (degrees) of the nearest live hurdle still coming, 0 at the dog.</summary>
@@ -94,7 +110,8 @@ public class RunnerTests : GameTest
     {
         ToTheRunner();
         GameObject runner = GameObject.Find("Runner");
-        HurdlePatterns("RunnerHurdlePatterns");
+        // Every pattern brings rows of hurdles across all lanes.
+        Patterns("RunnerHurdlePatterns", "000", "444", "000", "000", "000", "444", "000");
         runner.GetComponent<RunnerSettings>().m_XMLFileName = "RunnerHurdlePatterns";
         RunnerDog dog = runner.GetComponentInChildren<RunnerDog>();
         Play();
