@@ -120,6 +120,7 @@ public class BathingChoreMain : ChoreObjectMain
     private GameObject m_ToolObject = null;
     private float m_IdleTimer = 0.0f;
     private ParticleSystem m_ToolDestroyedEffect = null;
+    private ParticleSystem m_ToolDestroyedEffectPrefab = null;
     private ParticleSystem m_ToolCreatedEffect = null;
     private AudioSource m_ToolAudioPlayer = null;
     private float m_ToolSoundBlend = 0.0f;
@@ -348,14 +349,16 @@ public class BathingChoreMain : ChoreObjectMain
                         m_ToolAudioPlayer.Stop();
                 }
 
-                if (m_ToolDestroyedEffect != null && m_ToolDestroyedEffect != m_CurrentData.m_ToolDestroyedPrefab)
+                if (m_ToolDestroyedEffect != null && m_ToolDestroyedEffectPrefab != m_CurrentData.m_ToolDestroyedPrefab)
                 {
-                    Destroy(m_ToolDestroyedEffect);
+                    Destroy(m_ToolDestroyedEffect.gameObject);
+                    m_ToolDestroyedEffect = null;
                 }
 
                 if (m_ToolDestroyedEffect == null)
                 {
                     m_ToolDestroyedEffect = Instantiate(m_CurrentData.m_ToolDestroyedPrefab) as ParticleSystem;
+                    m_ToolDestroyedEffectPrefab = m_CurrentData.m_ToolDestroyedPrefab;
 
                     Material[] materials = m_ToolDestroyedEffect.renderer.materials;
                     foreach(Material m in materials)
@@ -780,7 +783,7 @@ public class BathingChoreMain : ChoreObjectMain
         // give 20 units, so the 10 units left are used instead.
         motion = toolToDst.sqrMagnitude < motion.sqrMagnitude ? toolToDst : motion;
 
-        Vector2 screenSize = new Vector2(Screen.width, Screen.height) * m_UIRoot.pixelSizeAdjustment;
+        Vector2 screenSize = new Vector2(Screen.width, Screen.height) * (m_UIRoot != null ? m_UIRoot.pixelSizeAdjustment : 1.0f);
         // The Rect's width and height slots hold the scaled xMax and yMax, not a size. The clamps
         // below read them as upper bounds.
         Rect movementArea = new Rect(m_CurrentData.m_MovementArea.xMin * screenSize.x,
@@ -819,7 +822,7 @@ public class BathingChoreMain : ChoreObjectMain
         pos.z += m_CurrentData.m_ToolObjectDepth;
         pos = Camera.main.ScreenToWorldPoint(pos);
         
-        m_ToolObject.transform.localPosition = pos;
+        m_ToolObject.transform.position = pos;
 
         if (m_ToolLookAtTrans != null)
         {

@@ -576,7 +576,7 @@ public class BrushingChoreMain : ChoreObjectMain
 		posUI = Camera.main.ScreenToWorldPoint(posUI);
 		
 		// Update the position and direction
-		m_ToolObject.transform.localPosition = posUI;
+		m_ToolObject.transform.position = posUI;
 		Vector3 myPos = ClientManager.MainClient.transform.position;
 		
 		Vector3 dirVect = myPos - m_ToolObject.transform.position;

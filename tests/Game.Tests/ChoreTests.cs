@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,20 @@ public class ChoreTests : GameTest
             seen += GameHost.Do("screen") + "\n";
         }
         return seen;
+    }
+
+    /// <summary>
+    /// The chore's tool is drawn at its widget's point on screen, its depth in front of the camera (the stations stand
+    /// away from the world's origin); within the view's small sway, which moves the camera after the tool is placed.
+    /// </summary>
+    static void AssertToolUnderWidget(string tool, string widget)
+    {
+        GameObject ui = GameHost.FindActive(widget);
+        Vector3 at = ui.transform.localPosition / NGUITools.FindInParents<UIRoot>(ui).pixelSizeAdjustment;
+        Vector3 seen = Camera.main.WorldToScreenPoint(GameHost.FindActive(tool).transform.position);
+        Assert.InRange(seen.x - at.x, -20f, 20f);
+        Assert.InRange(seen.y - at.y, -20f, 20f);
+        Assert.Equal(5.0f, seen.z, 1);
     }
 
     /// <summary>A whole bath: a stroke over the dog for each stage, with the pause the stage change takes.</summary>
@@ -83,6 +98,7 @@ public class ChoreTests : GameTest
 
         Use("Brush");
         GameHost.Do("drag 400 384 660 384 1.2");
+        AssertToolUnderWidget("BrushTool(Clone)", "ChoreTool4Way");
         GameHost.Do("drag 660 384 400 384 1.2");
         Assert.Contains("My fur looks lovely!", WaitFor("My fur looks lovely!"));
         Assert.Contains("Brushed! Credits", Watch(5f));
@@ -146,5 +162,37 @@ public class ChoreTests : GameTest
         WaitForGroup(ClientManager.kRoamingGUIName);
         // The value wears down a little over the bath.
         Assert.InRange(Value(ChoreObjectInfo.EChoreType.Bathing) - before, cap - 0.05f, cap);
+    }
+
+    [Fact]
+    public void TheBathsToolFollowsTheFingerEachStageLeavesItsSplashAndAToolWidgetOutsideTheUIRootStillFinishes()
+    {
+        int errors = Debug.ErrorCount;
+        ToTheRoom(1.5f);
+        BathingChoreMain bath = Object.FindObjectOfType<BathingChoreMain>();
+        // Each stage's tool leaves the same splash where it was put away.
+        ParticleSystem splash = SceneBuilder.Prefab("Splash").AddComponent<ParticleSystem>();
+        splash.gameObject.AddComponent<MeshRenderer>();
+        foreach (BathingChoreMain.BathingStateData stage in new[] { bath.m_ShowerData, bath.m_LatherData, bath.m_RinseData })
+            stage.m_ToolDestroyedPrefab = splash;
+        // Whether each splash object in the scene plays its effect.
+        System.Func<bool[]> splashes = () => System.Array.FindAll(Object.FindObjectsOfType<GameObject>(), go => go.name == "Splash(Clone)")
+            .Select(go => go.GetComponent<ParticleSystem>() != null && go.GetComponent<ParticleSystem>().isPlaying).ToArray();
+
+        Use("Bath");
+        GameHost.Do(OverTheDog);
+        GameHost.Do("wait 1.2");
+        AssertToolUnderWidget("BathLatherTool(Clone)", "ChoreTool");
+        // The tool widget taken out from under the UI root: the next stage's tool finds none.
+        GameHost.FindActive("ChoreTool").transform.parent = null;
+
+        // The second stage's splash plays, the first's object reused (no object left without its effect).
+        GameHost.Do(OverTheDog);
+        Assert.Equal(new[] { true }, splashes());
+        GameHost.Do("wait 1.2");
+        GameHost.Do(OverTheDog);
+        Assert.Contains("Squeaky clean!", WaitFor("Squeaky clean!"));
+        Assert.Equal(new[] { true }, splashes());
+        Assert.Equal(errors, Debug.ErrorCount);
     }
 }
