@@ -68,6 +68,9 @@ public class ChoreObjectInfo : InspectableObjectInfo, NavigationListener
 	public override void MESSAGE_OnTouch()
 	{
 		base.MESSAGE_OnTouch();
+		// A back press left from before this touch (while no inspection ran, or during an outro)
+		// does not end the inspection it starts.
+		m_bRequiresOutro = false;
 		
 		// If there's no intro animation...
 		if(m_IntoInspect == null)
@@ -111,6 +114,8 @@ public class ChoreObjectInfo : InspectableObjectInfo, NavigationListener
 				OnNavigationStop(m_DstCameraTarget.m_PlayerMarker != null ? m_DstCameraTarget.m_PlayerMarker.gameObject : null);
 			}
 		}
+		// With no marker there is nothing to wait for: the intro plays at once.
+		else OnNavigationStop(null);
 	}
 	
 	// Called by a message when navigation has stopped.

@@ -293,11 +293,12 @@ public abstract class ChoreObjectMain : MonoBehaviour, NavigationListener
 				{
 					dogAIController.ResetToDefaultState();
 					dogAIController.Teleport(m_MainCameraTarget.m_PlayerMarker.gameObject.transform.position, m_MainCameraTarget.m_PlayerMarker.gameObject.transform.rotation, true);
-					// A teleport needs no navigation wait, so HasPrepared can pass on the next
-					// check.
-					m_bNavigationStopped = true;
 				}
 			}
+			// A teleport needs no navigation wait (nor does a target without a marker or a dog
+			// without a controller, which stays where it is), so HasPrepared can pass on the next
+			// check.
+			m_bNavigationStopped = true;
 		}
 		else if(!m_bNavNextStopListenerAdded)
 		{

@@ -195,4 +195,28 @@ public class ChoreTests : GameTest
         Assert.Equal(new[] { true }, splashes());
         Assert.Equal(errors, Debug.ErrorCount);
     }
+
+    [Fact]
+    public void WithNoMarkersForTheDogABackPressedDuringTheInspectionsOutroDoesNotEndTheNextAndTheChoreStarts()
+    {
+        ToTheRoom(1.5f);
+        BathingChoreMain bath = Object.FindObjectOfType<BathingChoreMain>();
+        ChoreObjectInfo info = bath.GetComponent<ChoreObjectInfo>();
+        // Neither the inspection's view nor the chore's has a marker for the dog: it stays where it is.
+        bath.m_ChoreCameraTarget.m_PlayerMarker = null;
+        Animation dog = ClientManager.MainClient.GetComponentInChildren<Animation>();
+        info.m_IntoInspect = SceneBuilder.AddClip(dog, "inspect_in", 0.5f, WrapMode.Once);
+        info.m_OutOfInspect = SceneBuilder.AddClip(dog, "inspect_out", 5.0f, WrapMode.Once);
+
+        GameHost.Do("tap Bath");
+        GameHost.Do("wait 1.5");
+        GameHost.Do("click BackButton");
+        GameHost.Do("wait 1.5");
+        // Tapped again and backed out of while the outro still plays.
+        GameHost.Do("tap Bath");
+        GameHost.Do("wait 1.5");
+        GameHost.Do("click BackButton");
+        GameHost.Do("wait 3");
+        Assert.Contains("group ChoreBathing", Use("Bath"));
+    }
 }
