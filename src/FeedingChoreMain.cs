@@ -228,10 +228,10 @@ public class FeedingChoreMain : ChoreObjectMain {
         m_FoodFillLevel = 0.0f;
         m_WaterFillLevel = 0.0f;
 
-        // The rate is the clip length divided by the consume time, e.g. a 2 second clip over an
-        // eat time of 1 gives a rate of 2; an eat time of zero would divide by zero.
-        m_EatRate = m_FoodActionAnim != null ? m_FoodActionAnim.length / m_EatTime : 1.0f;
-        m_DrinkRate = m_WaterActionAnim != null ? m_WaterActionAnim.length / m_DrinkTime : 1.0f;
+        // The levels are normalised, so the rate is one over the consume time whatever the clip's
+        // length, e.g. an eat time of 2 gives a rate of 0.5; an eat time of zero would divide by zero.
+        m_EatRate = m_FoodActionAnim != null ? 1.0f / m_EatTime : 1.0f;
+        m_DrinkRate = m_WaterActionAnim != null ? 1.0f / m_DrinkTime : 1.0f;
 
         // start making the dispensers appear onscreen
         ShowDispensers( true );
@@ -382,8 +382,8 @@ public class FeedingChoreMain : ChoreObjectMain {
 
         //should we be eating the food?
         if( m_bEating ) {
-            // The food level drains from 1 to 0 over m_EatTime, because the eat rate is the food
-            // clip length divided by m_EatTime and the level is stepped by that rate.
+            // The food level drains from 1 to 0 over m_EatTime, because the eat rate is one over
+            // m_EatTime and the level is stepped by that rate.
             m_FoodFillLevel -= m_EatRate * Time.deltaTime;
             if( m_FoodFillLevel <= 0.0f ) {
                 ShowFoodProp( false );
@@ -394,8 +394,8 @@ public class FeedingChoreMain : ChoreObjectMain {
         }
         // should we be drinking the water
         if( m_bDrinking ) {
-            // The water level drains from 1 to 0 over m_DrinkTime, because the drink rate is the
-            // water clip length divided by m_DrinkTime and the level is stepped by that rate.
+            // The water level drains from 1 to 0 over m_DrinkTime, because the drink rate is one
+            // over m_DrinkTime and the level is stepped by that rate.
             m_WaterFillLevel -= m_DrinkRate * Time.deltaTime;
             if( m_WaterFillLevel <= 0.0f ) {
                 ShowWaterProp( false );

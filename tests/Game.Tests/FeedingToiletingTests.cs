@@ -14,6 +14,12 @@ public class FeedingToiletingTests : GameTest
     static string StartChore(string station)
     {
         ToTheRoom(1.5f);
+        return UseStation(station);
+    }
+
+    /// <summary>The station tapped and used from the room: the chore's group showing.</summary>
+    static string UseStation(string station)
+    {
         Assert.StartsWith("tapped " + station, GameHost.Do("tap " + station));
         GameHost.Do("wait 1.5");
         GameHost.Do("click UseButton");
@@ -22,6 +28,9 @@ public class FeedingToiletingTests : GameTest
     }
 
     static bool Shown(string name) { return GameHost.FindActive(name) != null; }
+
+    /// <summary>How full the bowl shows: its fill clip's place (scrubbed by the fill level).</summary>
+    static float Fill(string bowl) { return GameHost.FindActive(bowl).GetComponent<Animation>()[bowl + "Fill"].normalizedTime; }
 
     static bool Playing(string sound)
     {
@@ -36,7 +45,11 @@ public class FeedingToiletingTests : GameTest
     public void PullingBothDispensersFeedsAndWatersTheDogThenPaysOnceTheyHaveRetracted()
     {
         int errors = Debug.ErrorCount;
-        string chore = StartChore("Feeding");
+        ToTheRoom(1.5f);
+        // Bowls whose fill clips last half a second: they still empty over the eat and drink times.
+        FeedingChoreMain feeding = Object.FindObjectOfType<FeedingChoreMain>();
+        feeding.m_FoodActionAnim.length = feeding.m_WaterActionAnim.length = 0.5f;
+        string chore = UseStation("Feeding");
         Assert.Contains("group ChoreFeeding", chore);
         Assert.Contains("FeedingChoreExtras/FoodArrow/Label: Pull the food out", chore);
 
@@ -48,6 +61,9 @@ public class FeedingToiletingTests : GameTest
         // Eaten and drunk, the end waits for the dispensers still sliding back in: no points yet.
         Assert.Contains("group PrepareTask", WaitFor("group PrepareTask", 8f));
         Assert.Equal(0, GameCredit.Instance.InGameCredit);
+        // The bowls emptied over the eat and drink times, whatever their fill clips' lengths: the clips back at their start.
+        Assert.Equal(0f, Fill("FoodBowl"), 2);
+        Assert.Equal(0f, Fill("WaterBowl"), 2);
 
         Assert.Contains("Yum, that hit the spot!", WaitFor("Yum", 8f));
         string room = WaitFor("group Roaming", 4f);
