@@ -121,9 +121,9 @@ public class ToiletingChoreMain : ChoreObjectMain
 		if (m_ProcessState == EActiveUpdateProcessState.WaitingForDoorOpenInput ||
 			m_ProcessState == EActiveUpdateProcessState.WaitingForDoorOpen)
 		{
-			// This reschedule only happens after the first call was itself scheduled through a
-			// valid idle clip; the direct call comes with the ChoreEnded state set by EndChore.
-			Invoke("OnIdleAnimFinished", m_OnIdleAnimation.length);
+			// Rescheduled at the idle clip's length; with no idle clip (StartChore then calls this
+			// directly) it is checked again the next frame.
+			Invoke("OnIdleAnimFinished", m_OnIdleAnimation != null ? m_OnIdleAnimation.length : 0.0f);
 			return;
 		}
 
@@ -330,10 +330,10 @@ public class ToiletingChoreMain : ChoreObjectMain
 	void OnRunOutAnimFinished()
 	{
 		DogAIController aiController = ClientManager.MainClient.GetComponent<DogAIController>();
-		if (aiController != null)
+		if (aiController != null && m_OutsideTargetMarker != null)
 		{
-			// The dog is moved straight to the outside marker rather than walked there, so
-			// ClientExited is set here without waiting for a navigation stop.
+			// The dog is moved straight to the outside marker (where one is set) rather than
+			// walked there, so ClientExited is set here without waiting for a navigation stop.
 			aiController.Teleport(m_OutsideTargetMarker.transform.position, m_OutsideTargetMarker.transform.rotation, true);
 		}
 		m_ProcessState = EActiveUpdateProcessState.ClientExited;
@@ -347,14 +347,15 @@ public class ToiletingChoreMain : ChoreObjectMain
 		ToggleClientNavigator(true);
 
 		DogAIController aiController = ClientManager.MainClient.GetComponent<DogAIController>();
-		if (aiController != null)
+		if (aiController != null && m_OutsideTargetMarker != null)
 		{
 			aiController.GoToTarget(m_InsideTargetMarker);
 			aiController.AddNextStopListener(this, false);
 		}
 		else
 		{
-			// Without an AI controller no stop would ever arrive, so entry is completed at once.
+			// Without an AI controller no stop would ever arrive, nor without an outside marker
+			// (the dog never left), so entry is completed at once.
 			m_ProcessState = EActiveUpdateProcessState.ClientEntered;
 		}
 

@@ -149,4 +149,18 @@ public class FeedingToiletingTests : GameTest
         Assert.Contains("CloseArrow/Label", screen);
         Assert.False(door.IsPlaying("DoorClose"));
     }
+
+    [Fact]
+    public void WithNoIdleClipAndNoYardMarkerTheBackDoorChoreStillRunsThrough()
+    {
+        ToTheRoom(1.5f);
+        ToiletingChoreMain toileting = Object.FindObjectOfType<ToiletingChoreMain>();
+        toileting.m_OnIdleAnimation = null;
+        toileting.m_OutsideTargetMarker = null;
+        Assert.Contains("group ChoreToileting", UseStation("BackDoor"));
+        GameHost.Do("swipe right");
+        Assert.Contains("CloseArrow/Label", WaitFor("CloseArrow", 16f));
+        GameHost.Do("swipe left");
+        Assert.Contains("Wee break! Credits", WaitFor("Wee break! Credits", 4f));
+    }
 }
