@@ -380,10 +380,10 @@ public class ClientManager : SerializableObject, NavigationListener
                     if (m_DoorExitAudioClip) { NGUITools.PlaySound(m_DoorExitAudioClip); }
                     break;
                 }
-            }
 
-            // Reset after any click on this screen, including clicks that are not Continue.
-            m_PuppySwitchState = ePuppySwitchState.Default;
+                // Reset after Continue on this screen; other clicks leave the state for it.
+                m_PuppySwitchState = ePuppySwitchState.Default;
+            }
         }
         else if (rayStruct.name == "StartButton")
         {

@@ -59,6 +59,21 @@ public class ClientExitTests : GameTest
     }
 
     [Fact]
+    public void AnotherTapOnTheArrivalScreenLeavesItsContinueWorking()
+    {
+        GameHost.Launch();
+        GameHost.Do("click StartButton");
+        GameHost.Do("wait 3");
+        // A widget of the screen other than Continue, its taps going to the managers as a button's do.
+        UIButtonMessage other = GameHost.FindActive("PuppyArriveLeave/NameLabel").AddComponent<UIButtonMessage>();
+        other.target = Camera.main.gameObject;
+        other.functionName = "OnClick";
+        GameHost.Do("click PuppyArriveLeave/NameLabel");
+        GameHost.Do("click ContinueButton");
+        Assert.Contains("group ClientWelcome", GameHost.Do("screen"));
+    }
+
+    [Fact]
     public void AHappyClientAddsItsAwardAndTheFirstContinueOnlySkipsTheCount()
     {
         ToTheRoom(1f);
