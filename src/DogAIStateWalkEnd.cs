@@ -166,9 +166,7 @@ public class DogAIStateWalkEnd : DogAIState
 				m_PositionFixError *= -1;
 			}
 			
-			// A negative error never passes this test, so only overshoots toward the target get
-			// corrected.
-			if (m_PositionFixError > m_PositionFixErrorThreshold)
+			if (Mathf.Abs(m_PositionFixError) > m_PositionFixErrorThreshold)
 			{
 				m_WillFixPositionError = true;
 				m_PrevAppliedPositionFix = Vector3.zero;

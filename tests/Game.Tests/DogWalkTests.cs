@@ -53,4 +53,16 @@ public class DogWalkTests : GameTest
         GameHost.Do("wait 4.5");
         OnMarker("M_Dressup");
     }
+
+    [Fact]
+    public void FromARefusalSpotCloserThanAWalkEndTheDogStepsBackOntoTheRoomsMarker()
+    {
+        ToTheRoom(6f);
+        ClientManager.MainClient.Profile.AwardPoints(ChoreObjectInfo.EChoreType.Bathing, 1.0f);
+        Assert.Contains("group PrepareTask", Use("Bath"));
+        // The refusal spot is 6.5 from the room's marker, less than the walk end carries the dog.
+        GameHost.Do("wait 8");
+        Assert.Contains("group Roaming", GameHost.Do("screen"));
+        OnMarker("M_Room");
+    }
 }
