@@ -134,14 +134,15 @@ public class Client : MonoBehaviour
 			{
 				bRefused = true;
 				GetAllowanceValue((ChoreObjectInfo.EChoreType)i, out bRefused);
-				if (!bRefused)
+				if (bRefused)
 				{
 					refusedChores.Add(i);
 				}
 			}
 
-			// Throws when no chore is collected, since Random.Range(0, 0) returns 0 on an empty
-			// list.
+			if (refusedChores.Count == 0)
+				return string.Empty;
+
 			int choreIdx = refusedChores[UnityEngine.Random.Range(0, refusedChores.Count)];
 			InspectableObjectManager inspectableObjMgr = InspectableObjectManager.instance;
 
@@ -241,6 +242,7 @@ public class Client : MonoBehaviour
 				return false;
 
 			profile = new C_Profile();
+			profile.m_Prefix = prefix;
 			profile.DefinitionIndex = PlayerPrefs.GetInt(prefix + "DefinitionIndex");
 			profile.m_LeaseTime = LucidStaticUtils.PlayerPrefs_GetTimeSpan(prefix + "LeaseTime");
 			profile.m_Gender = (Client.EGenderType)PlayerPrefs.GetInt(prefix + "Gender");
