@@ -11,11 +11,10 @@ public class AnimStateNormal : AnimState
         base.ChooseAnimData();
 
         CustomLog.LogAnim("Normal state choosing data: always uses index m_CurrentAnimDataIndex", null);
-        // Index -1 passes this check, but SetActiveAnimData treats it as the reset index and
-        // changes nothing.
+        // At the reset index -1 (a state just entered) the first entry is used.
         if(m_CurrentAnimDataIndex < m_Data.Count)
         {
-            SetActiveAnimData(m_CurrentAnimDataIndex);
+            SetActiveAnimData(Mathf.Max(m_CurrentAnimDataIndex, 0));
         }
         else if(m_Data.Count > 1)
         {
@@ -132,7 +131,7 @@ public class AnimStateSequence : AnimState
         }
         else if(m_CurrentAnimDataIndex < m_Data.Count)
         {
-            SetActiveAnimData(m_CurrentAnimDataIndex);
+            SetActiveAnimData(Mathf.Max(m_CurrentAnimDataIndex, 0));
         }
     }
 
@@ -231,11 +230,13 @@ public class AnimStateByParam : AnimState
         m_AnimClipBPct = animClipBPct;
 
         // At the top of the range (value equal to max) B would fall one past the last clip, so
-        // both indices shift down one and the pair becomes the last two clips.
+        // both indices shift down one and the pair becomes the last two clips, the last at full.
         if(m_AnimClipBIndex >= m_AnimClipCount)
         {
             m_AnimClipAIndex--;
             m_AnimClipBIndex--;
+            m_AnimClipAPct = 0f;
+            m_AnimClipBPct = 1f;
         }
 
         string currentClipA = m_Data[m_AnimClipAIndex].m_AnimClip.name;
@@ -467,6 +468,11 @@ public class AnimStateMachine : MonoBehaviour
             }
             else
             {
+                // A blend under way is dropped: its target leaves as well as the current state.
+                if(m_IsStateBlending)
+                {
+                    m_BlendToState.OnStateExit(state);
+                }
                 m_IsStateBlending = false;
                 m_BlendToState = null;
                 SetAnimState(state);
@@ -484,6 +490,8 @@ public class AnimStateMachine : MonoBehaviour
             m_CurrentState.OnStateExit(inState);
         }
 
+        // Entered without a blend, the state plays at full weight at once.
+        inState.m_StateBlendWeight = 1.0f;
         inState.OnStateEnter(m_CurrentState);
         m_CurrentState = inState;
     }
@@ -677,6 +685,9 @@ public abstract class AnimState : MonoBehaviour
         {
             SetNextAnim();
         }
+
+        if(m_CurrentAnimData==null)
+            return;
 
         if(m_CurrentAnimData.m_UsesRootMotion && m_CurrentAnimData.m_RootMotionCurvesReady)
         {
