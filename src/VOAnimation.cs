@@ -22,6 +22,7 @@ public class VOAnimation : VOSystem
         }
 
         Client client = ClientManager.MainClient;
+        m_FoundAnim = false;
 
         if (PendingData.AnimationKey == NO_ANIMATION_KEY)
         {
@@ -65,8 +66,7 @@ public class VOAnimation : VOSystem
             m_ClientAnimation[m_VOAnimName].enabled = false;
         }
         
-        // Labrador is the fallback set. A Labrador missing its own clip leaves m_FoundAnim at its
-        // previous value.
+        // Labrador is the fallback set. A Labrador missing its own clip plays none.
         if (m_ClientAnimation[animName] == null)
         {
             if (clientType != ClientGenerator.EClientType.Labrador)
