@@ -145,7 +145,7 @@ public class ClientGenerator : MonoBehaviour
             ByteReader reader = new ByteReader(asset);
             while (reader.canRead)
             {
-                string line = reader.ReadLine();
+                string line = reader.ReadLine() ?? string.Empty;
 
                 //test for comment block
                 if (isInBlockComment)
@@ -179,8 +179,12 @@ public class ClientGenerator : MonoBehaviour
                 }
 
 
-                // A line that was emptied by comment stripping still ends up added to both lists
-                // as an empty name.
+                // A blank line, or one emptied by comment stripping, holds no name.
+                if (line.Trim().Length == 0)
+                {
+                    continue;
+                }
+
                 int maleIndex = -1;
                 int femaleIndex = -1;
 
