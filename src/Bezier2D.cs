@@ -68,10 +68,9 @@ public class Bezier2D
                     ittt * p0.z + 3.0f * itt * t * p1.z + 3.0f * it * tt * p2.z + ttt * p3.z);
 
             case eBezierPlane.zy:
-                // The z result goes into y and the y result into z.
                 return new Vector3(0,
-                    ittt * p0.z + 3.0f * itt * t * p1.z + 3.0f * it * tt * p2.z + ttt * p3.z,
-                    ittt * p0.y + 3.0f * itt * t * p1.y + 3.0f * it * tt * p2.y + ttt * p3.y);
+                    ittt * p0.y + 3.0f * itt * t * p1.y + 3.0f * it * tt * p2.y + ttt * p3.y,
+                    ittt * p0.z + 3.0f * itt * t * p1.z + 3.0f * it * tt * p2.z + ttt * p3.z);
         }
 
         Debug.LogWarning("Something went wrong evaluating a bezier curve!");
@@ -82,13 +81,13 @@ public class Bezier2D
     public Vector3 EvaluateByDistance( float inDistance )
     {
         // warning this is a tangent based solution of curve length!, but it is pretty close to the truth (and it is fast)
-        float length = (p3 - p1).magnitude;
+        float length = (p3 - p0).magnitude;
 
         // t = d/L
 
         float t = Mathf.Clamp(inDistance / length, 0.0f, 1.0f);
 
-        // Uses the distance from p1 to p3 as the curve length, not CurveLength; a zero length
+        // Uses the distance from p0 to p3 as the curve length, not CurveLength; a zero length
         // gives NaN for t.
         return Evaluate(t);
     }
@@ -129,8 +128,8 @@ public class Bezier2D
         // Get the segments length and add a draw for each "frequency" amount!
         float fLength = Vector3.Distance(p0, p3);
         // Segment count is start-to-end distance times frequency, e.g. 10 units at 1.0 gives 10
-        // segments plus one extra sample.
-        int segments = (int)(fLength * m_DrawLineFrequency);
+        // segments plus one extra sample; at least one.
+        int segments = Mathf.Max((int)(fLength * m_DrawLineFrequency), 1);
         float fOOS = 1.0f / (float)segments;
         Vector3 pnow = p0;
         for( int i = 0; i < segments + 1; i++ )
