@@ -72,10 +72,11 @@ public class CustomLog : SingletonClass<CustomLog>
             SingletonClass<CustomLog>.Instance.m_AnimMessages.Add(message);
             SingletonClass<CustomLog>.Instance.m_PendingAnimMessagesCount++;
 
-            // Keeps at most 128 messages by dropping the oldest; the pending count is not reduced.
+            // Keeps at most 128 messages by dropping the oldest; the pending count is kept within them.
             if( SingletonClass<CustomLog>.Instance.m_AnimMessages.Count > MAX_ANIM_MESSAGES )
             {
                 SingletonClass<CustomLog>.Instance.m_AnimMessages.RemoveAt(0);
+                SingletonClass<CustomLog>.Instance.m_PendingAnimMessagesCount = Mathf.Min(SingletonClass<CustomLog>.Instance.m_PendingAnimMessagesCount, MAX_ANIM_MESSAGES);
             }
         }
     }

@@ -646,6 +646,7 @@ public class DogDefinition : SerializableObject {
                 }
                 else
                 {
+                    Destroy( clothesNodeInstance );
                     return false;
                 }
             }
@@ -666,6 +667,7 @@ public class DogDefinition : SerializableObject {
                 }
                 else
                 {
+                    Destroy( clothesNodeInstance );
                     return false;
                 }
             }
@@ -686,6 +688,7 @@ public class DogDefinition : SerializableObject {
                 }
                 else
                 {
+                    Destroy( clothesNodeInstance );
                     return false;
                 }
             }
@@ -706,6 +709,7 @@ public class DogDefinition : SerializableObject {
                 }
                 else
                 {
+                    Destroy( clothesNodeInstance );
                     return false;
                 }
             }
