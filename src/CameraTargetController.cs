@@ -210,7 +210,7 @@ public class CameraTargetController : MonoBehaviour
 		CameraTarget target = bIsTransitioning ? NextTarget : null;
 		if ( target )
 		{
-			CameraTargetInfo info = m_TargetQueue.Peek();
+			CameraTargetInfo info = NextTargetInfo;
 			m_TargetQueue.Clear();
 			m_TargetQueueEnd = null;
 		

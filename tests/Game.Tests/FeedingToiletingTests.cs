@@ -17,13 +17,11 @@ public class FeedingToiletingTests : GameTest
         return UseStation(station);
     }
 
-    /// <summary>The station tapped and used from the room: the chore's group showing.</summary>
+    /// <summary>The station tapped and used from the room (GameTest.Use), the chore settled: the chore's group showing.</summary>
     static string UseStation(string station)
     {
-        Assert.StartsWith("tapped " + station, GameHost.Do("tap " + station));
-        GameHost.Do("wait 1.5");
-        GameHost.Do("click UseButton");
-        GameHost.Do("wait 4");
+        Use(station);
+        GameHost.Do("wait 2.5");
         return GameHost.Do("screen");
     }
 
