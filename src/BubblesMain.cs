@@ -123,8 +123,7 @@ public class BubblesMain : DodgeAndCollectMain
             CleanUpCollectablePool();
         }
 
-        // The size 64 is also written into GetFreeBubble's wrap; both must change together.
-        m_CollectablePool = new Bubble[ 64 ];
+        m_CollectablePool = new Bubble[ COLLECTABLE_POOL_MAX ];
 
         m_PoolContainer = new GameObject();
 
@@ -134,13 +133,13 @@ public class BubblesMain : DodgeAndCollectMain
         m_PoolContainer.transform.rotation = transform.rotation;
         m_PoolContainer.transform.parent = transform;
 
-        for( int i = 0; i < 64; i++ )
+        for( int i = 0; i < COLLECTABLE_POOL_MAX; i++ )
         {
            m_CollectablePool[ i ] = Instantiate( m_BubbleSettings.m_BubblePrefab, new Vector3( 0.0f, m_BubbleSettings.m_CreationHeight, 0.0f ), transform.rotation ) as Bubble;
            m_CollectablePool[ i ].transform.parent = m_PoolContainer.transform;
         }
         
-        CustomLog.Log( "Created " + 64 + " Bubbles in the pool!" );
+        CustomLog.Log( "Created " + COLLECTABLE_POOL_MAX + " Bubbles in the pool!" );
 
         return true;
     }
@@ -483,9 +482,9 @@ public class BubblesMain : DodgeAndCollectMain
             Debug.LogWarning( "Could not get m_FreeBubblePoolIndex so no new Bubble was set! Waiting for new slots..." );
         }
 
-        // The index cycles 0 to 63 whatever the result; a slot still holding a live bubble is not
-        // handed out.
-        m_FreeCollectablePoolIndex = ( ( m_FreeCollectablePoolIndex == ( 64 - 1 ) ) ? 0 : ++m_FreeCollectablePoolIndex );
+        // The index cycles through the pool whatever the result; a slot still holding a live
+        // bubble is not handed out.
+        m_FreeCollectablePoolIndex = ( ( m_FreeCollectablePoolIndex == ( COLLECTABLE_POOL_MAX - 1 ) ) ? 0 : ++m_FreeCollectablePoolIndex );
 
         CustomLog.Log( "m_FreeBubblePoolIndex after = " + m_FreeCollectablePoolIndex );
 
