@@ -98,12 +98,12 @@ public class BubblesMain : DodgeAndCollectMain
 		Vector3 position = new Vector3 ( -m_BubbleSettings.m_GameWidth * 0.5f + m_CurrentLane * m_LaneWidth + m_LaneWidth * 0.5f, 0.0f, 0.0f );
         m_BubblesDog.SetPosition( position );
 
-        long curLevel = GameInfo.Level;
+        int curLevel = GameInfo.Level;
         // The wheel is the first child of the level's object; a level past the list leaves it null
         // and its animation is skipped.
         if( curLevel < GameInfo.Objects.Count )
         {
-            m_BubbleWheel = GameInfo.Objects[(int)curLevel].m_Object.transform.GetChild( 0 ).gameObject;
+            m_BubbleWheel = GameInfo.Objects[curLevel].m_Object.transform.GetChild( 0 ).gameObject;
         }
     }
     
@@ -362,7 +362,7 @@ public class BubblesMain : DodgeAndCollectMain
                     if( ( bubble.transform.localPosition.y >= m_BubbleSettings.m_BubblePopMin ) && ( bubble.m_LaneIndex == m_CurrentLane ) && !bubble.m_IsCollected )
                     {
                         bubble.Collect();
-                        ( m_Dog as BubblesDog ).OnHitCollectable();
+                        m_BubblesDog.OnHitCollectable();
                         
                         // The pop still plays during the intro and after game over, but score and
                         // time only change while interactions are enabled.
@@ -479,14 +479,14 @@ public class BubblesMain : DodgeAndCollectMain
         }
         else
         {
-            Debug.LogWarning( "Could not get m_FreeBubblePoolIndex so no new Bubble was set! Waiting for new slots..." );
+            Debug.LogWarning( "Could not get m_FreeCollectablePoolIndex so no new Bubble was set! Waiting for new slots..." );
         }
 
         // The index cycles through the pool whatever the result; a slot still holding a live
         // bubble is not handed out.
         m_FreeCollectablePoolIndex = ( ( m_FreeCollectablePoolIndex == ( COLLECTABLE_POOL_MAX - 1 ) ) ? 0 : ++m_FreeCollectablePoolIndex );
 
-        CustomLog.Log( "m_FreeBubblePoolIndex after = " + m_FreeCollectablePoolIndex );
+        CustomLog.Log( "m_FreeCollectablePoolIndex after = " + m_FreeCollectablePoolIndex );
 
         return retVal;
     }
@@ -707,23 +707,23 @@ public class BubblesMain : DodgeAndCollectMain
     public override void DrawDebugLines()
     {
         //Draw debug lines
-        Vector3 A;
-        Vector3 B;
+        Vector3 start;
+        Vector3 end;
 
-        float _yAxisRotationInRadians = transform.rotation.eulerAngles.y * Mathf.Deg2Rad;
+        float yAxisRotationInRadians = transform.rotation.eulerAngles.y * Mathf.Deg2Rad;
 
-        Vector3 localRight = new Vector3( Mathf.Cos( _yAxisRotationInRadians ), 0, -Mathf.Sin( _yAxisRotationInRadians ) );
+        Vector3 localRight = new Vector3( Mathf.Cos( yAxisRotationInRadians ), 0, -Mathf.Sin( yAxisRotationInRadians ) );
 
         //Draw level field size
-        B = transform.position + (localRight * -m_BubbleSettings.m_GameWidth * 0.5f);
-        A = B + new Vector3( 0, 20.0f, 0 );
+        start = transform.position + (localRight * -m_BubbleSettings.m_GameWidth * 0.5f);
+        end = start + new Vector3( 0, 20.0f, 0 );
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
 
-        B = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
-        A = B + new Vector3( 0, 20.0f, 0 );
+        start = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
+        end = start + new Vector3( 0, 20.0f, 0 );
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
 
         //Draw lanes
         for( int i = 0; i < m_BubbleSettings.m_LaneCount; i++ )
@@ -731,66 +731,66 @@ public class BubblesMain : DodgeAndCollectMain
             if( i != 0 )
             {
                 //Draw divider of lane
-                B = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f + ( ( i ) * m_LaneWidth ) ) );
-                A = B + new Vector3( 0, 20.0f, 0 );
+                start = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f + ( ( i ) * m_LaneWidth ) ) );
+                end = start + new Vector3( 0, 20.0f, 0 );
 
-                Debug.DrawLine( B, A, Color.green );
+                Debug.DrawLine( start, end, Color.green );
             }
 
             //Draw line of area where collectables have to be in to be collected
-            B = transform.position + (localRight * (-m_BubbleSettings.m_GameWidth * 0.5f + ((i + 0.5f - m_BubbleSettings.m_InLanePct * 0.5f) * m_LaneWidth)));
-            A = B + new Vector3( 0, 12.0f, 0 );
+            start = transform.position + (localRight * (-m_BubbleSettings.m_GameWidth * 0.5f + ((i + 0.5f - m_BubbleSettings.m_InLanePct * 0.5f) * m_LaneWidth)));
+            end = start + new Vector3( 0, 12.0f, 0 );
             
-            Debug.DrawLine( B, A, Color.blue );
+            Debug.DrawLine( start, end, Color.blue );
 
-            B = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f + ( ( i + 0.5f + m_BubbleSettings.m_InLanePct * 0.5f ) * m_LaneWidth ) ) );
-            A = B + new Vector3( 0, 12.0f, 0 );
+            start = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f + ( ( i + 0.5f + m_BubbleSettings.m_InLanePct * 0.5f ) * m_LaneWidth ) ) );
+            end = start + new Vector3( 0, 12.0f, 0 );
 
-            Debug.DrawLine( B, A, Color.blue );
+            Debug.DrawLine( start, end, Color.blue );
         }
 
         if( m_CurrentLane != -1 )
         {
-            B = m_BubblesDog.transform.position;
-            A = B + new Vector3( 0.0f, 8.0f, 0.0f );
+            start = m_BubblesDog.transform.position;
+            end = start + new Vector3( 0.0f, 8.0f, 0.0f );
 
-            Debug.DrawLine( B, A, Color.blue );
+            Debug.DrawLine( start, end, Color.blue );
         }
 
 
         //Draw min and max pos where bubble explodes
-        B = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
-        B.y += m_BubbleSettings.m_BubblePopMax;
+        start = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
+        start.y += m_BubbleSettings.m_BubblePopMax;
 
-        A = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
-        A.y = B.y;
+        end = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
+        end.y = start.y;
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
 
-        B = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
-        B.y += m_BubbleSettings.m_BubblePopMin;
+        start = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
+        start.y += m_BubbleSettings.m_BubblePopMin;
 
-        A = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
-        A.y = B.y;
+        end = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
+        end.y = start.y;
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
 
         //Draw cross
-        B = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
-        B.y += m_BubbleSettings.m_BubblePopMin;
+        start = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
+        start.y += m_BubbleSettings.m_BubblePopMin;
 
-        A = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
-        A.y += m_BubbleSettings.m_BubblePopMax;
+        end = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
+        end.y += m_BubbleSettings.m_BubblePopMax;
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
 
-        B = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
-        B.y += m_BubbleSettings.m_BubblePopMin;
+        start = transform.position + ( localRight * m_BubbleSettings.m_GameWidth * 0.5f );
+        start.y += m_BubbleSettings.m_BubblePopMin;
 
-        A = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
-        A.y += m_BubbleSettings.m_BubblePopMax;
+        end = transform.position + ( localRight * ( -m_BubbleSettings.m_GameWidth * 0.5f ) );
+        end.y += m_BubbleSettings.m_BubblePopMax;
 
-        Debug.DrawLine( B, A, Color.red );
+        Debug.DrawLine( start, end, Color.red );
     }
 
     //--------------------------------------------------
