@@ -274,7 +274,7 @@ public class DodgeAndCollectMain : MiniGameMain
                 {
                     // Each character maps to a digit, so '3' becomes 3; a non-digit character
                     // gives a value outside 0..9.
-                    m_Data[row, lane] = (int)rowStr[lane] - 48; // ASCII '0' == 48
+                    m_Data[row, lane] = rowStr[lane] - '0';
                 }
             }
         }
@@ -324,7 +324,7 @@ public class DodgeAndCollectMain : MiniGameMain
             // Lane centre x is -width/2 + (lane + 0.5) * laneWidth; for lane 0 with width 40 and 3
             // lanes that is about -13.33.
             m_Dog.MoveTowards(new Vector3(-m_Settings.m_GameWidth * 0.5f + 
-                ((float)this.TargetLane + 0.5f) * (float)m_LaneWidth, 0f, 0f));
+                (this.TargetLane + 0.5f) * m_LaneWidth, 0f, 0f));
             NGUITools.PlaySound(m_Settings.m_SwitchLaneAudioClip, m_Settings.m_Volume, m_Settings.m_Pitch);
             m_VOSwipe.PlayRandom();
         }
@@ -343,8 +343,8 @@ public class DodgeAndCollectMain : MiniGameMain
 
         for (int i = 0; i < m_Settings.m_LaneCount; ++i)
         {
-            float originPos = (0f - m_Settings.m_GameWidth * 0.5f) + 
-                ((float)i + 0.5f) * (float)m_LaneWidth;
+            float originPos = -m_Settings.m_GameWidth * 0.5f + 
+                (i + 0.5f) * m_LaneWidth;
             float lowerPos = originPos - outLaneSize;
             float upperPos = originPos + outLaneSize;
             if (m_Dog.transform.localPosition.x >= lowerPos &&
@@ -396,7 +396,7 @@ public class DodgeAndCollectMain : MiniGameMain
         // The angle from +x lies in 0..180 degrees; under 45 is Right, over 135 is Left, and
         // anything between is split into Up or Down by the sign of y.
         float outRad = Mathf.Acos(Vector2.Dot(normV, Vector2.right));	//result in radians which equals [0, PI]
-        float deg = outRad * 180f / Mathf.PI;				//convert to easier angle dimension		
+        float deg = outRad * Mathf.Rad2Deg;				//convert to easier angle dimension		
 
         if (deg < 45f)
         {
@@ -458,7 +458,7 @@ public class DodgeAndCollectMain : MiniGameMain
         this.Initialize();
 
         // The delay is whatever length PlayStartGameAnimation returns.
-        base.Invoke("OnPlayStartGameAnimationDone", m_Dog.PlayStartGameAnimation());
+        Invoke("OnPlayStartGameAnimationDone", m_Dog.PlayStartGameAnimation());
 
         GameStart();
     }
