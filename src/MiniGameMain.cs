@@ -260,20 +260,18 @@ public abstract class MiniGameMain : SerializableObject
 	/// </summary>
 	protected void InitAwardPanel(int score)
 	{
-		GameObject temp = GUIController.ActiveGroup.FindObject("GameOver/AwardPanel");
-		if (temp != null)
+		GameObject awardPanelObject = GUIController.ActiveGroup.FindObject("GameOver/AwardPanel");
+		if (awardPanelObject != null)
 		{
-			m_AwardPanel = temp.GetComponent<AwardPanel>();
+			m_AwardPanel = awardPanelObject.GetComponent<AwardPanel>();
 			if (m_AwardPanel != null)
 			{
 				m_AwardPanel.ClearAwards();
 
-				float modifier = 1.0f;
-                AwardPanelItem.C_PanelAwardInfo awardInfo = null;
                 foreach(C_AwardInfo.C_AwardDef awardDef in m_Awards)
 				{
-					modifier = C_AwardInfo.GetAwardModifier(awardDef.m_Type);
-                    awardInfo = new AwardPanelItem.C_PanelAwardInfo(awardDef.m_Type, GameInfo, Mathf.CeilToInt(awardDef.m_CreditPoint * score * modifier), Mathf.CeilToInt(awardDef.m_XPPoint * score * modifier));
+					float modifier = C_AwardInfo.GetAwardModifier(awardDef.m_Type);
+                    AwardPanelItem.C_PanelAwardInfo awardInfo = new AwardPanelItem.C_PanelAwardInfo(awardDef.m_Type, GameInfo, Mathf.CeilToInt(awardDef.m_CreditPoint * score * modifier), Mathf.CeilToInt(awardDef.m_XPPoint * score * modifier));
                     m_AwardPanel.AddAward(awardInfo);
 				}
 
