@@ -70,7 +70,7 @@ public class BalanceMain : MiniGameMain {
         }
 
         m_BalanceSettings = GetComponent<BalanceSettings>();
-        if (LucidStaticUtils.ObjectIsNull(m_BalanceSettings, "m_Settings")) {
+        if (LucidStaticUtils.ObjectIsNull(m_BalanceSettings, "m_BalanceSettings")) {
             return;
         }
 
@@ -115,11 +115,9 @@ public class BalanceMain : MiniGameMain {
             // frame to the next.
             m_LeanVelocity = 0.0f;
 
-            float tilt = m_TiltValue;
-
-                // Accelerometer x always overwrites the previous tilt, so the assignment from
-                // m_TiltValue only sets the baseline for the change measured below.
-                tilt = Input.acceleration.x;
+            // Accelerometer x; last frame's tilt stays in m_TiltValue for the change measured
+            // below.
+            float tilt = Input.acceleration.x;
 
             // Scales the tilt so that a device tilt of m_MaxTiltAngle gives full strength. For
             // example, with a max of 60 degrees the factor is 1.5.
@@ -245,8 +243,7 @@ public class BalanceMain : MiniGameMain {
     }
 
     void UpdateCameraMotion() {
-        // Offsets are in camera space and scaled by the lean. The z component took the y strength
-        // (a slip: the z strength had no effect, the camera moved in z as much as in y); it takes z.
+        // Offsets are in camera space and scaled by the lean.
         Vector3 posVel = Camera.main.transform.rotation * new Vector3(m_LeanValue * m_CameraPositionOffsetStrength.x, m_LeanValue * m_CameraPositionOffsetStrength.y, m_LeanValue * m_CameraPositionOffsetStrength.z);
 
         // Lerping by speed times deltaTime eases the camera toward the target each frame rather
@@ -254,7 +251,6 @@ public class BalanceMain : MiniGameMain {
         Vector3 newPos = Vector3.Lerp(Camera.main.transform.localPosition, m_CameraNormalPosition + posVel, m_CameraPositionOffsetSpeed * Time.deltaTime);
         Camera.main.transform.localPosition = newPos;
 
-        // The roll took the y strength too (same slip); it takes z.
         Vector3 targetRot = new Vector3(m_LeanValue * m_CameraRotationOffsetStrength.x, m_LeanValue * m_CameraRotationOffsetStrength.y, m_LeanValue * m_CameraRotationOffsetStrength.z);
         Vector3 targetRotation = m_CameraNormalRotation + targetRot;
 
@@ -609,7 +605,8 @@ public class BalanceMain : MiniGameMain {
 
         InvokeRepeating("PlayCountdownSound", m_BalanceSettings.m_CountdownRate, m_BalanceSettings.m_CountdownRate);
         GameStart();
-        // Adding zero score presumably refreshes the score display after the reset.
+        // Adding zero score shows the high score marker again, which CleanUpGame hid, when the
+        // score already beats the high score.
         AddScore(0);
     }
     
