@@ -136,7 +136,7 @@ public class TugToyMain : MiniGameMain
         m_CircleLayerMask = 1 << 12;
         m_BoneLayerMask = 1 << 13;
         
-        if (LucidStaticUtils.ObjectIsNull(m_LeanSlider, "m_BalanceSlider"))
+        if (LucidStaticUtils.ObjectIsNull(m_LeanSlider, "m_LeanSlider"))
             return;
         GUISliderLink.SetLink(m_rLeanSlider, m_LeanSlider);
 
@@ -498,8 +498,8 @@ public class TugToyMain : MiniGameMain
             Vector3 lookatMod = m_HeadLookAtLocation + _SwayMod - (_Head.position + m_LookAtOffset);
             lookatMod.Normalize();
 
-            // Up is -Vector3.up, matching the toy's LookRotation, presumably because of how the
-            // bone is oriented in the rig.
+            // Up is -Vector3.up, matching the toy's LookRotation, for the way the bone is
+            // oriented in the rig.
             _Head.rotation = Quaternion.LookRotation(lookatMod, -Vector3.up);
         }
     }
@@ -931,7 +931,6 @@ public class TugToyMain : MiniGameMain
         }
         else
         {
-            // Mended: a won round waiting for the player showed the lost round's screen (m_RoundLostGUIGroup).
             GUIController.SwitchToGroup(m_RoundWonGUIGroup);
             VOEventManager.PlayEvent("MinigameTugToyWon");
         }
@@ -1021,8 +1020,8 @@ public class TugToyMain : MiniGameMain
 
     public override bool PrepareGame()
     {
-        // Enabled before the base call, presumably so the component is active while the base
-        // prepares.
+        // Enabled before the base call, so the component stays on even when the base refuses to
+        // prepare.
         enabled = true;
 
         if (!base.PrepareGame())
@@ -1135,7 +1134,8 @@ public class TugToyMain : MiniGameMain
         m_DogIsReady = true;
         m_HeadLookAtInitTime = -1;
         GameStart();
-        // AddScore(0) is called, presumably to refresh the score display without changing it.
+        // Adding zero score shows the high score marker again, which CleanUpGame hid, when the
+        // score already beats the high score.
         AddScore(0);
     }
 
