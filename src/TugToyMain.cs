@@ -1173,36 +1173,36 @@ public class TugToyMain : MiniGameMain
         Vector3 _Start;
         Vector3 _End;
 
-        float _AngleInRadians = base.transform.rotation.eulerAngles.y * Mathf.Deg2Rad;
+        float _AngleInRadians = transform.rotation.eulerAngles.y * Mathf.Deg2Rad;
         // Builds the sideways axis of the game object on the ground plane from its yaw, used to
         // draw the lean limits.
-        Vector3 _ForwardNoY = new Vector3(Mathf.Cos(_AngleInRadians), 0, -Mathf.Sin(_AngleInRadians));
+        Vector3 _RightNoY = new Vector3(Mathf.Cos(_AngleInRadians), 0, -Mathf.Sin(_AngleInRadians));
 
-        _End = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, -10);
+        _End = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, -10);
         _Start = _End + new Vector3(0, 15, 0);
         Debug.DrawLine(_End, _Start, Color.red);
 
-        _End = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, 10);
+        _End = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, 10);
         _Start = _End + new Vector3(0, 15, 0);
         Debug.DrawLine(_End, _Start, Color.red);
 
-        _Start = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, -10);
+        _Start = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, -10);
         _Start.y += 10;
-        _End = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, 10);
+        _End = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, 10);
         _End.y = _Start.y;
         Debug.DrawLine(_Start, _End, Color.red);
 
-        _End = base.transform.position;
+        _End = transform.position;
         _Start = _End + new Vector3(0, 20, 0);
         Debug.DrawLine(_End, _Start, Color.yellow);
 
         // The green line sits at the current lean position, scaled to the 10-unit limits, and is
         // tallest at the centre.
-        _End = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, m_LeanValue * 10);
+        _End = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, m_LeanValue * 10);
         _Start = _End + new Vector3(0, (1 - Mathf.Abs(m_LeanValue)) * 15 + 10, 0);
         Debug.DrawLine(_End, _Start, Color.green);
 
-        _End = base.transform.position + LucidStaticUtils.MultV3AndFloat(_ForwardNoY, m_TiltValue * 10) + new Vector3(0, 20, 0);
+        _End = transform.position + LucidStaticUtils.MultV3AndFloat(_RightNoY, m_TiltValue * 10) + new Vector3(0, 20, 0);
         _Start = _End + new Vector3(0, 5, 0);
         Debug.DrawLine(_End, _Start, Color.blue);
     }
