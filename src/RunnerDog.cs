@@ -83,7 +83,7 @@ public class RunnerDog : MinigameDog
 
     private bool m_IsFootStepSoundReady = false;
     private bool m_IsLandJumpSoundReady = false;
-    private float m_LastFootStepSoundReminder = 0f;
+    private float m_LastFootStepSoundRemainder = 0f;
 
     public override void InitDog (MiniGameMain inMiniGame)
     {
@@ -124,7 +124,7 @@ public class RunnerDog : MinigameDog
 
         m_IsFootStepSoundReady = true;
 
-        m_LastFootStepSoundReminder = 0f;
+        m_LastFootStepSoundRemainder = 0f;
     }
 
     // Update is called once per frame
@@ -309,8 +309,7 @@ public class RunnerDog : MinigameDog
     {
         if (m_UseFootStepSounds && m_FootStepSound!=null && !m_RunnerMainGame.IsPaused)
         {
-            float normalizedTimeLooping = m_DogAnimation[m_CanterRunAnim.name].normalizedTime;
-            float normalizedTimeWithinLoop = normalizedTimeLooping;
+            float normalizedTimeWithinLoop = m_DogAnimation[m_CanterRunAnim.name].normalizedTime;
             if (normalizedTimeWithinLoop > 1f)
             {
                 // Takes the fractional part of the looping time; for example, 2.7 % 2 gives 0.7.
@@ -324,12 +323,12 @@ public class RunnerDog : MinigameDog
                 NGUITools.PlaySound(m_FootStepSound, m_RunnerMainGame.m_MinigameSettings.m_Volume, m_RunnerMainGame.m_MinigameSettings.m_Pitch);
                 m_IsFootStepSoundReady = false;
             }
-            else if (normalizedTimeWithinLoop < m_LastFootStepSoundReminder)
+            else if (normalizedTimeWithinLoop < m_LastFootStepSoundRemainder)
             {
                 m_IsFootStepSoundReady = true;
             }
 
-            m_LastFootStepSoundReminder = normalizedTimeWithinLoop;
+            m_LastFootStepSoundRemainder = normalizedTimeWithinLoop;
         }
     }
 
