@@ -245,7 +245,7 @@ public class WalkiesDog : MinigameDog
         if (m_WakeUpAnim)
         {
             m_DogAnimation.CrossFade(m_WakeUpAnim.name, 0.5f);
-            return m_WakeUpAnim.length; ;
+            return m_WakeUpAnim.length;
         }
         return 0;
     }
