@@ -30,18 +30,18 @@ public class BS_SetGUIGroupAndCameraTarget : MonoBehaviour
     public void OnClick()
     {
         // Starts true, so with no target and no previous-target flag the GUI group still switches.
-        bool bSetOutfits = true;
+        bool bSwitchGroup = true;
         if(m_TargetIsPrevious)
         {
-            bSetOutfits = m_Controller.QueuePreviousTarget(m_TrasitionType);
+            bSwitchGroup = m_Controller.QueuePreviousTarget(m_TrasitionType);
         }
         else if(m_Target != null)
         {
-            bSetOutfits = m_Controller.QueueTarget(m_Target, m_TrasitionType, null);
+            bSwitchGroup = m_Controller.QueueTarget(m_Target, m_TrasitionType, null);
         }
 
         // A false return from the camera queue call leaves the current GUI group in place.
-        if (bSetOutfits)
+        if (bSwitchGroup)
         {
             if (m_GroupIsPrevious)
             {
