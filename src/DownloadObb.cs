@@ -305,8 +305,7 @@ public class DownloadObb : MonoBehaviour
 		string expPath = GooglePlayDownloader.GetExpansionFilePath();
 		if ( expPath != null )
 		{
-			string mainPath = null;
-			mainPath = GooglePlayDownloader.GetMainOBBPath( expPath );
+			string mainPath = GooglePlayDownloader.GetMainOBBPath( expPath );
 			return ( mainPath != null );
 		}
 		else
