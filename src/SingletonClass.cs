@@ -40,8 +40,8 @@ public class SingletonClass<T> : MonoBehaviour where T : MonoBehaviour
                 }
             }
 
-            // Every type T gets its own static instance, but all share the one static container
-            // field per closed generic type.
+            // Every type T gets its own static instance and container field; the container
+            // object itself is found by name, so the types share it.
             return instance;
         }
     }
