@@ -62,26 +62,26 @@ public class UserDataDistributor : MonoBehaviour
 	{
 		get
 		{
-			if (UserDataDistributor.m_Instance == null)
+			if (m_Instance == null)
 			{
-				UserDataDistributor.m_Instance = (UnityEngine.Object.FindObjectOfType(typeof(UserDataDistributor)) as UserDataDistributor);
-				if (UserDataDistributor.m_Instance == null)
+				m_Instance = UnityEngine.Object.FindObjectOfType(typeof(UserDataDistributor)) as UserDataDistributor;
+				if (m_Instance == null)
 				{
 					// Falls back to adding the component on the main camera, so a main camera must
 					// exist when no instance does.
-					UserDataDistributor.m_Instance = Camera.main.gameObject.AddComponent<UserDataDistributor>();
+					m_Instance = Camera.main.gameObject.AddComponent<UserDataDistributor>();
 				}
 			}
-			return UserDataDistributor.m_Instance;
+			return m_Instance;
 		}
 	}
 
 	public void Awake()
 	{
 		// Keeps the first instance; later copies do not replace it.
-		if (UserDataDistributor.m_Instance == null)
+		if (m_Instance == null)
 		{
-			UserDataDistributor.m_Instance = this;
+			m_Instance = this;
 		}
 	}
 
