@@ -44,8 +44,8 @@ public class PlayerLevel : SerializableObject
 
 		public C_LevelData(JSONNode node)
 		{
-			JSONNode value = null;
-			if ((value = Child(node, "XP")) != null)
+			JSONNode value = Child(node, "XP");
+			if (value != null)
 			{
 				m_XPToNextLevel = value.AsInt;
 			}
