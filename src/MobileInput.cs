@@ -168,7 +168,7 @@ public class MobileInput : MonoBehaviour
                         }
 
                         // Mean of up to five frame deltas, e.g. (4,0),(6,0),(8,0) gives (6,0).
-                        m_AvrgDeltaPos = total / (float)m_DeltaPositions.Count;
+                        m_AvrgDeltaPos = total / m_DeltaPositions.Count;
                     }
                     else
                     {
@@ -219,9 +219,7 @@ public class MobileInput : MonoBehaviour
         {
             // The Android threshold is returned on every platform; the editor and iOS fields are
             // not read here.
-            float threashold = m_AndriodSwipeThreashold;
-
-            return threashold;
+            return m_AndriodSwipeThreashold;
         }
     }
 
