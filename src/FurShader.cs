@@ -16,7 +16,7 @@ public class FurShader : MonoBehaviour {
 		private int m_ParentID;
 		private int m_Index;
 		
-		public C_FurObjectIndex(int parentID = (-1), int index = (-1))
+		public C_FurObjectIndex(int parentID = -1, int index = -1)
 		{
 			m_ParentID = parentID;
 			m_Index = index;
@@ -125,8 +125,8 @@ public class FurShader : MonoBehaviour {
 		else
 		{
 			float hitToCamera = float.PositiveInfinity;
-			Ray temp = new Ray(camera.transform.position, m_OuterObject.renderer.bounds.center - camera.transform.position);
-			if(m_OuterObject.renderer.bounds.IntersectRay(temp,out hitToCamera))
+			Ray ray = new Ray(camera.transform.position, m_OuterObject.renderer.bounds.center - camera.transform.position);
+			if(m_OuterObject.renderer.bounds.IntersectRay(ray,out hitToCamera))
 			{
 				m_Depth = hitToCamera;
 			}
