@@ -163,7 +163,7 @@ public class Shake : MonoBehaviour
         float time = 0;
         List<C_ShakeInfo> infosToRemove = new List<C_ShakeInfo>();
         bool bFirst = true;
-        Vector3 tmp = Vector3.zero;
+        Vector3 curveOffset = Vector3.zero;
         int numInfosDone = 0;
         int numInfosPlayed = 0;
 
@@ -200,13 +200,13 @@ public class Shake : MonoBehaviour
                 }
             }
 
-            tmp.x = info.m_XCurve.Evaluate(time);
-            tmp.y = info.m_YCurve.Evaluate(time);
-            tmp.z = info.m_ZCurve.Evaluate(time);
+            curveOffset.x = info.m_XCurve.Evaluate(time);
+            curveOffset.y = info.m_YCurve.Evaluate(time);
+            curveOffset.z = info.m_ZCurve.Evaluate(time);
 
             // Each further curve is averaged 50/50 with the running result, so later shakes weigh
             // more than earlier ones.
-            result = bFirst ? tmp : Vector3.Lerp(result, tmp, 0.5f);
+            result = bFirst ? curveOffset : Vector3.Lerp(result, curveOffset, 0.5f);
             bFirst = false;
         }
 
