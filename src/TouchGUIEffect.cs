@@ -9,7 +9,7 @@ public class TouchGUIEffect : MonoBehaviour, IWorldTouchListener {
 	/// <summary>
 	/// Precomputed square, so distances can be compared without a square root.
 	/// </summary>
-	private const float m_MouseMoveThreasholdSqr = 0.1f * 0.1f;
+	private const float m_MouseMoveThreasholdSqr = m_MouseMoveThreashold * m_MouseMoveThreashold;
 
 	public MobileInput			m_WorldInputScript;
 
