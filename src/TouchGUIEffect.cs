@@ -55,11 +55,11 @@ public class TouchGUIEffect : MonoBehaviour, IWorldTouchListener {
 		{
 			// Raw touches are read only when no MobileInput listener exists, so each touch creates
 			// an effect only once.
-			foreach ( Touch dir in Input.touches )
+			foreach ( Touch touch in Input.touches )
 			{
-				if (dir.phase == m_Trigger )
+				if (touch.phase == m_Trigger )
 				{
-					CreateEffect( dir.position );
+					CreateEffect( touch.position );
 				}
 			}
 		}
