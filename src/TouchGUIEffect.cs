@@ -9,7 +9,7 @@ public class TouchGUIEffect : MonoBehaviour, IWorldTouchListener {
 	/// <summary>
 	/// Precomputed square, so distances can be compared without a square root.
 	/// </summary>
-	private const float m_MouseMoveThreasholdSqr = 0.1f * 0.1f;
+	private const float m_MouseMoveThreasholdSqr = m_MouseMoveThreashold * m_MouseMoveThreashold;
 
 	public MobileInput			m_WorldInputScript;
 
@@ -55,11 +55,11 @@ public class TouchGUIEffect : MonoBehaviour, IWorldTouchListener {
 		{
 			// Raw touches are read only when no MobileInput listener exists, so each touch creates
 			// an effect only once.
-			foreach ( Touch dir in Input.touches )
+			foreach ( Touch touch in Input.touches )
 			{
-				if (dir.phase == m_Trigger )
+				if (touch.phase == m_Trigger )
 				{
-					CreateEffect( dir.position );
+					CreateEffect( touch.position );
 				}
 			}
 		}
