@@ -162,11 +162,11 @@ public class ClientGenerator : MonoBehaviour
                     }
                 }
 
-                int indexX = line.IndexOf("//");
-                if (indexX != -1)
+                int lineCommentIndex = line.IndexOf("//");
+                if (lineCommentIndex != -1)
                 {
                     //strip out '//' comment
-                    line = line.Substring(0, indexX);
+                    line = line.Substring(0, lineCommentIndex);
                 }
                 else
                 {
@@ -265,7 +265,6 @@ public class ClientGenerator : MonoBehaviour
             {
                 return null;
             }
-            // Mended: (int)(Random.value * (Count - 1)) never gave the last name; Range excludes Count.
             return m_MaleClientNames[Random.Range(0, m_MaleClientNames.Count)];
 
             case Client.EGenderType.Female: // female
@@ -316,8 +315,8 @@ public class ClientGenerator : MonoBehaviour
                 return null;
             }
 
-            // Mended: the int overload of Random.Range excludes its maximum, so the top eligible
-            // definition was never chosen (range 0 to 3 gave 0, 1 or 2); + 1 takes it in.
+            // The int overload of Random.Range excludes its maximum, so + 1 takes the top eligible
+            // definition in.
             definitionIndex = Random.Range(eligibleMinIndex, eligibleMaxIndex + 1);
         }
         else
