@@ -255,12 +255,12 @@ public class ClientManager : SerializableObject, NavigationListener
     //---------------------------------------------------------------------------------------------
     void OnClick()
     {
-        GameObject rayStruct = UICamera.lastHit.transform.gameObject;
+        GameObject clickedObject = UICamera.lastHit.transform.gameObject;
 
 
         if (GUIController.ActiveGroup.m_Name == kClientExitGUIName)
         {
-            switch (rayStruct.name)
+            switch (clickedObject.name)
             {
                 case "ContinueButton":
                 // The first Continue press skips the award animation. A second press, once the
@@ -298,7 +298,7 @@ public class ClientManager : SerializableObject, NavigationListener
         }
         else if (GUIController.ActiveGroup.m_Name == kClientWelcomeGUIName)
         {
-            switch (rayStruct.name)
+            switch (clickedObject.name)
             {
                 case "ContinueButton":
                 // The how-to screen is shown once per install, tracked through PlayerPrefs.
@@ -324,7 +324,7 @@ public class ClientManager : SerializableObject, NavigationListener
         }
         else if (GUIController.ActiveGroup.m_Name == kHowToPlayFirstTimeGUIName)
         {
-            switch (rayStruct.name)
+            switch (clickedObject.name)
             {
                 case "ContinueButton":
                 GUIController.SwitchToGroup(kRoamingGUIName);
@@ -341,7 +341,7 @@ public class ClientManager : SerializableObject, NavigationListener
         }
         else if (GUIController.ActiveGroup.m_Name == kArriveLeaveGUIName)
         {
-            if (rayStruct.name == "ContinueButton")
+            if (clickedObject.name == "ContinueButton")
             {
                 switch (m_PuppySwitchState)
                 {
@@ -385,7 +385,7 @@ public class ClientManager : SerializableObject, NavigationListener
                 m_PuppySwitchState = ePuppySwitchState.Default;
             }
         }
-        else if (rayStruct.name == "StartButton")
+        else if (clickedObject.name == "StartButton")
         {
             PrepareArriveLeaveScreen();
 
@@ -407,10 +407,10 @@ public class ClientManager : SerializableObject, NavigationListener
     {
         if (MainClient != null)
         {
-            DogDefinition dropController = MainClient.GetComponent<DogDefinition>();
-            if (dropController != null)
+            DogDefinition dogDefinition = MainClient.GetComponent<DogDefinition>();
+            if (dogDefinition != null)
             {
-                dropController.CleanUp();
+                dogDefinition.CleanUp();
             }
         }
     }
