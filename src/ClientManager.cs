@@ -247,7 +247,7 @@ public class ClientManager : SerializableObject, NavigationListener
     }
 
     //---------------------------------------------------------------------------------------------
-    private void SwitchToArriveLeaveScreen()
+    private void SwitchToClientWelcomeScreen()
     {
         GUIController.SwitchToGroup(kClientWelcomeGUIName);
     }
@@ -346,7 +346,7 @@ public class ClientManager : SerializableObject, NavigationListener
                 switch (m_PuppySwitchState)
                 {
                     case ePuppySwitchState.Arriving:
-                    SwitchToArriveLeaveScreen();
+                    SwitchToClientWelcomeScreen();
                     break;
 
                     case ePuppySwitchState.Returning:
