@@ -132,7 +132,6 @@ public class Client : MonoBehaviour
 			List<int> refusedChores = new List<int>();
 			for (int i = 0; i < (int)ChoreObjectInfo.EChoreType.Max; ++i)
 			{
-				bRefused = true;
 				GetAllowanceValue((ChoreObjectInfo.EChoreType)i, out bRefused);
 				if (bRefused)
 				{
@@ -157,13 +156,12 @@ public class Client : MonoBehaviour
 			result.m_Gender = forcedGender == Client.EGenderType.Any || forcedGender == Client.EGenderType.None ? RandomGender() : forcedGender;
 			result.m_Name = generator.RandomName(result.m_Gender);
 
-			int idx = -1;
 			foreach (ChoreObjectInfo.EChoreType eType in Enum.GetValues(typeof(ChoreObjectInfo.EChoreType)))
 			{
 				if (eType == ChoreObjectInfo.EChoreType.Max)
 					break;
 
-				idx = (int)eType;
+				int idx = (int)eType;
 				result.m_ChoreAwards[idx] = RandomChoreStartValue(eType, playerLevel);
 				// Allowance starts as the complement of the start value, and the award mark starts
 				// at the full lease, so nothing has recovered yet.
