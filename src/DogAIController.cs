@@ -232,10 +232,10 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
     public void OnWorldTouch(MobileInput.C_TouchExtended exTouch, Collider col)
     {
         // Climbing to the root makes a touch on any child collider count as a touch on the dog.
-        Transform tt = col.gameObject.transform;
-        while (tt.parent != null)
-            tt = tt.parent;
-        if (tt.gameObject == gameObject && m_CurrentState)
+        Transform root = col.gameObject.transform;
+        while (root.parent != null)
+            root = root.parent;
+        if (root.gameObject == gameObject && m_CurrentState)
         {
             m_CurrentState.OnDogClicked();
         }
@@ -284,8 +284,8 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
             Debug.LogError("Couldn't enter new state of type:" + inNewState.GetType());
             return;
         }
-        // Mended: a switch made by the new state's own OnEnterState (WalkUpdateTarget going straight on) was
-        // undone here, leaving it current while the dog stood in the state it had switched to, un-updated.
+        // A switch made by the new state's own OnEnterState (WalkUpdateTarget going straight on)
+        // stands; the new state only becomes current when it made none.
         if (switchCount == m_SwitchCount)
             m_CurrentState = inNewState;
     }
@@ -296,19 +296,19 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
         // the face machine is checked.
         m_HasFoundStateMachines = false;
         AnimStateMachine[] animStateMachines = GetComponentsInChildren<AnimStateMachine>();
-        foreach (AnimStateMachine tempASM in animStateMachines)
+        foreach (AnimStateMachine stateMachine in animStateMachines)
         {
             //Find body machine
-            if (tempASM.m_StateMachineType == AnimStateMachine.eStateMachineType.Body)
+            if (stateMachine.m_StateMachineType == AnimStateMachine.eStateMachineType.Body)
             {
-                BodyAnimSM = tempASM;
-                tempASM.InitStateMachine(this);
+                BodyAnimSM = stateMachine;
+                stateMachine.InitStateMachine(this);
             }
             //Find face machine
-            else if (tempASM.m_StateMachineType == AnimStateMachine.eStateMachineType.Face)
+            else if (stateMachine.m_StateMachineType == AnimStateMachine.eStateMachineType.Face)
             {
-                FaceAnimSM = tempASM;
-                tempASM.InitStateMachine(this);
+                FaceAnimSM = stateMachine;
+                stateMachine.InitStateMachine(this);
             }
         }
 
