@@ -468,18 +468,18 @@ public class DogAIController : MonoBehaviour, IWorldTouchListener
         {
             C_RootMotion rootMotion = m_ActiveRootMotions[i];
 
-            Vector3 rollDelta = rootMotion.RootRotation.eulerAngles - rootMotion.PrevRootRotation.eulerAngles;
-            transform.Rotate(rollDelta);
+            Vector3 rotationDelta = rootMotion.RootRotation.eulerAngles - rootMotion.PrevRootRotation.eulerAngles;
+            transform.Rotate(rotationDelta);
             rootMotion.PrevRootRotation = rootMotion.RootRotation;
 
-            Vector3 inPos = rootMotion.RootPosition - rootMotion.PrevRootPosition;
+            Vector3 positionDelta = rootMotion.RootPosition - rootMotion.PrevRootPosition;
 
-            inPos.x *= -1;
-            inPos.z *= -1;
+            positionDelta.x *= -1;
+            positionDelta.z *= -1;
 
             // The delta is turned by the dog's facing captured when the motion was added or last
             // reset, not by its current facing.
-            Vector3 newPos = rootMotion.StartDogRotation * inPos;
+            Vector3 newPos = rootMotion.StartDogRotation * positionDelta;
 
             transform.Translate(newPos, Space.World);
 
