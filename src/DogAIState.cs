@@ -62,13 +62,13 @@ public class DogAIState : MonoBehaviour
 
     protected void AddLink(DogAIState inToState)
     {
-        DogAIStateLink dagl = new DogAIStateLink();
-        dagl.m_FromState = this;
-        dagl.m_ToState = inToState;
+        DogAIStateLink link = new DogAIStateLink();
+        link.m_FromState = this;
+        link.m_ToState = inToState;
         // The link index equals the link's position in m_Links, which is the index FireLink takes.
-        dagl.m_LinkIndex = m_Links.Count;
+        link.m_LinkIndex = m_Links.Count;
 
-        m_Links.Add(dagl);
+        m_Links.Add(link);
     }
 
     public virtual bool FireLink(int inIndex)
