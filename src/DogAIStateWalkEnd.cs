@@ -233,9 +233,9 @@ public class DogAIStateWalkEnd : DogAIState
 			if (m_WillFixPositionError)
 			{
 				Vector3 newPositionFix = Vector3.Lerp(Vector3.zero, m_PositionFixVector, lerp);
-				Vector3 LocalPositionToApply = newPositionFix - m_PrevAppliedPositionFix;
+				Vector3 positionToApply = newPositionFix - m_PrevAppliedPositionFix;
 				
-				m_DC.transform.position += LocalPositionToApply;
+				m_DC.transform.position += positionToApply;
 				
 				m_PrevAppliedPositionFix = newPositionFix;
 			}
