@@ -114,12 +114,10 @@ public class DogAIStateWalkStart : DogAIState
 	{
 		if (m_DC.TargetObject != null)
         {
-            Vector3 offset;
-
 			Vector3 dogPos = m_DC.transform.position;
-			offset = m_DC.TargetObject.transform.position;
+			Vector3 targetPos = m_DC.TargetObject.transform.position;
 
-            Debug.DrawLine(dogPos, offset, Color.blue);
+            Debug.DrawLine(dogPos, targetPos, Color.blue);
         }
 	}
 	

@@ -217,9 +217,9 @@ public class DogAIStateWalking : DogAIState
 			Vector3 dir = m_DogTransform.rotation * Vector3.forward;
 			dir.Normalize();
 			
-			Vector3 last30cms = dir * m_CurrentWalkSpeed * inDeltaTime;
-			last30cms.y = 0;
-			m_DogTransform.position += last30cms;
+			Vector3 step = dir * m_CurrentWalkSpeed * inDeltaTime;
+			step.y = 0;
+			m_DogTransform.position += step;
 		}
         
         // Compute the distance to the target.
@@ -262,8 +262,8 @@ public class DogAIStateWalking : DogAIState
         }
         
         Vector3 dogPos = m_DogTransform.position;
-        Vector3 offset = m_DC.TargetObject.transform.position;
-        Debug.DrawLine(dogPos, offset, Color.black);
+        Vector3 targetPos = m_DC.TargetObject.transform.position;
+        Debug.DrawLine(dogPos, targetPos, Color.black);
 
         if (m_Bezier != null)
         {
