@@ -124,7 +124,7 @@ public class AnimStateSequence : AnimState
     {
         base.ChooseAnimData();
 
-        CustomLog.LogAnim("AnimStatePlayOnce state choosing data", null);
+        CustomLog.LogAnim("AnimStateSequence state choosing data", null);
         if(m_Data.Count == 1)
         {
             SetActiveAnimData(0);
