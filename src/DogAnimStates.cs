@@ -704,7 +704,7 @@ public abstract class AnimState : MonoBehaviour
                 {
                     if(!string.IsNullOrEmpty(soundEvt.m_VOEventKey))
                     {
-                        VOEventManager.PlayEvent(soundEvt.m_VOEventKey, false, -1);
+                        VOEventManager.PlayEvent(soundEvt.m_VOEventKey, false, VOEventContainer.kNEXT_RANDOM_DATA);
                         soundEvt.m_HasBeenFired=true;
                     }
                     else if(soundEvt.m_AudioClip!=null)
