@@ -860,8 +860,8 @@ public abstract class AnimState : MonoBehaviour
 
     public AnimationState GetActiveAnimation()
     {
-        // Mended: a state never woken (Disabled, current while the body blends back to Idle) has no
-        // Animation, and QuickFinish threw here instead of finding no clip to finish.
+        // A state never woken (Disabled, current while the body blends back to Idle) has no
+        // Animation, and so no clip.
         return m_Anim != null ? m_Anim[m_CurrentAnimClipName] : null;
     }
 
