@@ -241,13 +241,12 @@ public class AnimStateByParam : AnimState
 
         string currentClipA = m_Data[m_AnimClipAIndex].m_AnimClip.name;
         string currentClipB = m_Data[m_AnimClipBIndex].m_AnimClip.name;
-        string otherClip = string.Empty;
 
         // Every clip that is neither A nor B is switched off with zero weight, so only two clips
         // ever contribute to the blend.
         for(int i = 0; i < m_AnimClipCount; ++i)
         {
-            otherClip = m_Data[i].m_AnimClip.name;
+            string otherClip = m_Data[i].m_AnimClip.name;
             if(otherClip != currentClipA && otherClip != currentClipB)
             {
                 m_Anim[otherClip].enabled = false;
@@ -887,13 +886,12 @@ public abstract class AnimState : MonoBehaviour
     {
         CustomLog.LogAnim("OnStateExit of AnimState: " + m_StateName, null);
 
-        string clipName = string.Empty;
         for(int i = 0; i < m_AnimClipCount; ++i)
         {
             if(m_Data[i].m_AnimClip==null)
                 continue;
 
-            clipName = m_Data[i].m_AnimClip.name;
+            string clipName = m_Data[i].m_AnimClip.name;
             m_Anim[clipName].enabled = false;
             m_Anim[clipName].weight = 0f;
             m_Anim[clipName].time = 0f;
