@@ -377,7 +377,7 @@ public class DogDefinition : SerializableObject {
             {
                 if (string.IsNullOrEmpty(m_EarFixLODModelPrefabName))
                 {
-                    Debug.LogWarning("Tried to enable ear fix model, but m_EarFixHeadModelPrefabName was empty!");
+                    Debug.LogWarning("Tried to enable ear fix model, but m_EarFixLODModelPrefabName was empty!");
                     return;
                 }
 
