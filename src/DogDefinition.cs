@@ -588,16 +588,16 @@ public class DogDefinition : SerializableObject {
 
         // This is the item currently in the slot, which is about to be replaced or removed; its
         // closet entries are unequipped first.
-        ShopItem.ShopItemInfo newlyEquipedItem = m_EquipedItems[categoryIndex];
+        ShopItem.ShopItemInfo oldEquipedItem = m_EquipedItems[categoryIndex];
 
-        if (newlyEquipedItem == null && inOutfit == null)
+        if (oldEquipedItem == null && inOutfit == null)
         {
             return false;
         }
 
-        if ( newlyEquipedItem != null )
+        if ( oldEquipedItem != null )
         {
-            foreach( DragPanelItem node in newlyEquipedItem.LinkedComponents)
+            foreach( DragPanelItem node in oldEquipedItem.LinkedComponents)
             {
                 if (node is ClosetItem)
                 {
