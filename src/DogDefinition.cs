@@ -92,28 +92,24 @@ public class DogDefinition : SerializableObject {
 
     public override void Save()
     {
-        string key = string.Empty;
-        string val = string.Empty;
         for (int i = 0; i < m_EquipedItems.Length; ++i)
         {
-            key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
+            string key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
             // Empty slots are stored as the literal text "null", which Load treats as "nothing
             // equipped"; an item whose UID were "null" could not be told apart from an empty slot.
-            val = m_EquipedItems[i] != null ? m_EquipedItems[i].UID : "null";
+            string val = m_EquipedItems[i] != null ? m_EquipedItems[i].UID : "null";
             PlayerPrefs.SetString(key, val);
         }
     }
 
     public override void Load()
     {
-        string val = string.Empty;
-        string key = string.Empty;
         for (int i = 0; i < m_EquipedItems.Length; ++i)
         {
-            key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
+            string key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
             // A missing key falls back to "null", so a first run with no saved data equips
             // nothing.
-            val = PlayerPrefs.GetString(key, "null");
+            string val = PlayerPrefs.GetString(key, "null");
             if (val != "null")
             {
                 m_EquipedItems[i] = ShopMain.GetItemInfo(val);
