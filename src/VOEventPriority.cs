@@ -77,16 +77,16 @@ public class C_VOEventPriority
                 case EModifierType.Chore_Toileting:
                 case EModifierType.Chore_Feeding:
                     {
-                        bool found_chore = false;
-                        bool found_allowance = false;
+                        bool chore_refused = false;
+                        bool allowance_refused = false;
                         // The chore value is clamped to 0..1 before use.
-                        value = Mathf.Clamp01(profile.GetChoreValue(ModToChoreType(modifierType), out found_chore));
-                        // The allowance value is discarded; only its found flag counts.
-                        Mathf.Clamp01(profile.GetAllowanceValue(ModToChoreType(modifierType), out found_allowance));
+                        value = Mathf.Clamp01(profile.GetChoreValue(ModToChoreType(modifierType), out chore_refused));
+                        // The allowance value is discarded; only its refused flag counts.
+                        Mathf.Clamp01(profile.GetAllowanceValue(ModToChoreType(modifierType), out allowance_refused));
 
-                        // If the profile reports the chore or its allowance as found, the weight
+                        // If the profile reports the chore or its allowance as refused, the weight
                         // is forced to 0, and inverse does not apply.
-                        mod_restricted = found_chore || found_allowance;
+                        mod_restricted = chore_refused || allowance_refused;
                     }
                     break;
                 case EModifierType.HasUpgradableItems:
