@@ -17,7 +17,7 @@ public class VOEventContainer : MonoBehaviour
 
     ////////////////////////////////
 
-    public C_VOEventData GetEventData(string uid, int dataIdx = (-1))
+    public C_VOEventData GetEventData(string uid, int dataIdx = kNEXT_RANDOM_DATA)
     {
         // An unknown UID only logs a warning and returns null.
         if(!m_Events.ContainsKey(uid))
