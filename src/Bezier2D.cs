@@ -101,7 +101,7 @@ public class Bezier2D
         // Five chords through t = 0, 0.2, 0.4, 0.6, 0.8 and p3; the sum never exceeds the true arc
         // length.
         int counts = 5;
-        float fOOC = 1.0f / (float)counts;
+        float fOOC = 1.0f / counts;
         Vector3 prev = p0;
         for( int i = 1; i < counts; i++ )
         {
@@ -130,7 +130,7 @@ public class Bezier2D
         // Segment count is start-to-end distance times frequency, e.g. 10 units at 1.0 gives 10
         // segments plus one extra sample; at least one.
         int segments = Mathf.Max((int)(fLength * m_DrawLineFrequency), 1);
-        float fOOS = 1.0f / (float)segments;
+        float fOOS = 1.0f / segments;
         Vector3 pnow = p0;
         for( int i = 0; i < segments + 1; i++ )
         {
