@@ -70,15 +70,15 @@ public class C_VOEvent
         }
 
         //If more then one avaliable, make sure we don't return the same as last time
-        int repeatReplacements = -1;
+        int lastUsedPosition = -1;
         // With several choices left, the last used index is removed for the draw and put back at
         // the same position, so it is skipped without being spent.
         if(m_AvaliableIdx.Count > 1)
         {
-            repeatReplacements = m_AvaliableIdx.IndexOf(m_LastRegisteredIdx);
-            if(repeatReplacements > -1)
+            lastUsedPosition = m_AvaliableIdx.IndexOf(m_LastRegisteredIdx);
+            if(lastUsedPosition > -1)
             {
-                m_AvaliableIdx.RemoveAt(repeatReplacements);
+                m_AvaliableIdx.RemoveAt(lastUsedPosition);
             }
         }
 
@@ -87,9 +87,9 @@ public class C_VOEvent
         int idx = UnityEngine.Random.Range(0, m_AvaliableIdx.Count);
         int value = m_AvaliableIdx[idx];
 
-        if(repeatReplacements > -1)
+        if(lastUsedPosition > -1)
         {
-            m_AvaliableIdx.Insert(repeatReplacements, m_LastRegisteredIdx);
+            m_AvaliableIdx.Insert(lastUsedPosition, m_LastRegisteredIdx);
         }
 
         return GetData(value);
