@@ -124,7 +124,7 @@ public class AnimStateSequence : AnimState
     {
         base.ChooseAnimData();
 
-        CustomLog.LogAnim("AnimStatePlayOnce state choosing data", null);
+        CustomLog.LogAnim("AnimStateSequence state choosing data", null);
         if(m_Data.Count == 1)
         {
             SetActiveAnimData(0);
@@ -241,13 +241,12 @@ public class AnimStateByParam : AnimState
 
         string currentClipA = m_Data[m_AnimClipAIndex].m_AnimClip.name;
         string currentClipB = m_Data[m_AnimClipBIndex].m_AnimClip.name;
-        string otherClip = string.Empty;
 
         // Every clip that is neither A nor B is switched off with zero weight, so only two clips
         // ever contribute to the blend.
         for(int i = 0; i < m_AnimClipCount; ++i)
         {
-            otherClip = m_Data[i].m_AnimClip.name;
+            string otherClip = m_Data[i].m_AnimClip.name;
             if(otherClip != currentClipA && otherClip != currentClipB)
             {
                 m_Anim[otherClip].enabled = false;
@@ -704,7 +703,7 @@ public abstract class AnimState : MonoBehaviour
                 {
                     if(!string.IsNullOrEmpty(soundEvt.m_VOEventKey))
                     {
-                        VOEventManager.PlayEvent(soundEvt.m_VOEventKey, false, -1);
+                        VOEventManager.PlayEvent(soundEvt.m_VOEventKey, false, VOEventContainer.kNEXT_RANDOM_DATA);
                         soundEvt.m_HasBeenFired=true;
                     }
                     else if(soundEvt.m_AudioClip!=null)
@@ -860,8 +859,8 @@ public abstract class AnimState : MonoBehaviour
 
     public AnimationState GetActiveAnimation()
     {
-        // Mended: a state never woken (Disabled, current while the body blends back to Idle) has no
-        // Animation, and QuickFinish threw here instead of finding no clip to finish.
+        // A state never woken (Disabled, current while the body blends back to Idle) has no
+        // Animation, and so no clip.
         return m_Anim != null ? m_Anim[m_CurrentAnimClipName] : null;
     }
 
@@ -887,13 +886,12 @@ public abstract class AnimState : MonoBehaviour
     {
         CustomLog.LogAnim("OnStateExit of AnimState: " + m_StateName, null);
 
-        string clipName = string.Empty;
         for(int i = 0; i < m_AnimClipCount; ++i)
         {
             if(m_Data[i].m_AnimClip==null)
                 continue;
 
-            clipName = m_Data[i].m_AnimClip.name;
+            string clipName = m_Data[i].m_AnimClip.name;
             m_Anim[clipName].enabled = false;
             m_Anim[clipName].weight = 0f;
             m_Anim[clipName].time = 0f;

@@ -92,28 +92,24 @@ public class DogDefinition : SerializableObject {
 
     public override void Save()
     {
-        string key = string.Empty;
-        string val = string.Empty;
         for (int i = 0; i < m_EquipedItems.Length; ++i)
         {
-            key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
+            string key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
             // Empty slots are stored as the literal text "null", which Load treats as "nothing
             // equipped"; an item whose UID were "null" could not be told apart from an empty slot.
-            val = m_EquipedItems[i] != null ? m_EquipedItems[i].UID : "null";
+            string val = m_EquipedItems[i] != null ? m_EquipedItems[i].UID : "null";
             PlayerPrefs.SetString(key, val);
         }
     }
 
     public override void Load()
     {
-        string val = string.Empty;
-        string key = string.Empty;
         for (int i = 0; i < m_EquipedItems.Length; ++i)
         {
-            key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
+            string key = "ClientEquiped_" + SlotIndexToCategoryType(i).ToString();
             // A missing key falls back to "null", so a first run with no saved data equips
             // nothing.
-            val = PlayerPrefs.GetString(key, "null");
+            string val = PlayerPrefs.GetString(key, "null");
             if (val != "null")
             {
                 m_EquipedItems[i] = ShopMain.GetItemInfo(val);
@@ -377,7 +373,7 @@ public class DogDefinition : SerializableObject {
             {
                 if (string.IsNullOrEmpty(m_EarFixLODModelPrefabName))
                 {
-                    Debug.LogWarning("Tried to enable ear fix model, but m_EarFixHeadModelPrefabName was empty!");
+                    Debug.LogWarning("Tried to enable ear fix model, but m_EarFixLODModelPrefabName was empty!");
                     return;
                 }
 
@@ -588,16 +584,16 @@ public class DogDefinition : SerializableObject {
 
         // This is the item currently in the slot, which is about to be replaced or removed; its
         // closet entries are unequipped first.
-        ShopItem.ShopItemInfo newlyEquipedItem = m_EquipedItems[categoryIndex];
+        ShopItem.ShopItemInfo oldEquipedItem = m_EquipedItems[categoryIndex];
 
-        if (newlyEquipedItem == null && inOutfit == null)
+        if (oldEquipedItem == null && inOutfit == null)
         {
             return false;
         }
 
-        if ( newlyEquipedItem != null )
+        if ( oldEquipedItem != null )
         {
-            foreach( DragPanelItem node in newlyEquipedItem.LinkedComponents)
+            foreach( DragPanelItem node in oldEquipedItem.LinkedComponents)
             {
                 if (node is ClosetItem)
                 {
