@@ -357,11 +357,11 @@ public class ShopMain : UsableObjectMain
 		{
 			if (this.m_ShopNotifyIcon == null)
 			{
-				this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/ShoppingTab/NewItemNotification");
+				this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kShoppingNotificaionIconAddress);
 			}
 			if (this.m_GiftNotifyIcon == null)
 			{
-				this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/GiftingTab/NewItemNotification");
+				this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 			}
 		}
 		bool flag = this.m_NewShopItemCount > 0;
@@ -484,7 +484,7 @@ public class ShopMain : UsableObjectMain
 		this.m_NewShopItemCount++;
 		if (GUIController.ActiveGroup != null && this.m_ShopNotifyIcon == null)
 		{
-			this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/ShoppingTab/NewItemNotification");
+			this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kShoppingNotificaionIconAddress);
 		}
 		bool flag = this.m_NewShopItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
@@ -510,7 +510,7 @@ public class ShopMain : UsableObjectMain
 		this.m_NewGiftItemCount++;
 		if (GUIController.ActiveGroup != null && this.m_GiftNotifyIcon == null)
 		{
-			this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/GiftingTab/NewItemNotification");
+			this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 		}
 		bool flag = this.m_NewGiftItemCount > 0;
 		if (this.m_GiftNotifyIcon != null)
