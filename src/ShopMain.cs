@@ -101,21 +101,21 @@ public class ShopMain : UsableObjectMain
 			// unlocked or bought.
 			if (this.m_bNoOfPurchasableItemsDirty)
 			{
-				int num = 0;
+				int purchasableCount = 0;
 				if (ShopMain.m_ContentManager != null)
 				{
-					foreach (KeyValuePair<string, DragPanelItemInfo> current in ShopMain.m_ContentManager.ItemsInfo)
+					foreach (KeyValuePair<string, DragPanelItemInfo> entry in ShopMain.m_ContentManager.ItemsInfo)
 					{
-						ShopItem.ShopItemInfo shopItemInfo = current.Value as ShopItem.ShopItemInfo;
+						ShopItem.ShopItemInfo shopItemInfo = entry.Value as ShopItem.ShopItemInfo;
 						// Only unlocked, not yet purchased items count; entries of other info
 						// types are skipped.
 						if (shopItemInfo != null && shopItemInfo.Unlocked && !shopItemInfo.m_Purchased)
 						{
-							num++;
+							purchasableCount++;
 						}
 					}
 				}
-				this.m_NoOfPurchasableItems = num;
+				this.m_NoOfPurchasableItems = purchasableCount;
 				this.m_bNoOfPurchasableItemsDirty = false;
 			}
 			return this.m_NoOfPurchasableItems;
@@ -208,14 +208,14 @@ public class ShopMain : UsableObjectMain
 	{
 		if (ShopMain.m_ContentManager != null)
 		{
-			foreach (KeyValuePair<string, DragPanelItemInfo> current in ShopMain.m_ContentManager.ItemsInfo)
+			foreach (KeyValuePair<string, DragPanelItemInfo> entry in ShopMain.m_ContentManager.ItemsInfo)
 			{
-				ShopItem.ShopItemInfo shopItemInfo = current.Value as ShopItem.ShopItemInfo;
+				ShopItem.ShopItemInfo shopItemInfo = entry.Value as ShopItem.ShopItemInfo;
 				if (shopItemInfo != null)
 				{
-					foreach (DragPanelItem current2 in shopItemInfo.LinkedComponents)
+					foreach (DragPanelItem linkedComponent in shopItemInfo.LinkedComponents)
 					{
-						ShopItem shopItem = current2 as ShopItem;
+						ShopItem shopItem = linkedComponent as ShopItem;
 						if (shopItem != null)
 						{
 							shopItem.UpdateNotificationIcon();
@@ -292,27 +292,27 @@ public class ShopMain : UsableObjectMain
 	public override void OnClick()
 	{
 		base.OnClick();
-		GameObject gameObject = UICamera.lastHit.transform.gameObject;
+		GameObject hitObject = UICamera.lastHit.transform.gameObject;
 		if (ShopMain.m_PopupController != null)
 		{
 			if (!ShopMain.m_PopupController.HasActivePopup)
 			{
-				if (gameObject != null)
+				if (hitObject != null)
 				{
-					ShopItem component;
-					if ((component = gameObject.GetComponent<ShopItem>()) != null)
+					ShopItem clickedItem;
+					if ((clickedItem = hitObject.GetComponent<ShopItem>()) != null)
 					{
-						this.OnClickedItem(component);
+						this.OnClickedItem(clickedItem);
 					}
 				}
 			}
 			else
 			{
 				// While a popup is open, clicks go only to that popup, not to items.
-				ShopPopupController.ActivePopup.OnClick(gameObject, ShopMain.m_PopupController);
+				ShopPopupController.ActivePopup.OnClick(hitObject, ShopMain.m_PopupController);
 			}
 		}
-		if (gameObject.name == "QuitButton")
+		if (hitObject.name == "QuitButton")
 		{
 			// Quitting reuses the level-change path to refresh every item badge and the
 			// purchasable count.
@@ -364,21 +364,21 @@ public class ShopMain : UsableObjectMain
 				this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 			}
 		}
-		bool flag = this.m_NewShopItemCount > 0;
-		bool flag2 = this.m_NewGiftItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag2);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 		if (this.m_WorldIcon != null)
 		{
 			// The plain world icon shows only when neither tab has new items; the notification
 			// icon shows otherwise.
-			this.m_WorldIcon.SetActive(!flag && !flag2);
+			this.m_WorldIcon.SetActive(!hasNewShopItems && !hasNewGiftItems);
 		}
 		if (this.m_WorldNotificationIcon != null)
 		{
@@ -469,10 +469,10 @@ public class ShopMain : UsableObjectMain
 		ShopMain.ECategories[] array = values;
 		for (int i = 0; i < array.Length; i++)
 		{
-			ShopMain.ECategories eCategories = array[i];
-			if (eCategories.ToString().Equals(s))
+			ShopMain.ECategories category = array[i];
+			if (category.ToString().Equals(s))
 			{
-				return eCategories;
+				return category;
 			}
 		}
 		return ShopMain.ECategories.None;
@@ -486,10 +486,10 @@ public class ShopMain : UsableObjectMain
 		{
 			this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kShoppingNotificaionIconAddress);
 		}
-		bool flag = this.m_NewShopItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 	}
 
@@ -498,10 +498,10 @@ public class ShopMain : UsableObjectMain
 		// No floor at zero: each unmark must pair with a mark or the count goes negative and hides
 		// the badge.
 		this.m_NewShopItemCount--;
-		bool flag = this.m_NewShopItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 	}
 
@@ -512,20 +512,20 @@ public class ShopMain : UsableObjectMain
 		{
 			this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 		}
-		bool flag = this.m_NewGiftItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 	}
 
 	public void UnMarkNewGiftItem(ShopItem item)
 	{
 		this.m_NewGiftItemCount--;
-		bool flag = this.m_NewGiftItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 	}
 }
