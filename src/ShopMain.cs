@@ -196,9 +196,9 @@ public class ShopMain : UsableObjectMain
 	public override void Start()
 	{
 		base.Start();
-		this.m_PSNHelper = base.gameObject.GetComponent<PSNHelper>();
-		ShopMain.m_ContentManager = base.gameObject.GetComponent<DragPanelContentManager>();
-		ShopMain.m_PopupController = base.gameObject.GetComponent<ShopPopupController>();
+		this.m_PSNHelper = gameObject.GetComponent<PSNHelper>();
+		ShopMain.m_ContentManager = gameObject.GetComponent<DragPanelContentManager>();
+		ShopMain.m_PopupController = gameObject.GetComponent<ShopPopupController>();
 		// The GUI group may not be active yet, so the badge lookups here can find nothing; they
 		// are retried on later refreshes.
 		this.RefreshNotifications();
@@ -466,10 +466,9 @@ public class ShopMain : UsableObjectMain
 	public static ShopMain.ECategories StringToECategories(string s)
 	{
 		ShopMain.ECategories[] values = (ShopMain.ECategories[])Enum.GetValues(typeof(ShopMain.ECategories));
-		ShopMain.ECategories[] array = values;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < values.Length; i++)
 		{
-			ShopMain.ECategories category = array[i];
+			ShopMain.ECategories category = values[i];
 			if (category.ToString().Equals(s))
 			{
 				return category;
