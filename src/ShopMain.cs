@@ -62,7 +62,8 @@ public class ShopMain : UsableObjectMain
 	private bool m_PurchasedItemOnThisVisit;
 
 	/// <summary>
-	/// Counts the categories before None; Hats through Costumes plus All gives 5.
+	/// The number of outfit categories, Hats through Costumes; DogDefinition keeps one equipped
+	/// slot for each.
 	/// </summary>
 	public static int NumCategories = 5;
 
