@@ -48,14 +48,14 @@ public class SP_Gifting_EnsureGift : ShopPopup
         m_ConfirmButton = LucidStaticUtils.FindByAddress(gameObject, gameObject.name + "/" + "ConfirmButton");
         if (m_ConfirmButton == null)
         {
-            Debug.LogWarning("Could not find Confirm Button Sprite for SP_Gifting_EnsureSignIn");
+            Debug.LogWarning("Could not find Confirm Button Sprite for SP_Gifting_EnsureGift");
             m_bHasDisplayItems = false;
         }
 
         m_LoadingSpinner = LucidStaticUtils.FindByAddress(gameObject, gameObject.name + "/" + "LoadingSpinner");
         if (m_LoadingSpinner == null)
         {
-            Debug.LogWarning("Could not find Loading Spinner Sprite for SP_Gifting_EnsureSignIn");
+            Debug.LogWarning("Could not find Loading Spinner Sprite for SP_Gifting_EnsureGift");
             m_bHasDisplayItems = false;
         }
     }

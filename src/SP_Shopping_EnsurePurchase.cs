@@ -25,7 +25,7 @@ public class SP_Shopping_EnsurePurchase : ShopPopup
         go = LucidStaticUtils.FindByAddress(gameObject, gameObject.name + "/" + "Item/PriceTag/PriceLabel");
         if (go == null || (m_PriceLabel = go.GetComponent<UILabel>()) == null)
         {
-            Debug.LogWarning("Could not find Price Label for ShopPopup_EnsurePurchase");
+            Debug.LogWarning("Could not find Price Label for SP_Shopping_EnsurePurchase");
             m_bHasDisplayItems = false;
         }
 
@@ -33,7 +33,7 @@ public class SP_Shopping_EnsurePurchase : ShopPopup
         go = LucidStaticUtils.FindByAddress(gameObject, gameObject.name + "/" + "Item/Thumbnail");
         if (go == null || (m_ThumbnailSprite = go.GetComponent<UISprite>()) == null)
         {
-            Debug.LogWarning("Could not find Thumbnail Sprite for ShopPopup_EnsurePurchase");
+            Debug.LogWarning("Could not find Thumbnail Sprite for SP_Shopping_EnsurePurchase");
             m_bHasDisplayItems = false;
         }
         else
