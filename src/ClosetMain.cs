@@ -142,7 +142,7 @@ public class ClosetMain : UsableObjectMain
 	{
 		DogDefinition dogDef = ClientManager.MainClient.gameObject.GetComponent<DogDefinition>();
 		// The sound and refresh happen only when SetOutfit reports that something was removed.
-		if (dogDef != null && dogDef.SetOutfit((GameObject)null, CategoryState, false))
+		if (dogDef != null && dogDef.SetOutfit(null, CategoryState, false))
 		{
 			VOEventManager.PlayEvent("DressupRemove", false, -1);
 			RefreshContents();
@@ -157,7 +157,7 @@ public class ClosetMain : UsableObjectMain
 		{
 			// Clears the whole outfit, then clears the current category slot.
 			dogDef.ClearOutfit();
-			dogDef.SetOutfit((GameObject)null, CategoryState, false);
+			dogDef.SetOutfit(null, CategoryState, false);
 			VOEventManager.PlayEvent("DressupRemove", false, -1);
 			RefreshContents();
 		}
