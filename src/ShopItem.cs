@@ -82,10 +82,10 @@ public class ShopItem : DragPanelItem, IShopStateChangeListener
         /// </summary>
         public override string GenerateName()
         {
-            string nxtStr = m_LevelRequirement.ToString();
-            while (nxtStr.Length < 4)
+            string levelStr = m_LevelRequirement.ToString();
+            while (levelStr.Length < 4)
             {
-                nxtStr = "0" + nxtStr;
+                levelStr = "0" + levelStr;
             }
             string costStr = m_Cost.ToString();
             while (costStr.Length < 6)
@@ -93,7 +93,7 @@ public class ShopItem : DragPanelItem, IShopStateChangeListener
                 costStr = "0" + costStr;
             }
 
-            return m_kItemPrefix + "[" + nxtStr + " " + costStr + " " + Title + "]";
+            return m_kItemPrefix + "[" + levelStr + " " + costStr + " " + Title + "]";
         }
 
         /// <summary>
