@@ -186,7 +186,7 @@ public class AwardPanel : MonoBehaviour
         Vector3         oScale= Vector3.one;
 
         GameObject      item  = null;
-        AwardPanelItem  panel = null;
+        AwardPanelItem  panelItem = null;
         UIDragPanelContents contents = null;
 
         // Number of digits in the count, less one. With 12 awards, digits = 1.
@@ -222,9 +222,9 @@ public class AwardPanel : MonoBehaviour
                 item.transform.localRotation   = oRot;
                 item.transform.localScale      = oScale;
 
-                if( ( panel = item.GetComponent<AwardPanelItem>() ) != null )
+                if( ( panelItem = item.GetComponent<AwardPanelItem>() ) != null )
                 {
-                    panel.Initialise( m_Awards[i] );
+                    panelItem.Initialise( m_Awards[i] );
                 }
 
                 if( ( contents = item.GetComponent<UIDragPanelContents>() ) != null )
