@@ -62,7 +62,8 @@ public class ShopMain : UsableObjectMain
 	private bool m_PurchasedItemOnThisVisit;
 
 	/// <summary>
-	/// Counts the categories before None; Hats through Costumes plus All gives 5.
+	/// The number of outfit categories, Hats through Costumes; DogDefinition keeps one equipped
+	/// slot for each.
 	/// </summary>
 	public static int NumCategories = 5;
 
@@ -101,21 +102,21 @@ public class ShopMain : UsableObjectMain
 			// unlocked or bought.
 			if (this.m_bNoOfPurchasableItemsDirty)
 			{
-				int num = 0;
+				int purchasableCount = 0;
 				if (ShopMain.m_ContentManager != null)
 				{
-					foreach (KeyValuePair<string, DragPanelItemInfo> current in ShopMain.m_ContentManager.ItemsInfo)
+					foreach (KeyValuePair<string, DragPanelItemInfo> entry in ShopMain.m_ContentManager.ItemsInfo)
 					{
-						ShopItem.ShopItemInfo shopItemInfo = current.Value as ShopItem.ShopItemInfo;
+						ShopItem.ShopItemInfo shopItemInfo = entry.Value as ShopItem.ShopItemInfo;
 						// Only unlocked, not yet purchased items count; entries of other info
 						// types are skipped.
 						if (shopItemInfo != null && shopItemInfo.Unlocked && !shopItemInfo.m_Purchased)
 						{
-							num++;
+							purchasableCount++;
 						}
 					}
 				}
-				this.m_NoOfPurchasableItems = num;
+				this.m_NoOfPurchasableItems = purchasableCount;
 				this.m_bNoOfPurchasableItemsDirty = false;
 			}
 			return this.m_NoOfPurchasableItems;
@@ -196,9 +197,9 @@ public class ShopMain : UsableObjectMain
 	public override void Start()
 	{
 		base.Start();
-		this.m_PSNHelper = base.gameObject.GetComponent<PSNHelper>();
-		ShopMain.m_ContentManager = base.gameObject.GetComponent<DragPanelContentManager>();
-		ShopMain.m_PopupController = base.gameObject.GetComponent<ShopPopupController>();
+		this.m_PSNHelper = gameObject.GetComponent<PSNHelper>();
+		ShopMain.m_ContentManager = gameObject.GetComponent<DragPanelContentManager>();
+		ShopMain.m_PopupController = gameObject.GetComponent<ShopPopupController>();
 		// The GUI group may not be active yet, so the badge lookups here can find nothing; they
 		// are retried on later refreshes.
 		this.RefreshNotifications();
@@ -208,14 +209,14 @@ public class ShopMain : UsableObjectMain
 	{
 		if (ShopMain.m_ContentManager != null)
 		{
-			foreach (KeyValuePair<string, DragPanelItemInfo> current in ShopMain.m_ContentManager.ItemsInfo)
+			foreach (KeyValuePair<string, DragPanelItemInfo> entry in ShopMain.m_ContentManager.ItemsInfo)
 			{
-				ShopItem.ShopItemInfo shopItemInfo = current.Value as ShopItem.ShopItemInfo;
+				ShopItem.ShopItemInfo shopItemInfo = entry.Value as ShopItem.ShopItemInfo;
 				if (shopItemInfo != null)
 				{
-					foreach (DragPanelItem current2 in shopItemInfo.LinkedComponents)
+					foreach (DragPanelItem linkedComponent in shopItemInfo.LinkedComponents)
 					{
-						ShopItem shopItem = current2 as ShopItem;
+						ShopItem shopItem = linkedComponent as ShopItem;
 						if (shopItem != null)
 						{
 							shopItem.UpdateNotificationIcon();
@@ -292,27 +293,27 @@ public class ShopMain : UsableObjectMain
 	public override void OnClick()
 	{
 		base.OnClick();
-		GameObject gameObject = UICamera.lastHit.transform.gameObject;
+		GameObject hitObject = UICamera.lastHit.transform.gameObject;
 		if (ShopMain.m_PopupController != null)
 		{
 			if (!ShopMain.m_PopupController.HasActivePopup)
 			{
-				if (gameObject != null)
+				if (hitObject != null)
 				{
-					ShopItem component;
-					if ((component = gameObject.GetComponent<ShopItem>()) != null)
+					ShopItem clickedItem;
+					if ((clickedItem = hitObject.GetComponent<ShopItem>()) != null)
 					{
-						this.OnClickedItem(component);
+						this.OnClickedItem(clickedItem);
 					}
 				}
 			}
 			else
 			{
 				// While a popup is open, clicks go only to that popup, not to items.
-				ShopPopupController.ActivePopup.OnClick(gameObject, ShopMain.m_PopupController);
+				ShopPopupController.ActivePopup.OnClick(hitObject, ShopMain.m_PopupController);
 			}
 		}
-		if (gameObject.name == "QuitButton")
+		if (hitObject.name == "QuitButton")
 		{
 			// Quitting reuses the level-change path to refresh every item badge and the
 			// purchasable count.
@@ -357,28 +358,28 @@ public class ShopMain : UsableObjectMain
 		{
 			if (this.m_ShopNotifyIcon == null)
 			{
-				this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/ShoppingTab/NewItemNotification");
+				this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kShoppingNotificaionIconAddress);
 			}
 			if (this.m_GiftNotifyIcon == null)
 			{
-				this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/GiftingTab/NewItemNotification");
+				this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 			}
 		}
-		bool flag = this.m_NewShopItemCount > 0;
-		bool flag2 = this.m_NewGiftItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag2);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 		if (this.m_WorldIcon != null)
 		{
 			// The plain world icon shows only when neither tab has new items; the notification
 			// icon shows otherwise.
-			this.m_WorldIcon.SetActive(!flag && !flag2);
+			this.m_WorldIcon.SetActive(!hasNewShopItems && !hasNewGiftItems);
 		}
 		if (this.m_WorldNotificationIcon != null)
 		{
@@ -466,13 +467,12 @@ public class ShopMain : UsableObjectMain
 	public static ShopMain.ECategories StringToECategories(string s)
 	{
 		ShopMain.ECategories[] values = (ShopMain.ECategories[])Enum.GetValues(typeof(ShopMain.ECategories));
-		ShopMain.ECategories[] array = values;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < values.Length; i++)
 		{
-			ShopMain.ECategories eCategories = array[i];
-			if (eCategories.ToString().Equals(s))
+			ShopMain.ECategories category = values[i];
+			if (category.ToString().Equals(s))
 			{
-				return eCategories;
+				return category;
 			}
 		}
 		return ShopMain.ECategories.None;
@@ -484,12 +484,12 @@ public class ShopMain : UsableObjectMain
 		this.m_NewShopItemCount++;
 		if (GUIController.ActiveGroup != null && this.m_ShopNotifyIcon == null)
 		{
-			this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/ShoppingTab/NewItemNotification");
+			this.m_ShopNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kShoppingNotificaionIconAddress);
 		}
-		bool flag = this.m_NewShopItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 	}
 
@@ -498,10 +498,10 @@ public class ShopMain : UsableObjectMain
 		// No floor at zero: each unmark must pair with a mark or the count goes negative and hides
 		// the badge.
 		this.m_NewShopItemCount--;
-		bool flag = this.m_NewShopItemCount > 0;
+		bool hasNewShopItems = this.m_NewShopItemCount > 0;
 		if (this.m_ShopNotifyIcon != null)
 		{
-			this.m_ShopNotifyIcon.SetActive(flag);
+			this.m_ShopNotifyIcon.SetActive(hasNewShopItems);
 		}
 	}
 
@@ -510,22 +510,22 @@ public class ShopMain : UsableObjectMain
 		this.m_NewGiftItemCount++;
 		if (GUIController.ActiveGroup != null && this.m_GiftNotifyIcon == null)
 		{
-			this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject("PanelShop/Anchor - Center/Functions/GiftingTab/NewItemNotification");
+			this.m_GiftNotifyIcon = GUIController.ActiveGroup.FindObject(ShopMain.m_kGiftingNotificaionIconAddress);
 		}
-		bool flag = this.m_NewGiftItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 	}
 
 	public void UnMarkNewGiftItem(ShopItem item)
 	{
 		this.m_NewGiftItemCount--;
-		bool flag = this.m_NewGiftItemCount > 0;
+		bool hasNewGiftItems = this.m_NewGiftItemCount > 0;
 		if (this.m_GiftNotifyIcon != null)
 		{
-			this.m_GiftNotifyIcon.SetActive(flag);
+			this.m_GiftNotifyIcon.SetActive(hasNewGiftItems);
 		}
 	}
 }
