@@ -76,7 +76,7 @@ public abstract class ChoreObjectMain : MonoBehaviour, NavigationListener
 	protected bool AwardedMaxPoints { get { return m_AddedPoints >= m_UseCap || m_ChoreStartValue + m_AddedPoints >= 1.0f || m_AllowanceStartValue - m_AddedPoints <= 0.0f; } }
 	
 	// Gets the maximum number of points that can be awarded for doing this chore: the level's use
-	// cap and the allowance both bound it (Max let one use award past the cap).
+	// cap and the allowance both bound it.
 	protected float MaxAvaliablePoints { get { return Mathf.Min(1.0f - m_ChoreStartValue, Mathf.Min(m_UseCap, m_AllowanceStartValue)); } }
 
 	public ChoreObjectInfo ChoreInfo
@@ -261,15 +261,15 @@ public abstract class ChoreObjectMain : MonoBehaviour, NavigationListener
 		}
 		
 		Client client = ClientManager.MainClient;
-		bool bRefusingChoreOne;
-		m_ChoreStartValue = client.Profile.GetChoreValue(ChoreType, out bRefusingChoreOne);
+		bool bRefusedByChoreValue;
+		m_ChoreStartValue = client.Profile.GetChoreValue(ChoreType, out bRefusedByChoreValue);
 		
-		bool bRefusingChoreTwo;
-		m_AllowanceStartValue = client.Profile.GetAllowanceValue(ChoreType, out bRefusingChoreTwo);
+		bool bRefusedByAllowance;
+		m_AllowanceStartValue = client.Profile.GetAllowanceValue(ChoreType, out bRefusedByAllowance);
 		
 		// Refusal from either the chore value or the allowance sends the chore down the refusal
 		// path with the refusal camera.
-		m_bRefusingChore = bRefusingChoreOne || bRefusingChoreTwo;
+		m_bRefusingChore = bRefusedByChoreValue || bRefusedByAllowance;
 		m_MainCameraTarget = m_bRefusingChore ? m_RefusalCameraTarget : m_ChoreCameraTarget;
 		m_MainTrasitionType = m_bRefusingChore ? m_CameraRefusalTrasitionType : m_CameraTrasitionType;
 		
