@@ -374,7 +374,7 @@ public class BrushingChoreMain : ChoreObjectMain
         }
 
         // Only a stroke over the dog (the activation volume) brushes and earns points; the tool
-        // still follows the finger off it (a stroke off the dog earned points too).
+        // still follows the finger off it.
         m_Dragging		= m_DragInActivationVolume;
 		// Drag positions are in screen pixels and the tool UI is in UIRoot units, so scale by
 		// pixelSizeAdjustment. UpdateToolObject divides by the same factor to get back to pixels
@@ -543,8 +543,7 @@ public class BrushingChoreMain : ChoreObjectMain
 		if(m_PreDragging)
 		{
 			// Points scale with how far the tool moved this frame (brushStep already carries
-			// deltaTime; a second deltaTime made a chore of seconds take minutes), so a faster
-			// stroke earns more per frame.
+			// deltaTime), so a faster stroke earns more per frame.
 			float pointIncrease = brushStep.magnitude * m_PointsRate;
 			AwardPoints(pointIncrease);
 		}
@@ -577,9 +576,9 @@ public class BrushingChoreMain : ChoreObjectMain
 		
 		// Update the position and direction
 		m_ToolObject.transform.position = posUI;
-		Vector3 myPos = ClientManager.MainClient.transform.position;
+		Vector3 clientPos = ClientManager.MainClient.transform.position;
 		
-		Vector3 dirVect = myPos - m_ToolObject.transform.position;
+		Vector3 dirVect = clientPos - m_ToolObject.transform.position;
 		// Point the tool's up axis away from the pet, which leaves its bottom facing the pet.
 		m_ToolObject.transform.up = dirVect * -1.0f;
 	}
