@@ -415,7 +415,7 @@ public class BathingChoreMain : ChoreObjectMain
         Client client = ClientManager.MainClient;
         
         m_bEndAnimFinished = false;
-        bool bOutOfPoolAnimStarted = false;
+        bool bOutOfBathAnimStarted = false;
 
         if (client != null)
         {
@@ -452,12 +452,12 @@ public class BathingChoreMain : ChoreObjectMain
                 if(animTime > 0)
                 {
                     Invoke("OnEndAnimFinished", animTime);
-                    bOutOfPoolAnimStarted = true;
+                    bOutOfBathAnimStarted = true;
                 }
             }
         }
 
-        if (!bOutOfPoolAnimStarted)
+        if (!bOutOfBathAnimStarted)
             OnEndAnimFinished();
 
         return true;
@@ -540,7 +540,7 @@ public class BathingChoreMain : ChoreObjectMain
         m_ToolDst = new Vector3(exTouch.position.x, exTouch.position.y) * (m_UIRoot != null ? m_UIRoot.pixelSizeAdjustment : 1.0f);
         m_IdleTimer = 0.0f;
         // Stage progress builds up only on frames that receive a drag message over the dog (the
-        // activation volume), by that frame's delta time: a drag off the dog did the bath too.
+        // activation volume), by that frame's delta time.
         if (m_DragInActivationVolume)
             m_CurrentData.TotalActiveTime += Time.deltaTime;
     }
@@ -702,13 +702,12 @@ public class BathingChoreMain : ChoreObjectMain
         }
 
         //update animations
-        Animation animation = null;
 
         // Switches to the wash animation only once per wash period, and no sooner than
         // m_AnimChangeMinInterval after the last change.
         if (m_bPlayingWashAnim == false && ClientManager.MainClient != null && (Time.time - m_LastAnimChangeTime) >= m_AnimChangeMinInterval)
         {
-            animation = ClientManager.MainClient.GetComponentInChildren<Animation>();
+            Animation animation = ClientManager.MainClient.GetComponentInChildren<Animation>();
             if(animation != null)
             {
                 AnimationClip activeAnim = GetActiveAnim();
@@ -748,11 +747,10 @@ public class BathingChoreMain : ChoreObjectMain
         }
 
         //update animations
-        Animation animation = null;
 
         if (m_bPlayingWashAnim == true && ClientManager.MainClient != null && (Time.time - m_LastAnimChangeTime) >= m_AnimChangeMinInterval)
         {
-            animation = ClientManager.MainClient.GetComponentInChildren<Animation>();
+            Animation animation = ClientManager.MainClient.GetComponentInChildren<Animation>();
             if(animation != null)
             {
                 AnimationClip waitingAnim = GetWaitingAnim();
