@@ -416,10 +416,9 @@ public class FeedingChoreMain : ChoreObjectMain {
     /// </summary>
     private void PlayEatAnim() {
         Client client = ClientManager.MainClient;
-        Animation animation = null;
 
         if( client != null && m_ClientEat != null ) {
-            animation = client.GetComponentInChildren<Animation>();  
+            Animation animation = client.GetComponentInChildren<Animation>();  
             if( animation != null && animation[m_ClientEat.name] != null ) {
                 animation.CrossFade( m_ClientEat.name, m_CrossFadeTime );
 
@@ -506,10 +505,9 @@ public class FeedingChoreMain : ChoreObjectMain {
     /// </summary>
     private void PlayDrinkAnim() {
         Client client = ClientManager.MainClient;
-        Animation animation = null;
 
         if( client != null && m_ClientDrink != null ) {
-            animation = client.GetComponentInChildren<Animation>();  
+            Animation animation = client.GetComponentInChildren<Animation>();  
             if( animation != null && animation[m_ClientDrink.name] != null ) {
                 animation.CrossFade( m_ClientDrink.name, m_CrossFadeTime );
 
@@ -596,12 +594,11 @@ public class FeedingChoreMain : ChoreObjectMain {
     /// </summary>
     private void PlayIdleAnimation() {
         Client client = ClientManager.MainClient;
-        Animation animation = null;
         AnimationClip idleClip = GetRandomIdleClip();
         
 
         if( client != null && idleClip != null ) {
-            animation = client.GetComponentInChildren<Animation>();  
+            Animation animation = client.GetComponentInChildren<Animation>();  
             if( animation != null && animation[idleClip.name] != null ) {
                 animation.CrossFade( idleClip.name, m_CrossFadeTime );
 
@@ -756,8 +753,8 @@ public class FeedingChoreMain : ChoreObjectMain {
         if( m_WaterDispenserDragTotal > 0.0f || m_FoodDispenserDragTotal > 0.0f ) {
             bool prevLockPropAtFillLevel = m_LockPropAtFillLevel;
             m_LockPropAtFillLevel = false;
-            // Mended: nothing retracted the dispensers here (ActiveUpdate no longer runs once the end is
-            // pending), so the end was refused for ever and the chore stalled; step them back, unlocked.
+            // ActiveUpdate does not run while the end is pending, so the dispensers are stepped
+            // back here, unlocked.
             UpdateFoodProp();
             UpdateWaterProp();
             m_LockPropAtFillLevel = prevLockPropAtFillLevel;
