@@ -46,12 +46,12 @@ public class InspectableObjectInfo : SerializableObject
 
 	public virtual string GameKey
 	{
-		get { return gameObject.gameObject.name; }
+		get { return gameObject.name; }
 	}
 
 	public string SaveKey
 	{
-		 get { return gameObject.gameObject.name; }
+		 get { return gameObject.name; }
 	}
 
 	[SerializeField]
@@ -105,7 +105,7 @@ public class InspectableObjectInfo : SerializableObject
 
 	public bool bHasNextLevel
 	{
-		get { return !(NextLevel == -1); }
+		get { return NextLevel != -1; }
 	}
 	
 	public GameObject ActiveObject
@@ -187,9 +187,9 @@ public class InspectableObjectInfo : SerializableObject
 	{
 		GameObject hit = UICamera.lastHit.transform.gameObject;
 
-		CameraTargetController c = Camera.main.GetComponent<CameraTargetController>();
+		CameraTargetController camController = Camera.main.GetComponent<CameraTargetController>();
 		// Clicks are ignored while the camera is transitioning.
-		if (c.bIsTransitioning)
+		if (camController.bIsTransitioning)
 			return;
 
 		switch (hit.name)
