@@ -30,7 +30,7 @@ public class UsableObjectInfo : InspectableObjectInfo
 		get
 		{
 			// Keyed by the usable object's name when one is linked, else by this object's name.
-			return (!(this.m_UsableObjectMain != null)) ? base.gameObject.name : this.m_UsableObjectMain.name;
+			return this.m_UsableObjectMain == null ? gameObject.name : this.m_UsableObjectMain.name;
 		}
 	}
 }

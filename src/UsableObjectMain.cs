@@ -43,16 +43,16 @@ public abstract class UsableObjectMain : MonoBehaviour
 
 	public virtual void OnClick()
 	{
-		GameObject gameObject = UICamera.lastHit.transform.gameObject;
-		string name = gameObject.name;
-		if (name != null)
+		GameObject hitObject = UICamera.lastHit.transform.gameObject;
+		string hitName = hitObject.name;
+		if (hitName != null)
 		{
-			if (name == "UseButton")
+			if (hitName == "UseButton")
 			{
 				this.OnUseButtonClick();
 				return;
 			}
-			if (name == "QuitButton")
+			if (hitName == "QuitButton")
 			{
 				this.OnUseQuitButtonClick();
 				return;

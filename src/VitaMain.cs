@@ -15,7 +15,6 @@ public class VitaMain : UsableObjectMain
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
-		yield break;
 	}
 
 	protected override bool UsableStart()
@@ -36,16 +35,16 @@ public class VitaMain : UsableObjectMain
 	public override void OnClick()
 	{
 		base.OnClick();
-		GameObject gameObject = UICamera.lastHit.transform.gameObject;
-		if (gameObject.name.Equals("WebButton"))
+		GameObject hitObject = UICamera.lastHit.transform.gameObject;
+		if (hitObject.name.Equals("WebButton"))
 		{
 			this.OnWebButtonClick();
 		}
-		if (gameObject.name.Equals("Trailer1Button"))
+		if (hitObject.name.Equals("Trailer1Button"))
 		{
 			this.OnTrailer1ButtonClick();
 		}
-		if (gameObject.name.Equals("Trailer2Button"))
+		if (hitObject.name.Equals("Trailer2Button"))
 		{
 			this.OnTrailer2ButtonClick();
 		}
@@ -62,12 +61,12 @@ public class VitaMain : UsableObjectMain
 		Debug.Log("Vita Main Start: Playing Movie 1");
 		// Started by name so the coroutine can be stopped by name; the file name is passed as its
 		// only argument.
-		base.StartCoroutine("MovieRoutine", "PSPetsTrailer02.mp4");
+		StartCoroutine("MovieRoutine", "PSPetsTrailer02.mp4");
 	}
 
 	private void OnTrailer2ButtonClick()
 	{
 		Debug.Log("Vita Main Start: Playing Movie 2");
-		base.StartCoroutine("MovieRoutine", "PSPetsTrailer03(Xvid).mp4");
+		StartCoroutine("MovieRoutine", "PSPetsTrailer03(Xvid).mp4");
 	}
 }
